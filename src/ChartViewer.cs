@@ -13,7 +13,7 @@ using Gardatra.DataView.GroupsAndItems;
 using DevExpress.XtraCharts;
 using DevExpress.XtraEditors;
 using Gardatra.DataView.Header;
-using Gardatra.DataView.GroupsAndItems.ChartInfo;
+using static Gardatra.DataView.GroupsAndItems.ChartInfo;
 using Gardatra.DataView.Permissions;
 
 namespace Gardatra.DataView

@@ -240,11 +240,11 @@ namespace Gardatra.DataView
 				// parsing failed.
 				if (settings != null)
 				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(settings);
+					APModules.SafeReleaseObject(settings);
 				}
 				if (manager != null)
 				{
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(manager);
+					APModules.SafeReleaseObject(manager);
 				}
 				settings = null;
 				manager = null;

@@ -52,6 +52,7 @@ namespace Gardatra.DataView
   [Flags]
   public enum HeaderInfo : int
   {
+    None = 0,
     Header = 1,
     Caption = 2,
     Toolbar = 4,

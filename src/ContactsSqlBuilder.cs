@@ -62,11 +62,11 @@ namespace Gardatra.DataView
 					}
 
 					// Each COM field def is released in every pass, readable or not.
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(free);
+					APModules.SafeReleaseObject(free);
 				}
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(contactTableDef);
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(dbEngine);
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(dbManager);
+				APModules.SafeReleaseObject(contactTableDef);
+				APModules.SafeReleaseObject(dbEngine);
+				APModules.SafeReleaseObject(dbManager);
 
 				_ContactFree = sqlBuilder.ToString();
 				if (String.IsNullOrEmpty(_ContactFree))
@@ -116,11 +116,11 @@ namespace Gardatra.DataView
 						contactArtSelect.AppendFormat("  WHEN '{0}' THEN '{1}'\r\n", 
 						                              (apContactType.ShortName ?? string.Empty).Replace("'", "''"), 
 						                              apContactType.Name.Replace("'", "''"));
-						System.Runtime.InteropServices.Marshal.ReleaseComObject(apContactType);
+						APModules.SafeReleaseObject(apContactType);
 					}
 
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(apContactTypes);
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(contactManager);
+					APModules.SafeReleaseObject(apContactTypes);
+					APModules.SafeReleaseObject(contactManager);
 
 					contactArtSelect.AppendFormat("ELSE [CONTACTS].[ART]  END AS [{0}] ", Properties.Resources.ContactType);
 					_ContactArt = contactArtSelect.ToString();

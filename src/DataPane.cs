@@ -181,7 +181,7 @@ namespace Gardatra.DataView
                 if (mgr.IsDatabaseOpen())
                 {
                     _SingleRecord = mgr.GetCurrentSingleRecord(mgr.GetTableIndex(",ADDRESSES"));
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mgr);
+                    APModules.SafeReleaseObject(mgr);
                 }
             }
             if (_CurrentConnectionManager != null)
@@ -375,9 +375,9 @@ namespace Gardatra.DataView
             finally
             {
                 if (sr != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(sr);
+                    APModules.SafeReleaseObject(sr);
                 if (mgr != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mgr);
+                    APModules.SafeReleaseObject(mgr);
             }
         }
 
@@ -420,9 +420,9 @@ namespace Gardatra.DataView
             finally
             {
                 if (mgr != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(mgr);
+                    APModules.SafeReleaseObject(mgr);
                 if (eng != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(eng);
+                    APModules.SafeReleaseObject(eng);
             }
         }
 
@@ -434,7 +434,7 @@ namespace Gardatra.DataView
                 
                 _CurrentConnectionManager = new ConnectionManager(cat.DateFormat);
                 _CategoryDBType = cat.DatabaseType;
-                if (cat.DatabaseType == GroupsAndItems.Category.ExternalDatabaseType.WawiDb)
+                if (cat.DatabaseType == GroupsAndItems.Category.ExternalDatabaseType.Wawi)
                 {
                     if (string.Compare(
                         _CurrentConnectionManager.CreateWawiConnection(cat.TimeOut),
@@ -471,8 +471,8 @@ namespace Gardatra.DataView
                     APSecurityManagerModuleLib.IAPSystemInfo info = securityMgr.SystemInfo;
 
                     panelHyperlink.Visible = (info.CustomType == APSecurityManagerModuleLib.APCustomApplication.None) ;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(info);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(securityMgr);
+                    APModules.SafeReleaseObject(info);
+                    APModules.SafeReleaseObject(securityMgr);
 
                     _CurrentConnectionManager.CreateGardatraConnection(cat.AddressForeignKeyFieldName, cat.TimeOut);
                     return true;
@@ -962,8 +962,8 @@ namespace Gardatra.DataView
 
                 _IsCRMVersion = (int)info.ApplicationType != 0?1:2; 
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(info);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(securityMgr);
+                APModules.SafeReleaseObject(info);
+                APModules.SafeReleaseObject(securityMgr);
             }
             return _IsCRMVersion ==1? true: false;
         }
@@ -1268,7 +1268,7 @@ namespace Gardatra.DataView
                     Category cat = Category.Load(configFile);
                     if (cat != null)
                     {
-                        string directoryName = dir.Substring(dir.LastIndexOf("\\") + 1);
+                        string directoryName = dir.Substring(dir.LastIndexOfAny(new[] { '\\', '/' }) + 1);
                         ImageComboBoxItem item = new ImageComboBoxItem(
                             cat.Caption,
                             directoryName);
@@ -1502,7 +1502,7 @@ namespace Gardatra.DataView
 
             if (_SingleRecord != null)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_SingleRecord);
+                APModules.SafeReleaseObject(_SingleRecord);
                 _SingleRecord = null;
             }
         }
@@ -1879,7 +1879,7 @@ namespace Gardatra.DataView
             finally
             {
                 if (securityMgr != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(securityMgr);
+                    APModules.SafeReleaseObject(securityMgr);
             }
         }
 

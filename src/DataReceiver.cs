@@ -15,6 +15,7 @@ using log4net;
 using System.Data;
 using System.Globalization;
 using Gardatra.Common.GridControls.Interfaces;
+using Database = Gardatra.Common.Database;
 
 namespace Gardatra.DataView
 {
@@ -652,15 +653,15 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                     isoBis = string.Format("convert(datetime,'{0}-{1}-{2} 23:59:59',120)", _ToDate.ToString("yyyy"), _ToDate.ToString("MM"), _ToDate.ToString("dd"));
 
                     //first try to find with string brackets and time added
-                    sb.Replace("'<VON>23:59:59'", isoBis);
+                    sb.Replace("'<VON>23:59:59'", isoVon);
                     sb.Replace("'<BIS>23:59:59'", isoBis);
-                    sb.Replace("'<VON> 23:59:59'", isoBis);
+                    sb.Replace("'<VON> 23:59:59'", isoVon);
                     sb.Replace("'<BIS> 23:59:59'", isoBis);
 
                     //then remove possible time added
-                    sb.Replace("<VON>23:59:59", isoBis);
+                    sb.Replace("<VON>23:59:59", isoVon);
                     sb.Replace("<BIS>23:59:59", isoBis);
-                    sb.Replace("<VON> 23:59:59", isoBis);
+                    sb.Replace("<VON> 23:59:59", isoVon);
                     sb.Replace("<BIS> 23:59:59", isoBis);
 
                     //try to find with string brackets

@@ -27,14 +27,12 @@ using Gardatra.DataView.Helper;
 using Gardatra.LayoutPrint;
 
 using Gardatra.DmsUI;
-using Gardatra.DmsUI.Helper;
 using Gardatra.DataView.GroupsAndItems;
 using Gardatra.DataView.Header;
 using Gardatra.DataView.Properties;
 
 using Gardatra.Common;
 using Gardatra.Common.Database.Interfaces;
-using Gardatra.Common.Archive;
 using Gardatra.Common.TableTemplates;
 using Gardatra.Common.DocumentManagement;
 using Gardatra.Common.GridControls.Interfaces;

@@ -264,7 +264,7 @@ namespace Gardatra.DataView
 
             // Only query items that support permissions have their SQL rewritten by the permission
             // helper.
-            if (item.SupportsPermission && item.Type == Gardatra.DataView.GroupsAndItems.Item.ItemType.Query)
+            if (item.SupportsPermission && item.Type == Gardatra.DataView.GroupsAndItems.Item.ItemTypes.SimpleQuery)
             {
                 _SqlSelect = _PermissionHelper.ConvertSQL(item.SqlSelect);
             }
@@ -287,12 +287,12 @@ namespace Gardatra.DataView
 
             if (item.DmsSearchItem != null)
             {
-                if ((item.DmsSearchItem.Options & DmsSearchOptions.UseDates) == DmsSearchOptions.UseDates)
+                if ((item.DmsSearchItem.Options & SearchOptions.UseDates) == SearchOptions.UseDates)
                 {
                     _hi |= HeaderInfo.DateTimeFilter;
                 }
 
-                if ((item.DmsSearchItem.Options & DmsSearchOptions.UseSearchScope) == DmsSearchOptions.UseSearchScope)
+                if ((item.DmsSearchItem.Options & SearchOptions.UseSearchScope) == SearchOptions.UseSearchScope)
                 {
                     _hi |= HeaderInfo.AddressScope;
                 }

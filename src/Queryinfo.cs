@@ -22,14 +22,14 @@ namespace Gardatra.DataView
                     _Con = new ApConnectionManager();
                     APDatabaseManagerModuleLib.APDatabaseManager dbm = (APDatabaseManagerModuleLib.APDatabaseManager)Gardatra.APUtil.APModules.GetModule(null, Gardatra.APUtil.APModules.ModTYPE.APDATABASEMANAGER);
                     APDatabaseLib.APDatabaseEngine dbe = dbm.GetDatabaseEngine();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(dbm);
+                    Gardatra.APUtil.APModules.SafeReleaseObject(dbm);
                     APDatabaseLib.IAPRecordset rs = dbe.CreateRecordset(APDatabaseLib.APTable.ADDRESSES);
                     _StandardFilter = rs.GetWhereSQL(false, false);
                     if (_StandardFilter == "")
                         _StandardFilter = "1=1";
                     _QueryTableName = rs.QueryObject.QueryTableName;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rs);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(dbe);
+                    Gardatra.APUtil.APModules.SafeReleaseObject(rs);
+                    Gardatra.APUtil.APModules.SafeReleaseObject(dbe);
                 }
 
                 return _Con;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Gardatra.Common;
-using DevExpress.XtraCharts.Native;
 using System.IO;
 using Gardatra.DataView.GroupsAndItems;
 using Gardatra.DataView.Properties;
@@ -192,7 +191,7 @@ namespace Gardatra.DataView.ChartView
     {
       try
       {
-        string[] fileName = _ChartFormat.GetFullFileName().Split('\\');
+        string[] fileName = _ChartFormat.GetFullFileName().Split('\\', '/');
         if (fileName.Length < 3)
           return "";
 
@@ -200,7 +199,7 @@ namespace Gardatra.DataView.ChartView
 
         if (systemPath)
         {
-          path = _ChartFormat.GetFullFileName().Substring(0, _ChartFormat.GetFullFileName().LastIndexOf('\\'));
+          path = _ChartFormat.GetFullFileName().Substring(0, _ChartFormat.GetFullFileName().LastIndexOfAny(new[] { '\\', '/' }));
           string file = fileName[fileName.Length - 1];
           // Drops the last four characters, meaning a three-letter extension plus its dot.
           string filename = file.Substring(0, file.Length - 4);

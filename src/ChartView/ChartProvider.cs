@@ -3,7 +3,6 @@ namespace Gardatra.DataView.ChartView
     using System;
     using System.Collections.Generic;
     using DevExpress.XtraCharts;
-    using DevExpress.XtraCharts.Designer;
 
     /// <summary>
     /// Carries the chart file descriptor that was added or selected.

@@ -37,7 +37,7 @@ namespace Gardatra.DataView.External
                     AssemblyName;
             try
             {
-                if (this.Location == AssemblyLocation.GAC)
+                if (this.Location == AssemblyLocation.Gac)
                 {
                     // GAC assemblies are loaded by name, so AssemblyName must then be an assembly
                     // name rather than a file path.

@@ -55,7 +55,7 @@ namespace Gardatra.DataView.GroupsAndItems
         {
             // Needs _FileName to contain a backslash, which it does once Load or Save has set it.
             // Example: "C:\cat\sales.xml" gives basedir "C:\cat\".
-            string basedir = _FileName.Substring(0, _FileName.LastIndexOf("\\")) + "\\";
+            string basedir = _FileName.Substring(0, _FileName.LastIndexOfAny(new[] { '\\', '/' })) + "\\";
             string filename;
 
             // With no Icon, the image is Name plus ".png" in the same folder as the XML file. An

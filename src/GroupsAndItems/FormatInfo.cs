@@ -140,6 +140,7 @@ namespace Gardatra.DataView.GroupsAndItems
         [Flags]
         public enum ColumnContextMenu
         {
+            None = 0,
             ClearFilter = 1,
             Group = 2,
             ColumnCustomization = 4,
@@ -155,6 +156,7 @@ namespace Gardatra.DataView.GroupsAndItems
         [Flags]
         public enum DisabledFeature
         {
+            None = 0,
             Sorting = 1,
             ColumnMove = 2,
             ColumnResize = 4,

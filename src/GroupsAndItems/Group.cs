@@ -30,7 +30,7 @@ namespace Gardatra.DataView.GroupsAndItems
 			
 			try
 			{
-				string[] arr = this._FileName.Split('\\');
+				string[] arr = this._FileName.Split('\\', '/');
 				if (arr.Length < 3)
 				{
 					return "";
@@ -64,7 +64,7 @@ namespace Gardatra.DataView.GroupsAndItems
 				}
 				
 				//try old methode
-				return this._FileName.Substring(0, this._FileName.LastIndexOf("\\"));
+				return this._FileName.Substring(0, this._FileName.LastIndexOfAny(new[] { '\\', '/' })) + "\\";
 				
 				
 			}

@@ -195,7 +195,7 @@ namespace Gardatra.DataView.GroupsAndItems
 
             try
             {
-                string[] FileNameParts = _FileName.Split('\\');
+                string[] FileNameParts = _FileName.Split('\\', '/');
 
                 if (FileNameParts.Length < 3)
                 {
@@ -232,10 +232,10 @@ namespace Gardatra.DataView.GroupsAndItems
 
         public string GetFileName()
         {
-            if (_FileName.Contains("\\"))
+            if (_FileName.IndexOfAny(new[] { '\\', '/' }) >= 0)
             {
                 //entferne alles bis zum letztenmal enthaltenem "\" (alles vorher)
-                return _FileName.Substring(_FileName.LastIndexOf('\\') + 1);
+                return _FileName.Substring(_FileName.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             }
             else
             {
@@ -255,10 +255,10 @@ namespace Gardatra.DataView.GroupsAndItems
         {
             //Pfad ohne Dateiname holen:
 
-            if (_FileName.Contains("\\"))
+            if (_FileName.IndexOfAny(new[] { '\\', '/' }) >= 0)
             {
                 //entferne alles hinter dem letztenmal enthaltenem "\" (Dateiname)
-                return _FileName.Substring(0, _FileName.LastIndexOf('\\'));
+                return _FileName.Substring(0, _FileName.LastIndexOfAny(new[] { '\\', '/' }));
             }
             else
             {
@@ -268,10 +268,10 @@ namespace Gardatra.DataView.GroupsAndItems
 
         public string GetSystemCategoryDir()
         {
-            if (_FileName.Contains("\\"))
+            if (_FileName.IndexOfAny(new[] { '\\', '/' }) >= 0)
             {
                 //entferne alles hinter dem letztenmal enthaltenem "\" (Dateiname)
-                return GetSystemGroupDir().Substring(0, _FileName.LastIndexOf('\\'));
+                return GetSystemGroupDir().Substring(0, GetSystemGroupDir().LastIndexOfAny(new[] { '\\', '/' }));
             }
             else
             {
@@ -286,7 +286,7 @@ namespace Gardatra.DataView.GroupsAndItems
 
             try
             {
-                string[] FileNameParts = _FileName.Split('\\');
+                string[] FileNameParts = _FileName.Split('\\', '/');
 
                 if (FileNameParts.Length < 3)
                 {
@@ -349,7 +349,7 @@ namespace Gardatra.DataView.GroupsAndItems
 
             try
             {
-                string[] FileNameParts = _FileName.Split('\\');
+                string[] FileNameParts = _FileName.Split('\\', '/');
 
                 if (FileNameParts.Length < 3)
                 {
@@ -417,7 +417,7 @@ namespace Gardatra.DataView.GroupsAndItems
 
             try
             {
-                string[] FileNameParts = _FileName.Split('\\');
+                string[] FileNameParts = _FileName.Split('\\', '/');
 
                 if (FileNameParts.Length < 3)
                 {
@@ -482,7 +482,7 @@ namespace Gardatra.DataView.GroupsAndItems
         {
             try
             {
-                string[] FileNameParts = _FileName.Split('\\');
+                string[] FileNameParts = _FileName.Split('\\', '/');
 
                 if (FileNameParts.Length < 3)
                 {
@@ -493,7 +493,7 @@ namespace Gardatra.DataView.GroupsAndItems
 
                 if (systemDir)
                 {
-                    Dir = _FileName.Substring(0, _FileName.LastIndexOf('\\'));
+                    Dir = _FileName.Substring(0, _FileName.LastIndexOfAny(new[] { '\\', '/' }));
                     string DBP = FileNameParts[FileNameParts.Length - 1];
                     string DBPName = DBP.Substring(0, DBP.Length - 4);
                     Dir = Dir + "\\" + DBPName;

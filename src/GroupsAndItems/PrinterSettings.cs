@@ -153,10 +153,10 @@ namespace Gardatra.DataView.GroupsAndItems
             _TimeSpan2 = timespan2;
             // The placeholders need these dates and the saved time spans, and BuildTemplate uses
             // the same values to turn edited text back into placeholders.
-            _TimeStart = timespan1.From;
-            _TimeEnd = timespan1.To;
-            _TimeVglStart = timespan2.From;
-            _TimeVglEnd = timespan2.To;
+            _TimeStart = timespan1.GetFromDate();
+            _TimeEnd = timespan1.GetToDate();
+            _TimeVglStart = timespan2.GetFromDate();
+            _TimeVglEnd = timespan2.GetToDate();
             PrintingSystem printingSystem1 = new PrintingSystem();
             // Only the main view is configured, and the cast assumes it is a GridView.
             if (component is GridControl)

@@ -39,7 +39,7 @@ namespace Gardatra.DataView.Header
         {
             if (this._Filter != null)
             {
-                Marshal.ReleaseComObject(this._Filter);
+                Gardatra.APUtil.APModules.SafeReleaseObject(this._Filter);
             }
             this._Filter = null;
         }

@@ -112,10 +112,10 @@ namespace Gardatra.DataView.Header
             this.btnRefreh = new DevExpress.XtraBars.BarButtonItem();
             this.btnTimeSpan = new DevExpress.XtraBars.BarButtonItem();
             this.popupTimeSpan = new DevExpress.XtraBars.PopupControlContainer(this.components);
-            this.ucTimeSpanSelect = new Gardatra.DataView.Header.UcTimeSpan();
+            this.ucTimeSpanSelect = new Gardatra.DataView.UcTimeSpan();
             this.btnTimeSpanCompare = new DevExpress.XtraBars.BarButtonItem();
             this.popupControlContainer1 = new DevExpress.XtraBars.PopupControlContainer(this.components);
-            this.ucTimeSpanCompare = new Gardatra.DataView.Header.UcTimeSpan();
+            this.ucTimeSpanCompare = new Gardatra.DataView.UcTimeSpan();
             this.barItemFilter = new DevExpress.XtraBars.BarEditItem();
             this.reposComboFilter = new DevExpress.XtraEditors.Repository.RepositoryItemComboBox();
             this.btnScope = new DevExpress.XtraBars.BarEditItem();

@@ -1,21 +1,20 @@
 using System;
 using System.Collections.Generic;
-using Gardatra.DataView.DataPane;
+using static Gardatra.DataView.DataPane;
 using Gardatra.Common.DocumentManagement;
 using Gardatra.Common.Database.Interfaces;
 using Gardatra.Common.Database.Data;
 using Gardatra.Common.DocumentManagement.Interfaces;
 using Gardatra.DataView.GroupsAndItems;
 using DevExpress.XtraGrid.Views.Base;
-using Gardatra.APUtil.APModules;
+using static Gardatra.APUtil.APModules;
 using DevExpress.XtraGrid.Columns;
 using System.Collections;
 using DevExpress.XtraGrid.Menu;
 using Gardatra.Common;
 using DevExpress.XtraGrid.Views.Grid;
-using Gardatra.DataView.DataReceiver;
+using static Gardatra.DataView.DataReceiver;
 using Gardatra.Common.Database.Schema;
-using Gardatra.Common.Database.BusinessObjects.Data;
 using Gardatra.DataView.Properties;
 
 namespace Gardatra.DataView.Helper
@@ -114,7 +113,7 @@ namespace Gardatra.DataView.Helper
                     IDataSourceProvider d = GardatraMain.Container.ResolveType<IDataSourceProvider>();
                     switch (scope)
                     {
-                        case ScopeMode.Eager:
+                        case ScopeMode.CurrentAddress:
                             ascope = AdressScope.Eager;
                             currentview = d.GetViewData(TableInfo.Addresses);
                             break;

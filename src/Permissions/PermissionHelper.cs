@@ -55,7 +55,7 @@ namespace Gardatra.DataView.Permissions
                     // whole; the right is checked on its first table and column.
                     selectpart = rxCase.Replace(selectpart, (match => CheckColumnRights(match, ReplacementCase.ReplaceCase)));
 
-                    Regex rxField = new Regex("\\[(.+?)]\\.\\[(.+?)]",
+                    Regex rxField = new Regex("\\[([^\\]]+)]\\.\\[([^\\]]+)]",
                        RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
 

@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Gardatra.EM;
 
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;

@@ -1,0 +1,165 @@
+// Stand-in for the host's ERP binding (Gardatra.ErpConnectBL): the current binding, company and
+// session, its settings and statistic permissions. The ERP system is not rebuilt: the session runs the
+// SQL it is handed on the SQLite database named by its DatabaseFile setting, and records the row
+// commands it receives.
+namespace Gardatra.ErpConnectBL.Interfaces
+{
+    using System.Drawing;
+
+    public class CommandItem
+    {
+        public string Name { get; set; }
+        public string Caption { get; set; }
+        public Image Image { get; set; }
+    }
+}
+
+namespace Gardatra.ErpConnectBL.Configuration.Permission
+{
+    using System.Collections.Generic;
+    using System.Linq;
+
+    /// <summary>
+    /// Which users or groups may see a statistic; statistics without an entry are visible.
+    /// </summary>
+    public class Permission
+    {
+        public Dictionary<string, List<string>> AllowedPrincipals { get; } = new Dictionary<string, List<string>>();
+
+        public bool CheckIfVisible(string user, List<string> groups, string groupName, string fileName)
+        {
+            List<string> principals;
+            if (!AllowedPrincipals.TryGetValue(groupName + "\\" + fileName, out principals))
+            {
+                return true;
+            }
+            return principals.Contains(user) || groups.Any(principals.Contains);
+        }
+    }
+}
+
+namespace Gardatra.ErpConnectBL.Configuration
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Data;
+    using Gardatra.ErpConnectBL.Interfaces;
+    using Mono.Data.Sqlite;
+
+    public enum ChangeType
+    {
+        ChangedCompany,
+        ChangedSystem,
+        ChangedSettings
+    }
+
+    public class ChangedEventArgs : EventArgs
+    {
+        public ChangedEventArgs(ChangeType changed)
+        {
+            Changed = changed;
+        }
+
+        public ChangeType Changed { get; }
+    }
+
+    public class ErpProvider
+    {
+        public enum BaseDir
+        {
+            AppPath,
+            CommonFiles
+        }
+    }
+
+    public class Company
+    {
+        public string Caption { get; set; }
+    }
+
+    public class ErpSession
+    {
+        public string NavPaneDirectoryName { get; set; }
+
+        /// <summary>
+        /// The SQLite database the ERP data is read from.
+        /// </summary>
+        public string DatabaseFile { get; set; }
+
+        public List<CommandItem> RowCommands { get; } = new List<CommandItem>();
+        public List<object> DoubleClickedRows { get; } = new List<object>();
+        public List<KeyValuePair<CommandItem, object>> ClickedCommands { get; } = new List<KeyValuePair<CommandItem, object>>();
+
+        public object CreateDataSource(string sql)
+        {
+            DataTable table = new DataTable();
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + DatabaseFile))
+            using (SqliteDataAdapter adapter = new SqliteDataAdapter(sql, connection))
+            {
+                adapter.Fill(table);
+            }
+            return table;
+        }
+
+        public object CreateSubDataSource(string sql, object data)
+        {
+            return CreateDataSource(sql);
+        }
+
+        public void RowDoubleClick(object row)
+        {
+            DoubleClickedRows.Add(row);
+        }
+
+        public CommandItem[] GetContextMenuForRow(object row)
+        {
+            return RowCommands.ToArray();
+        }
+
+        public void ContextMenuItemClicked(CommandItem command, object row)
+        {
+            ClickedCommands.Add(new KeyValuePair<CommandItem, object>(command, row));
+        }
+    }
+
+    public static class Main
+    {
+        public static ErpSession CurrentSession { get; set; }
+        public static object CurrentBinding { get; set; }
+        public static Company CurrentCompany { get; set; }
+        public static ErpProvider.BaseDir CurrentBaseDir { get; set; }
+
+        public static event EventHandler<ChangedEventArgs> ChangedEvent;
+
+        /// <summary>
+        /// The ERP side tells its listeners that the company or system changed.
+        /// </summary>
+        public static void RaiseChanged(ChangeType changed)
+        {
+            ChangedEvent?.Invoke(null, new ChangedEventArgs(changed));
+        }
+    }
+
+    public static class Settings
+    {
+        public static string ProviderName { get; set; }
+        public static string GardatraField { get; set; } = "ID";
+        public static bool UsePermissions { get; set; }
+        public static Permission.Permission Permission { get; } = new Permission.Permission();
+
+        public static string GetGardatraField()
+        {
+            return GardatraField;
+        }
+
+        public static bool GetUsePermissions(string providerName)
+        {
+            return UsePermissions;
+        }
+
+        public static Permission.Permission GetPermission(string providerName)
+        {
+            return Permission;
+        }
+    }
+}
