@@ -78,7 +78,7 @@ namespace Gardatra.DataView.GroupsAndItems
                 return null;
             }
 
-            return System.Drawing.Image.FromFile(filename, true);
+            return System.Drawing.Image.FromFile(filename.Replace('\\', Path.DirectorySeparatorChar), true);
         }
 
         protected internal static void Save(string fileName, Type type, Object objectToSave)

@@ -1,0 +1,153 @@
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Gardatra.DataView.Tests
+{
+    using System;
+    using System.Diagnostics;
+    using System.IO;
+    using APDatabaseLib;
+    using APDatabaseManagerModuleLib;
+    using APSettingsManagerModuleLib;
+    using APViewManagerModuleLib;
+    using Gardatra.APServiceManager12;
+    using Gardatra.APUtil;
+    using Gardatra.Common;
+    using Gardatra.Common.Database.Interfaces;
+    using Gardatra.Common.DocumentManagement.Interfaces;
+    using Gardatra.Common.GridControls.Interfaces;
+    using Gardatra.Common.Permissions;
+    using Gardatra.Common.Permissions.Interfaces;
+    using Gardatra.Common.TableTemplates;
+    using Gardatra.Common.UnitOfWorkManagement;
+    using Gardatra.Common.UserManagement;
+    using Gardatra.DataView.GroupsAndItems;
+    using Gardatra.ErpConnectBL.Configuration;
+    using Gardatra.Security;
+    using Mono.Data.Sqlite;
+
+    /// <summary>
+    /// Does the host's part for a test: fresh system and user directories, the current user DEMO in
+    /// group VERTRIEB, and new host stand-ins registered where the pane looks for them.
+    /// </summary>
+    internal sealed class TestHost : IDisposable
+    {
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "Gardatra.DataView.Tests." + Process.GetCurrentProcess().Id);
+
+        public TestHost()
+        {
+            if (Directory.Exists(Root))
+            {
+                Directory.Delete(Root, true);
+            }
+            Directory.CreateDirectory(SystemDirectory + "NavPane");
+            Directory.CreateDirectory(UserDirectory);
+            Directory.CreateDirectory(ProgramDirectory);
+            APModules.ModuleManager.SystemDirectory = SystemDirectory;
+            APModules.ModuleManager.UserDirectory = UserDirectory;
+            APModules.ModuleManager.ProgramDirectory = ProgramDirectory;
+            APModules.ModuleManager.Messages.Clear();
+
+            Security.User.ShortName = "DEMO";
+            Security.User.LongName = "Demo Benutzer";
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSEC, Security);
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSETTINGS, Settings);
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.MOD_DBAUTIL, Database);
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APViewManager, ViewManager);
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APServiceManager, ServiceManager);
+
+            GardatraMain.ApplicationType = APApplicationType.Crm;
+            GardatraMain.Container.Register<IPermissionController>(Permissions);
+            GardatraMain.Container.Register<IUserManagement>(new UserManagement { CurrentUser = new Principal("DEMO", "VERTRIEB") });
+            GardatraMain.Container.Register<IGridController>(GridController);
+            GardatraMain.Container.Register<IDatabaseSchema>(Schema);
+            GardatraMain.Container.Register<IDataSourceProvider>(DataSources);
+            GardatraMain.Container.Register<ITableTemplateControllerUI>(RecordDialog);
+            GardatraMain.Container.Register<IDmsProviderController>(Dms);
+            GardatraMain.Container.Register<IDmsController>(Dms);
+            GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork = new GardatraUnitOfWork { UserShortName = "DEMO" };
+            GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork.UserGroupShortNames.Add("VERTRIEB");
+            GardatraMain.UnitOfWorkProvider.CloseUnitOfWork();
+
+            Main.CurrentSession = null;
+            Main.CurrentBinding = null;
+            Main.CurrentCompany = null;
+
+            TableDef addresses = Database.Engine.AddTable("ADDRESSES", "Adressen");
+            addresses.AddField(1, "ID", "ID");
+            addresses.AddField(2, "KUNDENNR", "Kundennummer");
+            addresses.AddField(3, "NAME", "Name");
+            Database.CurrentAddress.Fields["ID"] = 1;
+            Database.CurrentAddress.Fields["KUNDENNR"] = "10001";
+            Database.CurrentAddress.AddressText = "Müller GmbH" + Environment.NewLine + "Berlin";
+        }
+
+        public string SystemDirectory => Root + "/System/";
+        public string UserDirectory => Root + "/Users/";
+        public string ProgramDirectory => Root + "/Program/";
+        public string NavPane => SystemDirectory + "NavPane/";
+
+        public SecurityManager Security { get; } = new SecurityManager();
+        public SettingsManager Settings { get; } = new SettingsManager();
+        public DatabaseManager Database { get; } = new DatabaseManager();
+        public ViewManager ViewManager { get; } = new ViewManager();
+        public APServiceManager ServiceManager { get; } = new APServiceManager();
+        public PermissionController Permissions { get; } = new PermissionController();
+        public GridController GridController { get; } = new GridController();
+        public DatabaseSchema Schema { get; } = new DatabaseSchema();
+        public DataSourceProvider DataSources { get; } = new DataSourceProvider();
+        public TableTemplateControllerUI RecordDialog { get; } = new TableTemplateControllerUI();
+        public FolderDms Dms { get; } = new FolderDms();
+
+        /// <summary>
+        /// Writes a category folder with its Description.xml.
+        /// </summary>
+        public string AddCategory(string name, Category category)
+        {
+            string directory = NavPane + name;
+            Directory.CreateDirectory(directory);
+            category.Caption = category.Caption ?? name;
+            category.Save(directory + "/Description.xml");
+            return directory;
+        }
+
+        public string AddGroup(string category, string name, string caption)
+        {
+            string directory = NavPane + category + "/" + name;
+            Directory.CreateDirectory(directory);
+            new Group { Name = name, Caption = caption }.Save(directory + "/Group.xml");
+            return directory;
+        }
+
+        public Item AddItem(string category, string group, string fileName, Item item)
+        {
+            item.Save(NavPane + category + "/" + group + "/" + fileName);
+            return Item.Load(NavPane + category + "/" + group + "/" + fileName);
+        }
+
+        /// <summary>
+        /// A SQLite database built from the script, used as the ERP session's data.
+        /// </summary>
+        public ErpSession StartErpSession(string script)
+        {
+            string file = Root + "/erp.db";
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + file))
+            {
+                connection.Open();
+                using (SqliteCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = script;
+                    command.ExecuteNonQuery();
+                }
+            }
+            Main.CurrentSession = new ErpSession { DatabaseFile = file, NavPaneDirectoryName = "Demo" };
+            Main.CurrentBinding = Main.CurrentSession;
+            return Main.CurrentSession;
+        }
+
+        public void Dispose()
+        {
+            Main.CurrentSession = null;
+            Main.CurrentBinding = null;
+        }
+    }
+}
