@@ -2311,10 +2311,10 @@ namespace Gardatra.DataView
             this.panelControlRight.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
             this.panelControlRight.Controls.Add(this.gridViewer1);
             this.panelControlRight.Controls.Add(this.chartViewer1);
+            this.panelControlRight.Controls.Add(this.QueryStartView1);
             this.panelControlRight.Controls.Add(this.panelControlNoConfig);
             this.panelControlRight.Controls.Add(this.panelConfig);
             this.panelControlRight.Controls.Add(this.panelControlHeader);
-            this.panelControlRight.Controls.Add(this.QueryStartView1);
             resources.ApplyResources(this.panelControlRight, "panelControlRight");
             this.panelControlRight.Name = "panelControlRight";
             // 

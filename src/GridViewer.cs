@@ -21,7 +21,7 @@ namespace Gardatra.DataView
     {
         private Item _Item;
         private bool _LoadLayoutRunning;
-        private List<WeightAverageItems> _WeightAverageFields;
+        private Dictionary<GridView, List<WeightAverageItems>> _WeightAverageFields = new Dictionary<GridView, List<WeightAverageItems>>();
         internal DataReceiver _SubReceiver;
         internal ConnectionManager _ConManager;
         private RepositoryItemHyperLinkEdit _HyperLink;

@@ -141,9 +141,9 @@ namespace Gardatra.DataView
                     }
                 }
 
-                // The weighted-average list is rebuilt on each call, so it reflects only the most
-                // recent formats applied. OnCustomSummaryCalculate reads this list.
-                _WeightAverageFields = new List<WeightAverageItems>();
+                // The view's weighted-average list is rebuilt on each call, so it reflects the
+                // formats last applied to that view. OnCustomSummaryCalculate reads this list.
+                _WeightAverageFields[gridView] = new List<WeightAverageItems>();
 
                 if (!string.IsNullOrEmpty(_Item.Format.PreviewColumnName))
                 {
@@ -222,7 +222,7 @@ namespace Gardatra.DataView
                                     // OnCustomSummaryCalculate.
                                     case Gardatra.DataView.GroupsAndItems.FormatInfo.ColumnFormat.SumType.WeightedAverage:
                                         _Column.SummaryItem.SummaryType = DevExpress.Data.SummaryItemType.Custom;
-                                        _WeightAverageFields.Add(new WeightAverageItems(_CF.FieldName, _CF.WeightFieldName));
+                                        _WeightAverageFields[gridView].Add(new WeightAverageItems(_CF.FieldName, _CF.WeightFieldName));
                                         break;
                                     default:
                                         _Column.SummaryItem.SummaryType = DevExpress.Data.SummaryItemType.None;

@@ -246,7 +246,7 @@ namespace Gardatra.DataView
 
         private void OnCustomSummaryCalculate(object sender, CustomSummaryEventArgs e)
         {
-            if (null == _WeightAverageFields)
+            if (!_WeightAverageFields.ContainsKey((GridView)sender))
                 return;
 
             // The value is set only at the Finalize step of a total summary. Group summaries of
@@ -256,7 +256,7 @@ namespace Gardatra.DataView
                 GridView View = sender as GridView;
                 try
                 {
-                    foreach (WeightAverageItems W in _WeightAverageFields)
+                    foreach (WeightAverageItems W in _WeightAverageFields[View])
                     {
                         if (e.Item == ((GridView)View).Columns[W.ValueField].SummaryItem)
                         {

@@ -594,7 +594,7 @@ namespace Gardatra.DataView
                     List<object> _AddressIdElements = new List<object>();
 
                     // Only rows the view shows are read, so rows hidden by a filter are left out.
-                    for (int i = 0; i < gridView1.RowCount; i++)
+                    for (int i = 0; i < gridView1.DataRowCount; i++)
                     {
                         GridColumn _Column = gridView1.Columns.ColumnByFieldName(_Item.Format.DoubleClickIdColumnName);
                         if (null != _Column)
@@ -721,6 +721,7 @@ namespace Gardatra.DataView
             }
             else
             {
+                this.gridView1.GroupSummary.Clear();
                 ApplyFormatStrings(true, gridView1);
                 ApplyGardatraSettings(gridView1);
                 ApplyFormatSettings(gridView1);
@@ -758,6 +759,7 @@ namespace Gardatra.DataView
             }
             else
             {
+                this.gridView2.GroupSummary.Clear();
                 ApplyFormatStrings(true, gridView2);
                 ApplyGardatraSettings(gridView2);
                 ApplyFormatSettings(gridView2);

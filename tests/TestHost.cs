@@ -5,6 +5,7 @@ namespace Gardatra.DataView.Tests
     using System;
     using System.Diagnostics;
     using System.IO;
+    using System.Linq;
     using APDatabaseLib;
     using APDatabaseManagerModuleLib;
     using APSettingsManagerModuleLib;
@@ -144,8 +145,67 @@ namespace Gardatra.DataView.Tests
             return Main.CurrentSession;
         }
 
+        /// <summary>
+        /// Category Demo on the ERP data: group Verkauf with a grid (documents of the address in the
+        /// period, positions of the focused document below), a chart and a query statistic; group
+        /// Service with a second grid.
+        /// </summary>
+        public void AddDemoCategory()
+        {
+            StartErpSession(@"CREATE TABLE BELEG (Belegnr TEXT, Kundennr TEXT, Datum DATETIME, Umsatz NUMERIC);
+                CREATE TABLE BELEGPOS (Belegnr TEXT, Pos INTEGER, Artikel TEXT, Menge NUMERIC, Preis NUMERIC);
+                INSERT INTO BELEG VALUES ('B1', '10001', '2025-03-01', 100), ('B2', '10001', '2026-01-15', 200), ('B3', '10001', '2026-02-20', 300), ('B4', '10002', '2026-04-01', 400);
+                INSERT INTO BELEGPOS VALUES ('B2', 1, 'Tisch', 2, 50), ('B2', 2, 'Stuhl', 4, 25), ('B3', 1, 'Lampe', 3, 100);");
+            Gardatra.ErpConnectBL.Configuration.Settings.GardatraField = "KUNDENNR";
+            AddCategory("Demo", new Category { DatabaseType = Category.ExternalDatabaseType.Erp, DateFormat = "yyyy-MM-dd" });
+            AddGroup("Demo", "Verkauf", "Verkauf");
+            AddGroup("Demo", "Service", "Service");
+            Item grid = new Item
+            {
+                Name = "Umsatz",
+                Caption = "Umsätze",
+                SqlSelect = "SELECT Belegnr, Datum, Umsatz FROM BELEG WHERE Kundennr = '<KDNR>' AND Datum BETWEEN '<VON>' AND '<BIS>' ORDER BY Datum",
+                SubSqlSelect = "SELECT Pos, Artikel, Menge, Preis FROM BELEGPOS WHERE Belegnr = '<SUBKEY1>' ORDER BY Pos",
+                SubKey = "Belegnr",
+                SubKey1 = "Belegnr"
+            };
+            AddItem("Demo", "Verkauf", "Umsatz.xml", grid);
+            Item chart = new Item
+            {
+                Name = "Monat",
+                Caption = "Umsatz je Monat",
+                Type = Item.ItemTypes.Chart,
+                SqlSelect = "SELECT strftime('%m', Datum) AS Monat, SUM(Umsatz) AS Umsatz FROM BELEG WHERE Kundennr = '<KDNR>' AND Datum BETWEEN '<VON>' AND '<BIS>' GROUP BY strftime('%m', Datum) ORDER BY Monat",
+                ChartInfo = new ChartInfo { ArgumentField = "Monat" }
+            };
+            chart.ChartInfo.SerieInfos.Add(new ChartInfo.SerieInfo { Caption = "Umsatz", ValueField = "Umsatz" });
+            AddItem("Demo", "Verkauf", "Monat.xml", chart);
+            AddItem("Demo", "Verkauf", "Abfrage.xml", new Item { Name = "Abfrage", Caption = "Abgefragte Adressen", Type = Item.ItemTypes.SimpleQuery });
+            AddItem("Demo", "Service", "Offen.xml", new Item { Name = "Offen", Caption = "Offene Belege", SqlSelect = "SELECT Belegnr FROM BELEG WHERE Kundennr = '<KDNR>'" });
+        }
+
+        /// <summary>
+        /// The pane as the shell creates it: shown, then handed its settings and the address.
+        /// </summary>
+        public DataPane ShowPane(string settingsXml, int address)
+        {
+            DataPane pane = new DataPane();
+            Ui.Show(pane);
+            MSXML2.DOMDocument settings = new MSXML2.DOMDocument();
+            settings.loadXML(settingsXml);
+            pane.CreateComponent(settings.documentElement);
+            pane.AdressID = address;
+            System.Windows.Forms.Application.DoEvents();
+            return pane;
+        }
+
         public void Dispose()
         {
+            foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
+            {
+                form.Close();
+                form.Dispose();
+            }
             Main.CurrentSession = null;
             Main.CurrentBinding = null;
         }

@@ -264,7 +264,7 @@ namespace DevExpress.XtraBars
                 item.Visible = _Visibility != BarItemVisibility.Never;
                 item.Enabled = _Enabled;
                 item.ToolTipText = _SuperTip == null ? _Caption : _SuperTip.ToString();
-                if (item is ToolStripButton || item is ToolStripDropDownItem)
+                if ((item is ToolStripButton || item is ToolStripDropDownItem) && !(item.Tag is EditorButton))
                 {
                     item.Text = _Caption;
                     item.Image = _Glyph;
@@ -431,7 +431,7 @@ namespace DevExpress.XtraBars
             items.Add(box);
             foreach (EditorButton button in combo.Buttons.Where(b => b.Kind == ButtonPredefines.Ellipsis))
             {
-                ToolStripButton extra = new ToolStripButton("...");
+                ToolStripButton extra = new ToolStripButton("...") { Tag = button };
                 extra.Click += (s, e) => combo.RaiseButtonClick(this, button);
                 items.Add(extra);
             }
@@ -519,11 +519,11 @@ namespace DevExpress.XtraBars
             ToolStrip.Items.Clear();
             foreach (LinkPersistInfo link in ItemLinks)
             {
+                List<ToolStripItem> items = link.Item.CreateBarItems(link.Width).ToList();
                 if (link.BeginGroup && ToolStrip.Items.Count > 0)
                 {
-                    ToolStrip.Items.Add(new ToolStripSeparator());
+                    items.Insert(0, new ToolStripSeparator());
                 }
-                List<ToolStripItem> items = link.Item.CreateBarItems(link.Width).ToList();
                 ToolStrip.Items.AddRange(items.ToArray());
                 link.Item.Show(items);
                 link.Item.LayoutChanged += OnItemLayoutChanged;
@@ -749,15 +749,11 @@ namespace DevExpress.XtraBars
             {
                 if (_DropDown == null)
                 {
+                    Size size = Size;
+                    Parent?.Controls.Remove(this);
+                    Visible = true;
                     _DropDown = new ToolStripDropDown();
-                    _DropDown.Opening += (s, e) =>
-                    {
-                        Size size = Size;
-                        Parent?.Controls.Remove(this);
-                        Visible = true;
-                        _DropDown.Items.Clear();
-                        _DropDown.Items.Add(new ToolStripControlHost(this) { AutoSize = false, Size = size });
-                    };
+                    _DropDown.Items.Add(new ToolStripControlHost(this) { AutoSize = false, Size = size });
                 }
                 return _DropDown;
             }

@@ -1,0 +1,110 @@
+namespace Gardatra.DataView.Example
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using APDatabaseLib;
+    using APDatabaseManagerModuleLib;
+    using APSettingsManagerModuleLib;
+    using APViewManagerModuleLib;
+    using Gardatra.APServiceManager12;
+    using Gardatra.APUtil;
+    using Gardatra.Common;
+    using Gardatra.Common.Database.Data;
+    using Gardatra.Common.Database.Interfaces;
+    using Gardatra.Common.DocumentManagement.Interfaces;
+    using Gardatra.Common.GridControls.Interfaces;
+    using Gardatra.Common.Permissions;
+    using Gardatra.Common.Permissions.Interfaces;
+    using Gardatra.Common.TableTemplates;
+    using Gardatra.Common.UnitOfWorkManagement;
+    using Gardatra.Common.UserManagement;
+    using Gardatra.ErpConnectBL.Configuration;
+    using Gardatra.Security;
+    using Mono.Data.Sqlite;
+
+    /// <summary>
+    /// The host's part: its directories, the logged-in user, the rights, the CRM database's
+    /// addresses, and the ERP session over the demo's SQLite database.
+    /// </summary>
+    internal class DemoHost
+    {
+        public static readonly Dictionary<int, string[]> Addresses = new Dictionary<int, string[]>
+        {
+            { 1, new[] { "10001", "Müller Büromöbel GmbH", "Hauptstraße 1", "10115 Berlin" } },
+            { 2, new[] { "10002", "Schmidt & Partner KG", "Ringstraße 12", "80331 München" } },
+            { 3, new[] { "10003", "Weber Objekteinrichtung", "Am Markt 5", "50667 Köln" } }
+        };
+
+        public DemoHost(string baseDirectory)
+        {
+            string users = Path.Combine(baseDirectory, "Users") + "/";
+            Directory.CreateDirectory(users);
+            APModules.ModuleManager.SystemDirectory = Path.Combine(baseDirectory, "System") + "/";
+            APModules.ModuleManager.UserDirectory = users;
+            APModules.ModuleManager.ProgramDirectory = baseDirectory;
+            SettingsFile = users + "DataPane.xml";
+
+            SecurityManager security = new SecurityManager();
+            security.User.ShortName = "DEMO";
+            security.User.LongName = "Demo Benutzer";
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSEC, security);
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSETTINGS, Settings);
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.MOD_DBAUTIL, Database);
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APViewManager, new ViewManager());
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APServiceManager, new APServiceManager());
+
+            PermissionController permissions = new PermissionController();
+            permissions.Grant(SysPermission.Dataview, (int)(QualifierBits.BitOne | QualifierBits.BitTwo | QualifierBits.BitThree | QualifierBits.BitFour));
+            permissions.Grant(SysPermission.NewPrintLayout, (int)QualifierBits.BitTwo);
+            GardatraMain.ApplicationType = APApplicationType.Crm;
+            GardatraMain.Container.Register<IPermissionController>(permissions);
+            GardatraMain.Container.Register<IUserManagement>(new UserManagement { CurrentUser = new Principal("DEMO", "VERTRIEB") });
+            GardatraMain.Container.Register<IGridController>(new GridController());
+            GardatraMain.Container.Register<IDatabaseSchema>(new DatabaseSchema());
+            GardatraMain.Container.Register<IDataSourceProvider>(DataSources);
+            GardatraMain.Container.Register<ITableTemplateControllerUI>(new TableTemplateControllerUI());
+            GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork = new GardatraUnitOfWork { UserShortName = "DEMO", DatabaseName = "CRM" };
+            GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork.UserGroupShortNames.Add("VERTRIEB");
+
+            TableDef addresses = Database.Engine.AddTable("ADDRESSES", "Adressen");
+            addresses.AddField(1, "ID", "ID");
+            addresses.AddField(2, "KUNDENNR", "Kundennummer");
+            addresses.AddField(3, "NAME", "Name");
+
+            string databaseFile = users + "erp.db";
+            File.Delete(databaseFile);
+            using (SqliteConnection connection = new SqliteConnection("Data Source=" + databaseFile))
+            {
+                connection.Open();
+                using (SqliteCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = File.ReadAllText(Path.Combine(baseDirectory, "demo.sql"));
+                    command.ExecuteNonQuery();
+                }
+            }
+            Gardatra.ErpConnectBL.Configuration.Settings.GardatraField = "KUNDENNR";
+            Main.CurrentSession = new ErpSession { DatabaseFile = databaseFile, NavPaneDirectoryName = "Demo" };
+            Main.CurrentBinding = Main.CurrentSession;
+            Main.CurrentCompany = new Company { Caption = "Demo GmbH" };
+        }
+
+        public SettingsManager Settings { get; } = new SettingsManager();
+        public DatabaseManager Database { get; } = new DatabaseManager();
+        public DataSourceProvider DataSources { get; } = new DataSourceProvider();
+        public string SettingsFile { get; }
+
+        /// <summary>
+        /// The user moves to another address: the host's current record changes.
+        /// </summary>
+        public void MoveToAddress(int id)
+        {
+            string[] address = Addresses[id];
+            Database.CurrentAddress.Fields["ID"] = id;
+            Database.CurrentAddress.Fields["KUNDENNR"] = address[0];
+            Database.CurrentAddress.Fields["NAME"] = address[1];
+            Database.CurrentAddress.AddressText = string.Join(Environment.NewLine, address, 1, 3);
+            DataSources.CurrentAddress = new Address { ID = id, Name = address[1] };
+        }
+    }
+}
