@@ -41,18 +41,62 @@ namespace Gardatra.DataView.Tests
         /// </summary>
         public static void OnDialog(string typeName, Action<Form> answer)
         {
+            DateTime until = DateTime.Now.AddSeconds(20);
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == typeName && f.Visible);
-                if (dialog != null)
+                if (dialog != null || DateTime.Now > until)
                 {
                     timer.Stop();
                     timer.Dispose();
+                }
+                if (dialog != null)
+                {
                     answer(dialog);
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Answers the next file dialog: the file type at filterIndex (1-based) and the file name.
+        /// </summary>
+        public static void SaveAs(string fileName, int filterIndex)
+        {
+            OnDialog("DialogForm", dialog =>
+            {
+                ComboBox[] boxes = dialog.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ToArray();
+                boxes[0].SelectedIndex = filterIndex - 1;
+                boxes[1].Text = fileName;
+                dialog.Controls.OfType<Button>().First(b => b.Text == "Save").PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// Answers the next message box; returns a function telling whether one was shown.
+        /// </summary>
+        public static Func<bool> AnswerMessage(DialogResult result)
+        {
+            bool shown = false;
+            OnDialog("MessageBoxForm", dialog =>
+            {
+                shown = true;
+                dialog.DialogResult = result;
+            });
+            return () => shown;
+        }
+
+        /// <summary>
+        /// The user clicks a statistic in the navigation bar.
+        /// </summary>
+        public static void OpenStatistic(DataPane pane, string caption)
+        {
+            DevExpress.XtraNavBar.NavBarControl navBar = Field<DevExpress.XtraNavBar.NavBarControl>(pane, "navBarControl1");
+            DevExpress.XtraNavBar.NavBarItemLink link = navBar.Groups.SelectMany(g => g.ItemLinks).First(l => l.Caption == caption);
+            navBar.SelectedLink = link;
+            typeof(DevExpress.XtraNavBar.NavBarControl).GetMethod("RaiseLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(navBar, new object[] { link });
+            Application.DoEvents();
         }
 
         public static void OnDialog(string typeName, DialogResult result)

@@ -84,8 +84,7 @@ namespace DevExpress.XtraGrid
             {
                 return Utils.FormatInfo.Format(DisplayFormat, value);
             }
-            string text = Convert.ToString(value);
-            return inGroup || SummaryType == SummaryItemType.Custom ? SummaryType + "=" + text : text;
+            return SummaryType + "=" + Convert.ToString(value);
         }
     }
 
@@ -652,6 +651,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             get { return base.GridControl; }
             set
             {
+                if (base.GridControl == value)
+                {
+                    return;
+                }
                 base.GridControl = value;
                 if (value != null)
                 {
