@@ -3,6 +3,7 @@ namespace Gardatra.DataView.Example
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
     using APDatabaseLib;
     using APDatabaseManagerModuleLib;
     using APSettingsManagerModuleLib;
@@ -51,7 +52,7 @@ namespace Gardatra.DataView.Example
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSEC, security);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSETTINGS, Settings);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.MOD_DBAUTIL, Database);
-            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APViewManager, new ViewManager());
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APViewManager, ViewManager);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APServiceManager, new APServiceManager());
 
             PermissionController permissions = new PermissionController();
@@ -83,7 +84,7 @@ namespace Gardatra.DataView.Example
                     command.ExecuteNonQuery();
                 }
             }
-            Gardatra.ErpConnectBL.Configuration.Settings.GardatraField = "KUNDENNR";
+            Gardatra.ErpConnectBL.Configuration.Settings.GardatraField = "ID";
             Main.CurrentSession = new ErpSession { DatabaseFile = databaseFile, NavPaneDirectoryName = "Demo" };
             Main.CurrentBinding = Main.CurrentSession;
             Main.CurrentCompany = new Company { Caption = "Demo GmbH" };
@@ -92,7 +93,28 @@ namespace Gardatra.DataView.Example
         public SettingsManager Settings { get; } = new SettingsManager();
         public DatabaseManager Database { get; } = new DatabaseManager();
         public DataSourceProvider DataSources { get; } = new DataSourceProvider();
+        public ViewManager ViewManager { get; } = new ViewManager();
         public string SettingsFile { get; }
+
+        /// <summary>
+        /// What the pane handed to the host since the last call, as a line for the status bar.
+        /// </summary>
+        public string TakeNews()
+        {
+            List<string> news = new List<string>();
+            news.AddRange(ViewManager.Calls.Skip(_SeenCalls).Select(c => "Datensatz öffnen " + c));
+            _SeenCalls = ViewManager.Calls.Count;
+            string query = Database.Engine.GetQuery(APTable.ADDRESSES).Sql;
+            if (query != _SeenQuery)
+            {
+                news.Add("Adressabfrage: " + query);
+                _SeenQuery = query;
+            }
+            return news.LastOrDefault();
+        }
+
+        private int _SeenCalls;
+        private string _SeenQuery;
 
         /// <summary>
         /// The user moves to another address: the host's current record changes.

@@ -7,7 +7,7 @@ namespace Gardatra.DataView.Example
 
     /// <summary>
     /// The shell's window: an address chooser (the CRM's current address) and the shell's design mode
-    /// switch above the pane.
+    /// switch above the pane, below it a line telling what the pane last handed to the host.
     /// </summary>
     internal class HostForm : Form
     {
@@ -38,8 +38,15 @@ namespace Gardatra.DataView.Example
             shell.Items.Add(new ToolStripSeparator());
             shell.Items.Add(_Design);
             _Address.Items.AddRange(DemoHost.Addresses.Select(a => (object)(a.Key + " - " + a.Value[1])).ToArray());
+            StatusStrip status = new StatusStrip();
+            ToolStripStatusLabel news = new ToolStripStatusLabel { Spring = true, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
+            status.Items.Add(news);
+            Timer watch = new Timer { Interval = 300 };
+            watch.Tick += (s, e) => news.Text = _Host.TakeNews() ?? news.Text;
+            watch.Start();
             Controls.Add(_Pane);
             Controls.Add(shell);
+            Controls.Add(status);
         }
 
         /// <summary>

@@ -1,4 +1,7 @@
--- Demo data of the ERP stand-in: documents (BELEG) with their positions (BELEGPOS).
+-- Demo data of the ERP stand-in: customers (KUNDE, linked to the CRM address by AdrId), their
+-- documents (BELEG) and the documents' positions (BELEGPOS).
+CREATE TABLE KUNDE (AdrId INTEGER, Kundennr TEXT, Name TEXT, Ort TEXT);
+INSERT INTO KUNDE VALUES (1, '10001', 'Müller Büromöbel GmbH', 'Berlin'), (2, '10002', 'Schmidt & Partner KG', 'München'), (3, '10003', 'Weber Objekteinrichtung', 'Köln');
 CREATE TABLE BELEG (Belegnr TEXT PRIMARY KEY, Kundennr TEXT, Datum DATETIME, Art TEXT, Umsatz NUMERIC);
 CREATE TABLE BELEGPOS (Belegnr TEXT, Pos INTEGER, Artikel TEXT, Menge NUMERIC, Preis NUMERIC, Betrag NUMERIC);
 INSERT INTO BELEG VALUES ('R-25001', '10003', '2025-01-03', 'Rechnung', 2271.00);
