@@ -152,7 +152,7 @@ namespace Gardatra.DataView
 			// Bar label set first; the view assigned below may replace its label type, so the pie
 			// label branch checks the type again.
 			SideBySideBarSeriesLabel seriesLabel1 = new SideBySideBarSeriesLabel();
-			System.ComponentModel.ISupportInitialize serieInit2 = defaultSeries;
+			System.ComponentModel.ISupportInitialize serieInit2 = seriesLabel1;
 
 			// SeriesLabel
 			serieInit2.BeginInit();

@@ -151,7 +151,7 @@ namespace Gardatra.DataView.ChartView
     internal ChartFileDescriptor CreateNewFormat(string name, bool IsSystem)
     {
       // Returns null when the file already exists, so an existing format is never overwritten.
-      string target = Path.Combine(IsSystem ? SystemDirectory : UserDirectory, name + ".Chart");
+      string target = Path.Combine(IsSystem ? SystemDirectory : UserDirectory, name + ".chart");
       if (File.Exists(target))
       {
         return null;

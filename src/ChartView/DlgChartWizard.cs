@@ -102,6 +102,7 @@ namespace Gardatra.DataView.ChartView
             // entry visible.
             current.Delete();
             _Formats.Remove(current);
+            this.listBoxControl1.Refresh();
         }
 
         /// <summary>

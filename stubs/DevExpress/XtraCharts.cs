@@ -594,6 +594,10 @@ namespace DevExpress.XtraCharts
                             float left = view.IsStacked ? x + slot * 0.2f : x + slot * 0.1f + width * s;
                             g.FillRectangle(brush, left, plot.Bottom - bottom - height, width, Math.Max(height, 0));
                         }
+                        if (series[s].Label.Visible)
+                        {
+                            g.DrawString(series[s].PointOptions.ValueNumericOptions.Apply(value(arguments[a], s)), Font, Brushes.Black, x + slot * 0.1f, plot.Bottom - bottom - height - 14);
+                        }
                         line.Add(new PointF(x + slot / 2, plot.Bottom - bottom - height));
                         baseline[a] += Math.Abs(v);
                         if (s == 0 && diagram.AxisX.Label.Visible)

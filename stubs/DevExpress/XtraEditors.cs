@@ -831,6 +831,15 @@ namespace DevExpress.XtraEditors
             }
         }
 
+        /// <summary>
+        /// Reads the list data source again.
+        /// </summary>
+        public override void Refresh()
+        {
+            RefreshList();
+            base.Refresh();
+        }
+
         public void RefreshList()
         {
             object selected = base.SelectedItem;
