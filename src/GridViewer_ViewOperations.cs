@@ -478,7 +478,7 @@ namespace Gardatra.DataView
             var _DirectoryNew = new DirectoryInfo(_MyNewDir);
             var _FileList     = new List<FileInfo>(_DirectoryOld.GetFiles("*.repx"));
             _FileList.AddRange(_DirectoryNew.GetFiles("*.repx"));
-            bool _ExistLayout = _FileList.Exists(file => String.Compare(file.FullName, layout, true) == 0);
+            bool _ExistLayout = _FileList.Exists(file => String.Compare(file.FullName, (layout ?? string.Empty).Replace('\\', Path.DirectorySeparatorChar), true) == 0);
 
             if (!_ExistLayout)
                 layout = null;

@@ -1,0 +1,127 @@
+namespace Gardatra.DataView.Tests
+{
+    using System;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Threading;
+    using System.Windows.Forms;
+    using System.Xml.Serialization;
+    using DevExpress.XtraBars;
+    using DevExpress.XtraGrid.Views.Grid;
+    using DevExpress.XtraPrinting;
+    using Gardatra.Common.Permissions.Interfaces;
+    using Gardatra.DataView.GroupsAndItems;
+    using Gardatra.LayoutPrint;
+    using Xunit;
+
+    public class PrintTests
+    {
+        public PrintTests()
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+
+        private static DataPane ShowDocuments(TestHost host)
+        {
+            host.AddDemoCategory();
+            new Item { Name = "Umsatz" }.Save(Directory.CreateDirectory(host.UserDirectory + "DEMO/Navpane/Demo").FullName + "/SelectedItem.xml");
+            DataPane pane = host.ShowPane("<DataPane CategoryDirName=\"Demo\"/>", 1);
+            Ui.Field<UcTimeSpan>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "ucTimeSpanSelect").DateSpanSettings.Year = 2026;
+            return pane;
+        }
+
+        [Fact]
+        public void SimplePrintFillsHeaderAndFooterAndKeepsTheUsersChanges()
+        {
+            using (TestHost host = new TestHost())
+            {
+                PrinterSettings category = new PrinterSettings();
+                category.Header.LeftText = "[Title]";
+                category.Header.MiddleText = "[Kunde]";
+                category.Header.RightText = "[Zeitraum] [ZeitStart]-[ZeitEnd]";
+                Directory.CreateDirectory(host.NavPane + "Demo");
+                using (StreamWriter writer = new StreamWriter(host.NavPane + "Demo/PrinterSettings.xml"))
+                {
+                    new XmlSerializer(typeof(PrinterSettings)).Serialize(writer, category);
+                }
+                DataPane pane = ShowDocuments(host);
+                string[] header = null;
+                int pages = 0;
+                Ui.OnDialog("PrintPreviewRibbonFormEx", f =>
+                {
+                    PrintPreviewRibbonFormEx preview = (PrintPreviewRibbonFormEx)f;
+                    PageHeaderFooter headerFooter = (PageHeaderFooter)preview.Link.PageHeaderFooter;
+                    header = headerFooter.Header.Content.ToArray();
+                    pages = preview.PrintingSystem.Pages.Count;
+                    headerFooter.Footer.Content[0] = "Kunde: " + headerFooter.Footer.Content[0];
+                    preview.PrintingSystem.PageSettings.Landscape = true;
+                    f.Close();
+                });
+
+                Ui.Field<BarButtonItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "btnPrint").PerformClick();
+
+                Assert.Equal(new[] { "Umsätze", "Müller GmbH" + Environment.NewLine + "Berlin", "Jahr 2026 01/01/2026-12/31/2026" }, header);
+                Assert.Equal(1, pages);
+                PrinterSettings user = (PrinterSettings)new XmlSerializer(typeof(PrinterSettings)).Deserialize(new StringReader(File.ReadAllText(host.UserDirectory + "DEMO/Navpane/Demo/Verkauf/Umsatz.xml.printer")));
+                Assert.Equal("Kunde: [User Name]", user.Footer.LeftText);
+                Assert.Equal("[Zeitraum] [ZeitStart]-[ZeitEnd]", user.Header.RightText);
+                Assert.True(user.Landscape);
+            }
+        }
+
+        [Fact]
+        public void PrintLayoutsAreMadeUsedAndDeletedWithTheNewLayoutRight()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Permissions.Grant(SysPermission.NewPrintLayout, (int)QualifierBits.BitTwo);
+                DataPane pane = ShowDocuments(host);
+                Header.ucHeader header = Ui.Field<Header.ucHeader>(pane, "ucHeader1");
+                PopupMenu popup = Ui.Field<PopupMenu>(header, "popupPrint");
+                string layout = host.UserDirectory + "DEMO\\Navpane\\Demo\\Verkauf\\Umsatz/Liste.repx";
+                int[] rows = new int[2];
+                Ui.OnDialog("DlgAskNewName", f =>
+                {
+                    
+                    ((DlgAskNewName)f).NameBox.Text = "Liste";
+                    Ui.OnDialog("DlgDesignPreview", p =>
+                    {
+                        
+                        rows[0] = ((DlgDesignPreview)p).Rows.RowCount;
+                        p.Close();
+                    });
+                    ((Button)f.AcceptButton).PerformClick();
+                });
+
+                Ui.Field<BarButtonItem>(header, "btnNewLayout").PerformClick();
+                Assert.Equal(new[] { "Column=Belegnr|Belegnr", "Column=Datum|Datum", "Column=Umsatz|Umsatz" }, File.ReadAllLines(layout).Where(l => l.StartsWith("Column")));
+                Assert.Equal(layout, File.ReadAllLines(host.UserDirectory + "DEMO/Navpane/Demo/Verkauf/Umsatz/DefaultLayout.txt")[0]);
+                Assert.Contains(popup.ItemLinks, l => l.Item.Caption == "Liste" && ((BarCheckItem)l.Item).Checked);
+
+                Ui.Field<GridView>(pane.CurrentController, "gridView1").ActiveFilterString = "[Belegnr] = 'B3'";
+                Ui.OnDialog("DlgDesignPreview", p =>
+                {
+                    rows[1] = ((DlgDesignPreview)p).Rows.RowCount;
+                    p.Close();
+                });
+                Ui.Field<BarButtonItem>(header, "btnPrint").PerformClick();
+                Assert.Equal(new[] { 2, 1 }, rows);
+
+                Ui.OnDialog("DlgDelete", f =>
+                {
+                    ((DlgDelete)f).Layouts.SetItemChecked(0, true);
+                    ((Button)f.Controls.OfType<Button>().First()).PerformClick();
+                    f.DialogResult = DialogResult.OK;
+                });
+                Ui.Field<BarButtonItem>(header, "btnDeleteLayout").PerformClick();
+                Assert.False(File.Exists(layout));
+
+                host.Permissions.Revoke(SysPermission.NewPrintLayout, (int)QualifierBits.BitTwo);
+                Ui.OpenStatistic(pane, "Offene Belege");
+                Ui.OpenStatistic(pane, "Umsätze");
+                Assert.DoesNotContain(popup.ItemLinks, l => l.Item.Name == "btnNewLayout");
+            }
+        }
+    }
+}
