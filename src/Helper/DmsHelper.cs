@@ -251,7 +251,7 @@ namespace Gardatra.DataView.Helper
                     {
                         DXMenuItemEx item = new DXMenuItemEx(mi);
                         item.DataRow = dataRow;
-                        item.BeginGroup = item.BeginGroup;
+                        item.BeginGroup = mi.BeginSeperator;
                         // The handler reads the row and item name from the clicked menu item
                         // rather than from the loop variables, so each entry acts on the row it
                         // was built for. It uses the search captured when the menu was built.
