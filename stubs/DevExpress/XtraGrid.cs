@@ -1106,7 +1106,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             grid.AllowUserToOrderColumns = OptionsCustomization.AllowColumnMoving;
             grid.RowHeadersVisible = OptionsView.ShowIndicator;
             grid.AlternatingRowsDefaultCellStyle.BackColor = OptionsView.EnableAppearanceEvenRow ? Color.FromArgb(240, 244, 250) : grid.DefaultCellStyle.BackColor;
-            grid.RowCount = _Display.Count;
+            grid.RowCount = grid.Columns.Count == 0 ? 0 : _Display.Count;
             GridControl.Footer.Visible = OptionsView.ShowFooter;
             _Syncing = false;
             SyncSelection();
