@@ -13,6 +13,7 @@ namespace Gardatra.DataView.Example
     using Gardatra.Common;
     using Gardatra.Common.Database.Data;
     using Gardatra.Common.Database.Interfaces;
+    using Gardatra.Common.DocumentManagement;
     using Gardatra.Common.DocumentManagement.Interfaces;
     using Gardatra.Common.GridControls.Interfaces;
     using Gardatra.Common.Permissions;
@@ -26,7 +27,7 @@ namespace Gardatra.DataView.Example
 
     /// <summary>
     /// The host's part: its directories, the logged-in user, the rights, the CRM database's
-    /// addresses, and the ERP session over the demo's SQLite database.
+    /// addresses, the ERP session over the demo's SQLite database, and the DMS over the Documents folder.
     /// </summary>
     internal class DemoHost
     {
@@ -45,6 +46,11 @@ namespace Gardatra.DataView.Example
             APModules.ModuleManager.UserDirectory = users;
             APModules.ModuleManager.ProgramDirectory = baseDirectory;
             SettingsFile = users + "DataPane.xml";
+            UserSettingsFile = users + "UserSettings.txt";
+            foreach (string line in File.Exists(UserSettingsFile) ? File.ReadAllLines(UserSettingsFile) : new string[0])
+            {
+                UserSettings.SetString(line.Substring(0, line.IndexOf('=')), line.Substring(line.IndexOf('=') + 1));
+            }
 
             SecurityManager security = new SecurityManager();
             security.User.ShortName = "DEMO";
@@ -65,6 +71,8 @@ namespace Gardatra.DataView.Example
             GardatraMain.Container.Register<IDatabaseSchema>(new DatabaseSchema());
             GardatraMain.Container.Register<IDataSourceProvider>(DataSources);
             GardatraMain.Container.Register<ITableTemplateControllerUI>(new TableTemplateControllerUI());
+            GardatraMain.Container.Register<IDmsProviderController>(Dms);
+            GardatraMain.Container.Register<IDmsController>(Dms);
             GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork = new GardatraUnitOfWork { UserShortName = "DEMO", DatabaseName = "CRM" };
             GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork.UserGroupShortNames.Add("VERTRIEB");
 
@@ -88,13 +96,40 @@ namespace Gardatra.DataView.Example
             Main.CurrentSession = new ErpSession { DatabaseFile = databaseFile, NavPaneDirectoryName = "Demo" };
             Main.CurrentBinding = Main.CurrentSession;
             Main.CurrentCompany = new Company { Caption = "Demo GmbH" };
+
+            // The DMS: the shipped documents, one changed every three weeks back from today.
+            Dms.DocumentFolder = Path.Combine(baseDirectory, "Documents");
+            string[] documents = Directory.GetFiles(Dms.DocumentFolder, "*", SearchOption.AllDirectories).OrderBy(f => f).ToArray();
+            for (int i = 0; i < documents.Length; i++)
+            {
+                File.SetLastWriteTime(documents[i], DateTime.Today.AddDays(-21 * i).AddHours(10));
+            }
+            Dms.SearchItemCollection.SearchItems.Add(new SearchItem { Caption = "Alle Dokumente", Options = SearchOptions.UseDates | SearchOptions.CommandByDate });
+            Dms.SearchItemCollection.SearchItems.Add(new SearchItem { Caption = "Archiv", Enabled = false });
+            Dms.SearchItemCollection.SearchItems.Add(new SearchItem { Caption = "Dokumente der Adresse", Options = SearchOptions.WithAddress | SearchOptions.UseSearchScope });
+            Dms.Toolbar.Add(new MenuItem { Name = "Mail", Caption = "Als E-Mail senden", Tooltip = "Als E-Mail senden" });
+            Dms.ContextMenu.Add(new MenuItem { Name = "Mail", Caption = "Als E-Mail senden" });
+            Dms.ContextMenu.Add(new MenuItem { Name = "Archive", Caption = "Archivieren", BeginSeperator = true });
+            DataSources.Scopes[AddressScope.QueryAddresses] = new List<Address> { new Address { ID = 2 }, new Address { ID = 3 } };
         }
 
         public SettingsManager Settings { get; } = new SettingsManager();
         public DatabaseManager Database { get; } = new DatabaseManager();
         public DataSourceProvider DataSources { get; } = new DataSourceProvider();
         public ViewManager ViewManager { get; } = new ViewManager();
+        public FolderDms Dms { get; } = new FolderDms();
         public string SettingsFile { get; }
+
+        /// <summary>
+        /// The pane's user settings node (Load/SaveUserSettings), kept in UserSettings.txt.
+        /// </summary>
+        public SettingsNode UserSettings { get; } = new SettingsNode();
+        public string UserSettingsFile { get; }
+
+        public void SaveUserSettings()
+        {
+            File.WriteAllLines(UserSettingsFile, UserSettings.Values.Select(v => v.Key + "=" + v.Value));
+        }
 
         /// <summary>
         /// What the pane handed to the host since the last call, as a line for the status bar.
@@ -104,6 +139,10 @@ namespace Gardatra.DataView.Example
             List<string> news = new List<string>();
             news.AddRange(ViewManager.Calls.Skip(_SeenCalls).Select(c => "Datensatz öffnen " + c));
             _SeenCalls = ViewManager.Calls.Count;
+            news.AddRange(Dms.ExecutedCommands.Skip(_SeenCommands).Select(c => "DMS-Befehl " + c));
+            _SeenCommands = Dms.ExecutedCommands.Count;
+            news.AddRange(Dms.OpenedDocuments.Skip(_SeenDocuments).Select(d => "Dokument öffnen " + d));
+            _SeenDocuments = Dms.OpenedDocuments.Count;
             string query = Database.Engine.GetQuery(APTable.ADDRESSES).Sql;
             if (query != _SeenQuery)
             {
@@ -114,6 +153,8 @@ namespace Gardatra.DataView.Example
         }
 
         private int _SeenCalls;
+        private int _SeenCommands;
+        private int _SeenDocuments;
         private string _SeenQuery;
 
         /// <summary>

@@ -7,20 +7,23 @@ namespace Gardatra.DataView.Example
 
     /// <summary>
     /// The shell's window: an address chooser (the CRM's current address) and the shell's design mode
-    /// switch above the pane, below it a line telling what the pane last handed to the host.
+    /// switch above the pane, below it a line telling what the pane last handed to the host. The pane is
+    /// a DataPane or, as the shell creates it for a DMS view, a DmsDataView.
     /// </summary>
     internal class HostForm : Form
     {
         private readonly DemoHost _Host;
-        private readonly DataPane _Pane = new DataPane { Dock = DockStyle.Fill };
+        private readonly DataPane _Pane;
         private readonly ToolStripComboBox _Address = new ToolStripComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 260 };
         private readonly ToolStripButton _Design = new ToolStripButton("Entwurfsmodus") { CheckOnClick = true };
         private readonly MSXML2.DOMDocument _Settings = new MSXML2.DOMDocument();
         private int _AddressId;
 
-        public HostForm(DemoHost host, string category, int addressId, bool design)
+        public HostForm(DemoHost host, string category, int addressId, bool design, bool dmsView)
         {
             _Host = host;
+            _Pane = dmsView ? new Helper.Dms.DmsDataView() : new DataPane();
+            _Pane.Dock = DockStyle.Fill;
             _AddressId = addressId;
             _Design.Checked = design;
             Text = "Gardatra DataView - Beispiel";
@@ -59,6 +62,7 @@ namespace Gardatra.DataView.Example
             _Address.SelectedIndex = DemoHost.Addresses.Keys.ToList().IndexOf(_AddressId);
             _Address.SelectedIndexChanged += (s, args) => MoveToAddress(DemoHost.Addresses.Keys.ElementAt(_Address.SelectedIndex));
             _Pane.CreateComponent(_Settings.documentElement);
+            _Pane.LoadUserSettings(_Host.UserSettings);
             _Pane.AdressID = _AddressId;
             _Pane.EditMode = _Design.Checked;
             _Design.CheckedChanged += (s, args) => _Pane.EditMode = _Design.Checked;
@@ -74,6 +78,8 @@ namespace Gardatra.DataView.Example
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             _Pane.WillUnload();
+            _Pane.SaveUserSettings(_Host.UserSettings);
+            _Host.SaveUserSettings();
             _Pane.SerializeComponent(_Settings.documentElement);
             File.WriteAllText(_Host.SettingsFile, _Settings.Document.OuterXml);
             base.OnFormClosing(e);

@@ -8,7 +8,7 @@ namespace Gardatra.DataView.Example
     using System.Windows.Forms;
 
     /// <summary>
-    /// Starts the pane as the CRM shell would: [category] [address id] [/design].
+    /// Starts the pane as the CRM shell would: [category] [address id] [/design] [/dmsview].
     /// </summary>
     internal static class Program
     {
@@ -18,11 +18,12 @@ namespace Gardatra.DataView.Example
             string category = args.FirstOrDefault(a => !a.StartsWith("/") && !a.All(char.IsDigit));
             string address = args.FirstOrDefault(a => a.All(char.IsDigit)) ?? "1";
             bool design = args.Any(a => string.Compare(a, "/design", true) == 0);
+            bool dmsView = args.Any(a => string.Compare(a, "/dmsview", true) == 0);
 
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
             Application.EnableVisualStyles();
             DemoHost host = new DemoHost(AppDomain.CurrentDomain.BaseDirectory);
-            Application.Run(new HostForm(host, category, int.Parse(address), design));
+            Application.Run(new HostForm(host, category, int.Parse(address), design, dmsView));
         }
     }
 }
