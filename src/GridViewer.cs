@@ -413,7 +413,7 @@ namespace Gardatra.DataView
         public void GetPreviewUserSettings(out bool visible, out int size)
         {
             visible = splitContainerGridsPreview.PanelVisibility == SplitPanelVisibility.Both;
-            size = splitContainerGridsPreview.Panel1.Width;
+            size = splitContainerGridsPreview.SplitterPosition;
         }
     }
 }

@@ -157,12 +157,20 @@ namespace Gardatra.DataView.Tests
                 pane.SaveUserSettings(settings);
                 button.PerformClick();
                 Assert.Equal(SplitPanelVisibility.Panel1, split.PanelVisibility);
+                SettingsNode closed = new SettingsNode();
+                pane.SaveUserSettings(closed);
 
                 pane = Show(new DataPane(), Dms, settings);
                 split = Ui.Field<SplitContainerControl>(pane.CurrentController, "splitContainerGridsPreview");
                 Assert.Equal(SplitPanelVisibility.Both, split.PanelVisibility);
                 Assert.Equal(400, split.Panel1.Width);
                 Assert.True(Ui.Field<BarCheckItem>(Header(pane), "btnPreview").Checked);
+
+                pane = Show(new DataPane(), Dms, closed);
+                split = Ui.Field<SplitContainerControl>(pane.CurrentController, "splitContainerGridsPreview");
+                Assert.Equal(SplitPanelVisibility.Panel1, split.PanelVisibility);
+                Ui.Field<BarCheckItem>(Header(pane), "btnPreview").PerformClick();
+                Assert.Equal(400, split.Panel1.Width);
             }
         }
 
