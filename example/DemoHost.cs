@@ -22,6 +22,7 @@ namespace Gardatra.DataView.Example
     using Gardatra.Common.UnitOfWorkManagement;
     using Gardatra.Common.UserManagement;
     using Gardatra.ErpConnectBL.Configuration;
+    using Gardatra.ErpConnectBL.Interfaces;
     using Gardatra.Security;
     using Mono.Data.Sqlite;
 
@@ -93,9 +94,18 @@ namespace Gardatra.DataView.Example
                 }
             }
             Gardatra.ErpConnectBL.Configuration.Settings.GardatraField = "ID";
+            Gardatra.ErpConnectBL.Configuration.Settings.ProviderName = "Demo";
+            Gardatra.ErpConnectBL.Configuration.Settings.UsePermissions = true;
+            Gardatra.ErpConnectBL.Configuration.Settings.Permission.AllowedPrincipals["Belege\\Deckungsbeitrag.xml"] = new List<string> { "CHEF" };
             Main.CurrentSession = new ErpSession { DatabaseFile = databaseFile, NavPaneDirectoryName = "Demo" };
+            Main.CurrentSession.RowCommands.Add(new CommandItem { Name = "SHOW", Caption = "Beleg anzeigen" });
+            Main.CurrentSession.RowCommands.Add(new CommandItem());
+            Main.CurrentSession.RowCommands.Add(new CommandItem { Name = "PRINT", Caption = "Beleg drucken" });
             Main.CurrentBinding = Main.CurrentSession;
-            Main.CurrentCompany = new Company { Caption = "Demo GmbH" };
+            ErpConfiguration.Companies.Add(new Company { Caption = "Demo GmbH" });
+            ErpConfiguration.Companies.Add(new Company { Caption = "Demo Handel AG" });
+            Main.CurrentCompany = ErpConfiguration.Companies[0];
+            APModules.ModuleManager.RegisterModule("Gardatra.ErpConnectUI", ErpConfiguration);
 
             // The DMS: the shipped documents, one changed every three weeks back from today.
             Dms.DocumentFolder = Path.Combine(baseDirectory, "Documents");
@@ -117,6 +127,7 @@ namespace Gardatra.DataView.Example
         public DatabaseManager Database { get; } = new DatabaseManager();
         public DataSourceProvider DataSources { get; } = new DataSourceProvider();
         public ViewManager ViewManager { get; } = new ViewManager();
+        public ErpConfigurationUI ErpConfiguration { get; } = new ErpConfigurationUI();
         public FolderDms Dms { get; } = new FolderDms();
         public string SettingsFile { get; }
 
@@ -143,6 +154,10 @@ namespace Gardatra.DataView.Example
             _SeenCommands = Dms.ExecutedCommands.Count;
             news.AddRange(Dms.OpenedDocuments.Skip(_SeenDocuments).Select(d => "Dokument öffnen " + d));
             _SeenDocuments = Dms.OpenedDocuments.Count;
+            news.AddRange(Main.CurrentSession.DoubleClickedRows.Skip(_SeenRows).Select(r => "ERP: Doppelklick auf " + ((System.Data.DataRowView)r)[0]));
+            _SeenRows = Main.CurrentSession.DoubleClickedRows.Count;
+            news.AddRange(Main.CurrentSession.ClickedCommands.Skip(_SeenErpCommands).Select(c => "ERP: " + c.Key.Caption + " für " + ((System.Data.DataRowView)c.Value)[0]));
+            _SeenErpCommands = Main.CurrentSession.ClickedCommands.Count;
             string query = Database.Engine.GetQuery(APTable.ADDRESSES).Sql;
             if (query != _SeenQuery)
             {
@@ -155,6 +170,8 @@ namespace Gardatra.DataView.Example
         private int _SeenCalls;
         private int _SeenCommands;
         private int _SeenDocuments;
+        private int _SeenRows;
+        private int _SeenErpCommands;
         private string _SeenQuery;
 
         /// <summary>

@@ -190,6 +190,7 @@ namespace Gardatra.DataView.Tests
         public DataPane ShowPane(string settingsXml, int address)
         {
             DataPane pane = new DataPane();
+            _Panes.Add(pane);
             Ui.Show(pane);
             MSXML2.DOMDocument settings = new MSXML2.DOMDocument();
             settings.loadXML(settingsXml);
@@ -199,8 +200,15 @@ namespace Gardatra.DataView.Tests
             return pane;
         }
 
+        private readonly System.Collections.Generic.List<DataPane> _Panes = new System.Collections.Generic.List<DataPane>();
+
         public void Dispose()
         {
+            Ui.StopAnswering();
+            foreach (DataPane pane in _Panes)
+            {
+                pane.IsBindingToErp = false;
+            }
             foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
             {
                 form.Close();

@@ -41,11 +41,28 @@ namespace Gardatra.DataView.Tests
         /// </summary>
         public static void OnDialog(string typeName, Action<Form> answer)
         {
+            OnDialog(f => f.GetType().Name == typeName, answer);
+        }
+
+        private static readonly System.Collections.Generic.List<Timer> Answering = new System.Collections.Generic.List<Timer>();
+
+        /// <summary>
+        /// Forgets the answers no dialog asked for, so they can't answer the next test's dialogs.
+        /// </summary>
+        public static void StopAnswering()
+        {
+            Answering.ForEach(t => t.Dispose());
+            Answering.Clear();
+        }
+
+        public static void OnDialog(Func<Form, bool> match, Action<Form> answer)
+        {
             DateTime until = DateTime.Now.AddSeconds(20);
             Timer timer = new Timer { Interval = 50 };
+            Answering.Add(timer);
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == typeName && f.Visible);
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => match(f) && f.Visible);
                 if (dialog != null || DateTime.Now > until)
                 {
                     timer.Stop();

@@ -1,7 +1,7 @@
-// Stand-in for the host's ERP binding (Gardatra.ErpConnectBL): the current binding, company and
-// session, its settings and statistic permissions. The ERP system is not rebuilt: the session runs the
-// SQL it is handed on the SQLite database named by its DatabaseFile setting, and records the row
-// commands it receives.
+// Stand-in for the host's ERP binding (Gardatra.ErpConnectBL and the configuration module
+// Gardatra.ErpConnectUI): the current binding, company and session, its settings and statistic
+// permissions. The ERP system is not rebuilt: the session runs the SQL it is handed on the SQLite
+// database named by its DatabaseFile setting, and records the row commands it receives.
 namespace Gardatra.ErpConnectBL.Interfaces
 {
     using System.Drawing;
@@ -43,6 +43,7 @@ namespace Gardatra.ErpConnectBL.Configuration
     using System;
     using System.Collections.Generic;
     using System.Data;
+    using System.Windows.Forms;
     using Gardatra.ErpConnectBL.Interfaces;
     using Mono.Data.Sqlite;
 
@@ -75,6 +76,45 @@ namespace Gardatra.ErpConnectBL.Configuration
     public class Company
     {
         public string Caption { get; set; }
+
+        public override string ToString()
+        {
+            return Caption;
+        }
+    }
+
+    /// <summary>
+    /// The ERP binding's configuration module (Gardatra.ErpConnectUI): SHOWCONFIGDLG lets the user
+    /// choose the linked company; another choice is announced as a company change.
+    /// </summary>
+    public class ErpConfigurationUI : PubIFLib.ICommandHandler
+    {
+        public List<Company> Companies { get; } = new List<Company>();
+        public List<string> Commands { get; } = new List<string>();
+
+        public void OnCommand(string command, object parameter)
+        {
+            Commands.Add(command);
+            if (command != "SHOWCONFIGDLG" || Companies.Count == 0)
+            {
+                return;
+            }
+            using (Form form = new Form { Text = "ERP-Anbindung", Width = 300, Height = 220, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent })
+            {
+                ListBox list = new ListBox { Dock = DockStyle.Fill };
+                list.Items.AddRange(Companies.ToArray());
+                list.SelectedItem = Main.CurrentCompany;
+                Button ok = new Button { Text = "OK", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
+                form.Controls.Add(list);
+                form.Controls.Add(ok);
+                form.AcceptButton = ok;
+                if (form.ShowDialog() == DialogResult.OK && list.SelectedItem != null && list.SelectedItem != Main.CurrentCompany)
+                {
+                    Main.CurrentCompany = (Company)list.SelectedItem;
+                    Main.RaiseChanged(ChangeType.ChangedCompany);
+                }
+            }
+        }
     }
 
     public class ErpSession
