@@ -2,6 +2,12 @@
 -- documents (BELEG) and the documents' positions (BELEGPOS).
 CREATE TABLE KUNDE (AdrId INTEGER, Kundennr TEXT, Name TEXT, Ort TEXT);
 INSERT INTO KUNDE VALUES (1, '10001', 'Müller Büromöbel GmbH', 'Berlin'), (2, '10002', 'Schmidt & Partner KG', 'München'), (3, '10003', 'Weber Objekteinrichtung', 'Köln');
+-- The CRM's addresses (Müller and Schmidt share a head office) and its address query (2 and 3), which
+-- the address scope's SQL reads.
+CREATE TABLE ADDRESSES (ID INTEGER, KUNDENNR TEXT, MAINID INTEGER);
+INSERT INTO ADDRESSES VALUES (1, '10001', 1), (2, '10002', 1), (3, '10003', 0);
+CREATE TABLE QUERY_ADDRESSES (QUERIED_ID INTEGER);
+INSERT INTO QUERY_ADDRESSES VALUES (2), (3);
 CREATE TABLE BELEG (Belegnr TEXT PRIMARY KEY, Kundennr TEXT, Datum DATETIME, Art TEXT, Umsatz NUMERIC);
 CREATE TABLE BELEGPOS (Belegnr TEXT, Pos INTEGER, Artikel TEXT, Menge NUMERIC, Preis NUMERIC, Betrag NUMERIC);
 INSERT INTO BELEG VALUES ('R-25001', '10003', '2025-01-03', 'Rechnung', 2271.00);

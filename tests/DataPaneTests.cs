@@ -82,6 +82,49 @@ namespace Gardatra.DataView.Tests
         }
 
         [Fact]
+        public void AddressScopeAndPeriodsFilterTheRowsAndAreKeptForTheUser()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.AddDemoCategory();
+                Gardatra.ErpConnectBL.Configuration.Settings.GardatraField = "ID";
+                host.AddItem("Demo", "Service", "Bereich.xml", new Item
+                {
+                    Name = "Bereich",
+                    Caption = "Bereich",
+                    HeadLineCurrentAddress = "Belege von %CURRENT_ADDRESS%",
+                    HeadLineQueryAddresses = "Belege der abgefragten Adressen",
+                    SqlSelect = "SELECT B.Belegnr FROM BELEG B JOIN ADDRESSES ON ADDRESSES.KUNDENNR = B.Kundennr WHERE <ADRSCOPEFILTER> AND B.Datum BETWEEN '<VON>' AND '<BIS>' AND '<VONVERGL>' <> '' ORDER BY B.Belegnr"
+                });
+                new Item { Name = "Bereich" }.Save(Directory.CreateDirectory(host.UserDirectory + "DEMO/Navpane/Demo").FullName + "/SelectedItem.xml");
+                DataPane pane = host.ShowPane(Demo, 1);
+                Header.ucHeader header = Ui.Field<Header.ucHeader>(pane, "ucHeader1");
+                DevExpress.XtraBars.BarEditItem scope = Ui.Field<DevExpress.XtraBars.BarEditItem>(header, "btnScope");
+                System.Collections.ObjectModel.Collection<object> scopes = Ui.Field<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>(header, "repositoryItemComboBox1").Items;
+                GridView grid = Ui.Field<GridView>(pane.CurrentController, "gridView1");
+                System.Func<string> documents = () => string.Join(",", Enumerable.Range(0, grid.DataRowCount).Select(i => (string)grid.GetRowCellValue(i, "Belegnr")));
+
+                Assert.Equal("B2,B3", documents());
+                Assert.Equal("Belege von Müller GmbH, Berlin", Ui.Field<Label>(header, "label1").Text);
+                scope.EditValue = scopes[1];
+                Assert.Equal("B4", documents());
+                Assert.Equal("Belege der abgefragten Adressen", Ui.Field<Label>(header, "label1").Text);
+                scope.EditValue = scopes[2];
+                Assert.Equal("B2,B3,B4", documents());
+                Ui.Field<UcTimeSpan>(header, "ucTimeSpanSelect").DateSpanSettings.Year = 2025;
+                Ui.Field<UcTimeSpan>(header, "ucTimeSpanCompare").DateSpanSettings.Year = 2024;
+                Assert.Equal("B1", documents());
+                pane.WillUnload();
+
+                DataPane again = host.ShowPane(Demo, 1);
+                Header.ucHeader header2 = Ui.Field<Header.ucHeader>(again, "ucHeader1");
+                Assert.Equal(2, scopes.IndexOf(Ui.Field<DevExpress.XtraBars.BarEditItem>(header2, "btnScope").EditValue));
+                Assert.Equal(2025, Ui.Field<UcTimeSpan>(header2, "ucTimeSpanSelect").DateSpanSettings.Year);
+                Assert.Equal(2024, Ui.Field<UcTimeSpan>(header2, "ucTimeSpanCompare").DateSpanSettings.Year);
+            }
+        }
+
+        [Fact]
         public void AnotherPeriodOrAddressBringsOtherRows()
         {
             using (TestHost host = new TestHost())

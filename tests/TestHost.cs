@@ -155,7 +155,11 @@ namespace Gardatra.DataView.Tests
             StartErpSession(@"CREATE TABLE BELEG (Belegnr TEXT, Kundennr TEXT, Datum DATETIME, Umsatz NUMERIC);
                 CREATE TABLE BELEGPOS (Belegnr TEXT, Pos INTEGER, Artikel TEXT, Menge NUMERIC, Preis NUMERIC);
                 INSERT INTO BELEG VALUES ('B1', '10001', '2025-03-01', 100), ('B2', '10001', '2026-01-15', 200), ('B3', '10001', '2026-02-20', 300), ('B4', '10002', '2026-04-01', 400);
-                INSERT INTO BELEGPOS VALUES ('B2', 1, 'Tisch', 2, 50), ('B2', 2, 'Stuhl', 4, 25), ('B3', 1, 'Lampe', 3, 100);");
+                INSERT INTO BELEGPOS VALUES ('B2', 1, 'Tisch', 2, 50), ('B2', 2, 'Stuhl', 4, 25), ('B3', 1, 'Lampe', 3, 100);
+                CREATE TABLE ADDRESSES (ID INTEGER, KUNDENNR TEXT, MAINID INTEGER);
+                INSERT INTO ADDRESSES VALUES (1, '10001', 1), (2, '10002', 1), (3, '10003', 0);
+                CREATE TABLE QUERY_ADDRESSES (QUERIED_ID INTEGER);
+                INSERT INTO QUERY_ADDRESSES VALUES (2);");
             Gardatra.ErpConnectBL.Configuration.Settings.GardatraField = "KUNDENNR";
             AddCategory("Demo", new Category { DatabaseType = Category.ExternalDatabaseType.Erp, DateFormat = "yyyy-MM-dd" });
             AddGroup("Demo", "Verkauf", "Verkauf");

@@ -391,7 +391,7 @@ namespace DevExpress.XtraBars
 
         public RepositoryItem Edit { get; set; }
 
-        public int Width { get; set; } = 120;
+        public int Width { get; set; } = 170;
 
         public event EventHandler EditValueChanged;
 

@@ -265,7 +265,7 @@ namespace APDatabaseLib
             Query query;
             if (!_Queries.TryGetValue(table, out query))
             {
-                query = new Query { QueryTableName = "QUERY_" + table.ToString().ToUpperInvariant() };
+                query = new Query { QueryTableName = table == APTable.ADDRESSES ? "QUERY_ADDRESSES" : "QUERY_CONTACTS" };
                 _Queries[table] = query;
             }
             return query;
