@@ -32,12 +32,34 @@ namespace Gardatra.DataView.Tests
                 Assert.Equal("Monat", pane.CurrentItem.Name);
                 Assert.IsType<ChartViewer>(pane.CurrentController);
 
+                Ui.OpenStatistic(pane, "Abgefragte Adressen");
+                Assert.IsType<QueryStartView>(pane.CurrentController);
+                Assert.False(Ui.Field<Header.ucHeader>(pane, "ucHeader1").Visible);
+
                 navBar.Groups.First(g => g.Caption == "Service").Expanded = false;
                 navBar.SelectedLink = navBar.Groups.First(g => g.Caption == "Verkauf").ItemLinks.First(l => l.Caption == "Umsätze");
                 pane.ParentForm.Close();
 
                 Assert.Equal("Umsatz", Item.Load(host.UserDirectory + "DEMO/Navpane/Demo/SelectedItem.xml").Name);
                 Assert.True(File.Exists(host.UserDirectory + "DEMO/Navpane/Demo/Service/Collapsed.txt"));
+            }
+        }
+
+        [Fact]
+        public void SplitterPositionIsKeptInTheHostSettings()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.AddDemoCategory();
+                APSettingsManagerModuleLib.Settings settings = host.Settings.GetSettings(APSettingsManagerModuleLib.APSettingsScope.apsSettingssystem, string.Empty);
+                settings.SetInt32("DataPane:SplitterPosition", 210);
+                DataPane pane = host.ShowPane(Demo, 1);
+                SplitContainerControl splitter = Ui.Field<SplitContainerControl>(pane, "splitContainerControl1");
+
+                Assert.Equal(210, splitter.SplitterPosition);
+                typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(splitter, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 212, 50, 0) });
+                typeof(Control).GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(splitter, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 262, 50, 0) });
+                Assert.Equal(260, settings.GetInt32("DataPane:SplitterPosition"));
             }
         }
 
