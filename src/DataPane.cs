@@ -1070,7 +1070,8 @@ namespace Gardatra.DataView
                             selectedStatisticNode = docNode.ownerDocument.createElement("SelectedStatisticItems");
                             docNode.appendChild(selectedStatisticNode);
                         }
-                        selectedStatisticNode.childNodes.reset();
+                        while (selectedStatisticNode.firstChild != null)
+                            selectedStatisticNode.removeChild(selectedStatisticNode.firstChild);
 
                         _SelectedStatisticItems.Keys.ToList().ForEach(category =>
                         {
@@ -1178,7 +1179,7 @@ namespace Gardatra.DataView
                             {
                                 try
                                 {
-                                    var desiredFileName = statisticFileName.Substring(statisticFileName.IndexOf(_CategoryDirName));
+                                    var desiredFileName = statisticFileName.Substring(statisticFileName.IndexOf(categoryName));
                                     categoryList.Add(desiredFileName);
                                 }
                                 catch (Exception ex)
@@ -1187,7 +1188,7 @@ namespace Gardatra.DataView
                                 }
                             }
                         }
-                        _SelectedStatisticItems.Add(categoryName, categoryList);
+                        _SelectedStatisticItems[categoryName] = categoryList;
 
                     }
                 }

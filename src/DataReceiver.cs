@@ -352,6 +352,7 @@ namespace Gardatra.DataView
                 QueryTableSupported = false;
             }
 
+            FilterTableName = null;
             int startFilter = _Sql.IndexOf("<FILTER:");
             if (startFilter != -1)
             {

@@ -262,9 +262,9 @@ namespace Gardatra.DataView
             _ConManager = connectionManager;
             string _SqlSelect = "";
 
-            // Only query items that support permissions have their SQL rewritten by the permission
+            // Only grid items that support permissions have their SQL rewritten by the permission
             // helper.
-            if (item.SupportsPermission && item.Type == Gardatra.DataView.GroupsAndItems.Item.ItemTypes.SimpleQuery)
+            if (item.SupportsPermission && item.Type == Gardatra.DataView.GroupsAndItems.Item.ItemTypes.Grid)
             {
                 _SqlSelect = _PermissionHelper.ConvertSQL(item.SqlSelect);
             }

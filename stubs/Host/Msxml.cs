@@ -14,7 +14,9 @@ namespace MSXML2
         IXMLDOMNodeList childNodes { get; }
         IXMLDOMNamedNodeMap attributes { get; }
         IXMLDOMDocument ownerDocument { get; }
+        IXMLDOMNode firstChild { get; }
         IXMLDOMNode appendChild(IXMLDOMNode newChild);
+        IXMLDOMNode removeChild(IXMLDOMNode childNode);
     }
 
     public interface IXMLDOMElement : IXMLDOMNode
@@ -38,11 +40,6 @@ namespace MSXML2
     public interface IXMLDOMNodeList : IEnumerable
     {
         int length { get; }
-
-        /// <summary>
-        /// Resets the list's iterator; the nodes stay.
-        /// </summary>
-        void reset();
     }
 
     public interface IXMLDOMNamedNodeMap : IEnumerable
@@ -66,11 +63,18 @@ namespace MSXML2
         public IXMLDOMNodeList childNodes => new NodeList(Node.ChildNodes);
         public IXMLDOMNamedNodeMap attributes => Node.Attributes == null ? null : new NodeList(Node.Attributes);
         public IXMLDOMDocument ownerDocument => (IXMLDOMDocument)Wrap(Node.OwnerDocument ?? (XmlDocument)Node);
+        public IXMLDOMNode firstChild => Wrap(Node.FirstChild);
 
         public IXMLDOMNode appendChild(IXMLDOMNode newChild)
         {
             Node.AppendChild(((DOMNode)newChild).Node);
             return newChild;
+        }
+
+        public IXMLDOMNode removeChild(IXMLDOMNode childNode)
+        {
+            Node.RemoveChild(childNode is PlainNode ? ((PlainNode)childNode).Inner.Node : ((DOMNode)childNode).Node);
+            return childNode;
         }
 
         public object getAttribute(string name)
@@ -114,16 +118,24 @@ namespace MSXML2
             _Inner = new DOMNode(node);
         }
 
+        internal DOMNode Inner => _Inner;
+
         public string nodeName => _Inner.nodeName;
         public string baseName => _Inner.baseName;
         public string xml => _Inner.xml;
         public IXMLDOMNodeList childNodes => _Inner.childNodes;
         public IXMLDOMNamedNodeMap attributes => _Inner.attributes;
         public IXMLDOMDocument ownerDocument => _Inner.ownerDocument;
+        public IXMLDOMNode firstChild => _Inner.firstChild;
 
         public IXMLDOMNode appendChild(IXMLDOMNode newChild)
         {
             return _Inner.appendChild(newChild);
+        }
+
+        public IXMLDOMNode removeChild(IXMLDOMNode childNode)
+        {
+            return _Inner.removeChild(childNode);
         }
     }
 
@@ -147,10 +159,6 @@ namespace MSXML2
                 }
                 return count;
             }
-        }
-
-        public void reset()
-        {
         }
 
         public IEnumerator GetEnumerator()

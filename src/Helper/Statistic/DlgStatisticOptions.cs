@@ -77,7 +77,7 @@ namespace Gardatra.DataView.Helper.Statistic
                     // Entries that are not Items, or are not fully checked, are left out.
                     if (statistic != null && item.CheckState == System.Windows.Forms.CheckState.Checked)
                     {
-                        SelectedStatistics.Add(statistic.GetFullFileName());
+                        SelectedStatistics.Add(statistic.GetFullFileName().Substring(statistic.GetSystemCategoryDir().LastIndexOfAny(new[] { '\\', '/' }) + 1));
                     }
                 }
 
@@ -90,8 +90,9 @@ namespace Gardatra.DataView.Helper.Statistic
 
             StatisticList.ForEach((Item statistic) =>
             {
-                // Matches on the full file name, ignoring case.
-                bool check = SelectedStatistics.Where(f => String.Compare(f, statistic.GetFullFileName(), true) == 0).Any();
+                // Matches on the file name from the category folder on ("Category\Group\Item.xml", as
+                // DataPane keeps it), ignoring case.
+                bool check = SelectedStatistics.Where(f => String.Compare(f, statistic.GetFullFileName().Substring(statistic.GetSystemCategoryDir().LastIndexOfAny(new[] { '\\', '/' }) + 1), true) == 0).Any();
                 // An empty selection means everything is checked when the dialog opens.
                 if (SelectedStatistics.Count == 0) check = true;
                 checkStatistics.Items.Add(statistic, check);
