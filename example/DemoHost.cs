@@ -20,6 +20,7 @@ namespace Gardatra.DataView.Example
     using Gardatra.Common.TableTemplates;
     using Gardatra.Common.UnitOfWorkManagement;
     using Gardatra.Common.UserManagement;
+    using Gardatra.DataView.GroupsAndItems;
     using Gardatra.ErpConnectBL.Configuration;
     using Gardatra.Security;
     using Mono.Data.Sqlite;
@@ -49,11 +50,18 @@ namespace Gardatra.DataView.Example
             SecurityManager security = new SecurityManager();
             security.User.ShortName = "DEMO";
             security.User.LongName = "Demo Benutzer";
+            // Not the CRM edition: the pane shows only statistics on the CRM database whose SQL is signed.
+            security.ApplicationType = APSecurityManagerModuleLib.APSystemType.Standard;
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSEC, security);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSETTINGS, Settings);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.MOD_DBAUTIL, Database);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APViewManager, ViewManager);
-            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APServiceManager, new APServiceManager());
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APServiceManager, Services);
+            APService reportWizard = new APService();
+            reportWizard.Functions["STARTREPORTWIZARD"] = ReportWizard;
+            Services.Modules.Services["REPORTWIZARD"] = reportWizard;
+            APModules.ModuleManager.RegisterModule("Gardatra.ReportWizard12.CommandHandler", reportWizard);
+            ReportWizard.Executing = RunReportWizard;
 
             PermissionController permissions = new PermissionController();
             permissions.Grant(SysPermission.Dataview, (int)(QualifierBits.BitOne | QualifierBits.BitTwo | QualifierBits.BitThree | QualifierBits.BitFour));
@@ -72,6 +80,17 @@ namespace Gardatra.DataView.Example
             addresses.AddField(1, "ID", "ID");
             addresses.AddField(2, "KUNDENNR", "Kundennummer");
             addresses.AddField(3, "NAME", "Name");
+            addresses.AddField(4, "ORT", "Ort");
+            addresses.AddFilter("in Berlin", "{Ort} = 'Berlin'");
+            addresses.AddFilter("ab Kundennr. 10002", "{Kundennummer} >= '10002'");
+            TableDef documents = Database.Engine.AddTable("BELEG", "Belege");
+            documents.AddField(11, "Belegnr", "Belegnummer");
+            documents.AddField(12, "Art", "Belegart");
+            documents.AddField(13, "Umsatz", "Umsatz");
+            documents.AddFilter("ab 1.000 EUR", "{Umsatz} >= 1000");
+            documents.AddFilter("unter 1.000 EUR", "{Umsatz} < 1000");
+            // The demo user may not read the document type (column right), nor export CRM records.
+            permissions.SetColumnRight(12, ColumnRight.None);
 
             string databaseFile = users + "erp.db";
             File.Delete(databaseFile);
@@ -94,6 +113,8 @@ namespace Gardatra.DataView.Example
         public DatabaseManager Database { get; } = new DatabaseManager();
         public DataSourceProvider DataSources { get; } = new DataSourceProvider();
         public ViewManager ViewManager { get; } = new ViewManager();
+        public APServiceManager Services { get; } = new APServiceManager();
+        public APFunction ReportWizard { get; } = new APFunction();
         public string SettingsFile { get; }
 
         /// <summary>
@@ -104,6 +125,8 @@ namespace Gardatra.DataView.Example
             List<string> news = new List<string>();
             news.AddRange(ViewManager.Calls.Skip(_SeenCalls).Select(c => "Datensatz öffnen " + c));
             _SeenCalls = ViewManager.Calls.Count;
+            news.AddRange(ReportWizard.Runs.Skip(_SeenRuns).Select(r => string.Format("Berichtsassistent: Kategorie {0}, Statistik '{1}', Spalten '{2}'", r.GetValue("NAVPANESOURCEDIRECTORY"), Path.GetFileName((string)r.GetValue("STATISTICFILENAME")), r.GetValue("COLUMNSORTORDER"))));
+            _SeenRuns = ReportWizard.Runs.Count;
             string query = Database.Engine.GetQuery(APTable.ADDRESSES).Sql;
             if (query != _SeenQuery)
             {
@@ -114,7 +137,43 @@ namespace Gardatra.DataView.Example
         }
 
         private int _SeenCalls;
+        private int _SeenRuns;
         private string _SeenQuery;
+
+        /// <summary>
+        /// The report wizard's part, done simply: it signs and saves the statistic it was handed (a
+        /// new one goes into the category's first group), keeps the column order in the wizard's
+        /// design file beside it and reports the statistic as created.
+        /// </summary>
+        private void RunReportWizard(APParameters input, APParameters output)
+        {
+            string fileName = (string)input.GetValue("STATISTICFILENAME");
+            Item statistic = string.IsNullOrEmpty(fileName) ? null : Item.Load(fileName);
+            if (statistic == null)
+            {
+                string category = APModules.ModuleManager.SystemDirectory + "NavPane/" + input.GetValue("NAVPANESOURCEDIRECTORY");
+                string group = Directory.GetDirectories(category).OrderBy(d => d).First();
+                int number = 1;
+                while (File.Exists(Path.Combine(group, "Neu" + number + ".xml")))
+                {
+                    number++;
+                }
+                fileName = Path.Combine(group, "Neu" + number + ".xml");
+                statistic = new Item
+                {
+                    Name = "Neu" + number,
+                    Caption = "Neue Statistik " + number,
+                    HeadLine = "Neue Statistik " + number,
+                    SqlSelect = "SELECT [ADDRESSES].[KUNDENNR] AS Kundennummer, [ADDRESSES].[NAME] AS Name FROM ADDRESSES WHERE [ADDRESSES].[ID] = <KDNR>"
+                };
+            }
+            statistic.Sign();
+            statistic.Save(fileName);
+            File.WriteAllText(Path.ChangeExtension(fileName, "xml.Designer"), (string)input.GetValue("COLUMNSORTORDER"));
+            output.SetValue("NEWOACREATED", true);
+            output.SetValue("NEWOACATEGORYNAME", Group.Load(Path.Combine(Path.GetDirectoryName(fileName), "Group.xml")).Caption);
+            output.SetValue("NEWOANAME", statistic.Caption);
+        }
 
         /// <summary>
         /// The user moves to another address: the host's current record changes.
