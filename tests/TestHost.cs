@@ -201,6 +201,7 @@ namespace Gardatra.DataView.Tests
 
         public void Dispose()
         {
+            Ui.StopAnswering();
             foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
             {
                 form.Close();

@@ -1,6 +1,7 @@
 namespace Gardatra.DataView.Tests
 {
     using System;
+    using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
     using System.Windows.Forms;
@@ -10,6 +11,8 @@ namespace Gardatra.DataView.Tests
     /// </summary>
     internal static class Ui
     {
+        private static readonly List<Timer> _Answering = new List<Timer>();
+
         public static Form Show(Control control)
         {
             Form form = new Form { Width = 1100, Height = 700 };
@@ -50,13 +53,25 @@ namespace Gardatra.DataView.Tests
                 {
                     timer.Stop();
                     timer.Dispose();
+                    _Answering.Remove(timer);
                 }
                 if (dialog != null)
                 {
                     answer(dialog);
                 }
             };
+            _Answering.Add(timer);
             timer.Start();
+        }
+
+        /// <summary>
+        /// The test is over: answers still waiting for a dialog are dropped, so they do not answer
+        /// the next test's dialogs.
+        /// </summary>
+        public static void StopAnswering()
+        {
+            _Answering.ForEach(t => t.Dispose());
+            _Answering.Clear();
         }
 
         /// <summary>
