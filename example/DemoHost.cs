@@ -89,7 +89,7 @@ namespace Gardatra.DataView.Example
             documents.AddField(13, "Umsatz", "Umsatz");
             documents.AddFilter("ab 1.000 EUR", "{Umsatz} >= 1000");
             documents.AddFilter("unter 1.000 EUR", "{Umsatz} < 1000");
-            // The demo user may not read the document type (column right), nor export CRM records.
+            // The demo user may not read the document type; exporting CRM records is not granted either.
             permissions.SetColumnRight(12, ColumnRight.None);
 
             string databaseFile = users + "erp.db";
