@@ -222,7 +222,7 @@ namespace Gardatra.DataView.Tests
                 Assert.True(asked());
                 Assert.False(File.Exists(host.NavPane + "CRM/Kontakte/Neu.xml"));
                 Assert.Equal(new[] { "Adressen je Ort", "Kontakte (geändert)" }, Links(pane));
-                menu.Close();
+                menu.Dispose();
             }
         }
 
@@ -268,7 +268,7 @@ namespace Gardatra.DataView.Tests
                 Assert.True(menu.Visible);
                 Assert.False(MenuItem(menu, "Statistik ändern").Enabled);
                 Assert.True(MenuItem(menu, "Statistik löschen").Enabled);
-                menu.Close();
+                menu.Dispose();
 
                 host.Permissions.Revoke(SysPermission.Dataview, Permission.Delete);
                 host.Permissions.Grant(SysPermission.Dataview, Permission.Create | Permission.Change);
@@ -280,7 +280,7 @@ namespace Gardatra.DataView.Tests
                 menu.Close();
                 menu = RightClick(pane, "Adressen je Ort");
                 Assert.False(MenuItem(menu, "Statistik ändern").Enabled);
-                menu.Close();
+                menu.Dispose();
             }
         }
 

@@ -209,6 +209,10 @@ namespace Gardatra.DataView.Tests
             }
             Main.CurrentSession = null;
             Main.CurrentBinding = null;
+            // The closed windows' fonts are finalized now: left for the end of the test run, Mono
+            // finalizes them after System.Drawing has shut libgdiplus down, which may crash the run.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
     }
 }
