@@ -21,6 +21,7 @@ namespace Gardatra.DataView.Example
     using Gardatra.Common.TableTemplates;
     using Gardatra.Common.UnitOfWorkManagement;
     using Gardatra.Common.UserManagement;
+    using Gardatra.DataView.GroupsAndItems;
     using Gardatra.ErpConnectBL.Configuration;
     using Gardatra.ErpConnectBL.Interfaces;
     using Gardatra.Security;
@@ -56,11 +57,18 @@ namespace Gardatra.DataView.Example
             SecurityManager security = new SecurityManager();
             security.User.ShortName = "DEMO";
             security.User.LongName = "Demo Benutzer";
+            // Not the CRM edition: the pane shows only statistics on the CRM database whose SQL is signed.
+            security.ApplicationType = APSecurityManagerModuleLib.APSystemType.Standard;
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSEC, security);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.ModSETTINGS, Settings);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.MOD_DBAUTIL, Database);
             APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APViewManager, ViewManager);
-            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APServiceManager, new APServiceManager());
+            APModules.ModuleManager.RegisterModule(APModules.ModTYPE.APServiceManager, Services);
+            APService reportWizard = new APService();
+            reportWizard.Functions["STARTREPORTWIZARD"] = ReportWizard;
+            Services.Modules.Services["REPORTWIZARD"] = reportWizard;
+            APModules.ModuleManager.RegisterModule("Gardatra.ReportWizard12.CommandHandler", reportWizard);
+            ReportWizard.Executing = RunReportWizard;
 
             PermissionController permissions = new PermissionController();
             permissions.Grant(SysPermission.Dataview, (int)(QualifierBits.BitOne | QualifierBits.BitTwo | QualifierBits.BitThree | QualifierBits.BitFour));
@@ -81,6 +89,17 @@ namespace Gardatra.DataView.Example
             addresses.AddField(1, "ID", "ID");
             addresses.AddField(2, "KUNDENNR", "Kundennummer");
             addresses.AddField(3, "NAME", "Name");
+            addresses.AddField(4, "ORT", "Ort");
+            addresses.AddFilter("in Berlin", "{Ort} = 'Berlin'");
+            addresses.AddFilter("ab Kundennr. 10002", "{Kundennummer} >= '10002'");
+            TableDef documentTable = Database.Engine.AddTable("BELEG", "Belege");
+            documentTable.AddField(11, "Belegnr", "Belegnummer");
+            documentTable.AddField(12, "Art", "Belegart");
+            documentTable.AddField(13, "Umsatz", "Umsatz");
+            documentTable.AddFilter("ab 1.000 EUR", "{Umsatz} >= 1000");
+            documentTable.AddFilter("unter 1.000 EUR", "{Umsatz} < 1000");
+            // The demo user may not read the document type; exporting CRM records is not granted either.
+            permissions.SetColumnRight(12, ColumnRight.None);
 
             string databaseFile = users + "erp.db";
             File.Delete(databaseFile);
@@ -129,6 +148,8 @@ namespace Gardatra.DataView.Example
         public ViewManager ViewManager { get; } = new ViewManager();
         public ErpConfigurationUI ErpConfiguration { get; } = new ErpConfigurationUI();
         public FolderDms Dms { get; } = new FolderDms();
+        public APServiceManager Services { get; } = new APServiceManager();
+        public APFunction ReportWizard { get; } = new APFunction();
         public string SettingsFile { get; }
 
         /// <summary>
@@ -158,6 +179,8 @@ namespace Gardatra.DataView.Example
             _SeenRows = Main.CurrentSession.DoubleClickedRows.Count;
             news.AddRange(Main.CurrentSession.ClickedCommands.Skip(_SeenErpCommands).Select(c => "ERP: " + c.Key.Caption + " für " + ((System.Data.DataRowView)c.Value)[0]));
             _SeenErpCommands = Main.CurrentSession.ClickedCommands.Count;
+            news.AddRange(ReportWizard.Runs.Skip(_SeenRuns).Select(r => string.Format("Berichtsassistent: Kategorie {0}, Statistik '{1}', Spalten '{2}'", r.GetValue("NAVPANESOURCEDIRECTORY"), Path.GetFileName((string)r.GetValue("STATISTICFILENAME")), r.GetValue("COLUMNSORTORDER"))));
+            _SeenRuns = ReportWizard.Runs.Count;
             string query = Database.Engine.GetQuery(APTable.ADDRESSES).Sql;
             if (query != _SeenQuery)
             {
@@ -172,7 +195,43 @@ namespace Gardatra.DataView.Example
         private int _SeenDocuments;
         private int _SeenRows;
         private int _SeenErpCommands;
+        private int _SeenRuns;
         private string _SeenQuery;
+
+        /// <summary>
+        /// The report wizard's part, done simply: it signs and saves the statistic it was handed (a
+        /// new one goes into the category's first group), keeps the column order in the wizard's
+        /// design file beside it and reports the statistic as created.
+        /// </summary>
+        private void RunReportWizard(APParameters input, APParameters output)
+        {
+            string fileName = (string)input.GetValue("STATISTICFILENAME");
+            Item statistic = string.IsNullOrEmpty(fileName) ? null : Item.Load(fileName);
+            if (statistic == null)
+            {
+                string category = APModules.ModuleManager.SystemDirectory + "NavPane/" + input.GetValue("NAVPANESOURCEDIRECTORY");
+                string group = Directory.GetDirectories(category).OrderBy(d => d).First();
+                int number = 1;
+                while (File.Exists(Path.Combine(group, "Neu" + number + ".xml")))
+                {
+                    number++;
+                }
+                fileName = Path.Combine(group, "Neu" + number + ".xml");
+                statistic = new Item
+                {
+                    Name = "Neu" + number,
+                    Caption = "Neue Statistik " + number,
+                    HeadLine = "Neue Statistik " + number,
+                    SqlSelect = "SELECT [ADDRESSES].[KUNDENNR] AS Kundennummer, [ADDRESSES].[NAME] AS Name FROM ADDRESSES WHERE [ADDRESSES].[ID] = <KDNR>"
+                };
+            }
+            statistic.Sign();
+            statistic.Save(fileName);
+            File.WriteAllText(Path.ChangeExtension(fileName, "xml.Designer"), (string)input.GetValue("COLUMNSORTORDER"));
+            output.SetValue("NEWOACREATED", true);
+            output.SetValue("NEWOACATEGORYNAME", Group.Load(Path.Combine(Path.GetDirectoryName(fileName), "Group.xml")).Caption);
+            output.SetValue("NEWOANAME", statistic.Caption);
+        }
 
         /// <summary>
         /// The user moves to another address: the host's current record changes.

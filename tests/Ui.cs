@@ -1,6 +1,7 @@
 namespace Gardatra.DataView.Tests
 {
     using System;
+    using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
     using System.Windows.Forms;
@@ -10,6 +11,8 @@ namespace Gardatra.DataView.Tests
     /// </summary>
     internal static class Ui
     {
+        private static readonly List<Timer> _Answering = new List<Timer>();
+
         public static Form Show(Control control)
         {
             Form form = new Form { Width = 1100, Height = 700 };
@@ -44,22 +47,10 @@ namespace Gardatra.DataView.Tests
             OnDialog(f => f.GetType().Name == typeName, answer);
         }
 
-        private static readonly System.Collections.Generic.List<Timer> Answering = new System.Collections.Generic.List<Timer>();
-
-        /// <summary>
-        /// Forgets the answers no dialog asked for, so they can't answer the next test's dialogs.
-        /// </summary>
-        public static void StopAnswering()
-        {
-            Answering.ForEach(t => t.Dispose());
-            Answering.Clear();
-        }
-
         public static void OnDialog(Func<Form, bool> match, Action<Form> answer)
         {
             DateTime until = DateTime.Now.AddSeconds(20);
             Timer timer = new Timer { Interval = 50 };
-            Answering.Add(timer);
             timer.Tick += (s, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => match(f) && f.Visible);
@@ -67,13 +58,25 @@ namespace Gardatra.DataView.Tests
                 {
                     timer.Stop();
                     timer.Dispose();
+                    _Answering.Remove(timer);
                 }
                 if (dialog != null)
                 {
                     answer(dialog);
                 }
             };
+            _Answering.Add(timer);
             timer.Start();
+        }
+
+        /// <summary>
+        /// The test is over: answers still waiting for a dialog are dropped, so they do not answer
+        /// the next test's dialogs.
+        /// </summary>
+        public static void StopAnswering()
+        {
+            _Answering.ForEach(t => t.Dispose());
+            _Answering.Clear();
         }
 
         /// <summary>
