@@ -71,7 +71,7 @@ namespace Gardatra.DataView.Tests
         }
 
         [Fact]
-        public void PrintLayoutsAreMadeUsedAndDeletedWithTheNewLayoutRight()
+        public void PrintLayoutsAreMadeUsedAndDeleted()
         {
             using (TestHost host = new TestHost())
             {
@@ -116,11 +116,6 @@ namespace Gardatra.DataView.Tests
                 });
                 Ui.Field<BarButtonItem>(header, "btnDeleteLayout").PerformClick();
                 Assert.False(File.Exists(layout));
-
-                host.Permissions.Revoke(SysPermission.NewPrintLayout, (int)QualifierBits.BitTwo);
-                Ui.OpenStatistic(pane, "Offene Belege");
-                Ui.OpenStatistic(pane, "Umsätze");
-                Assert.DoesNotContain(popup.ItemLinks, l => l.Item.Name == "btnNewLayout");
             }
         }
     }

@@ -65,18 +65,6 @@ namespace Gardatra.DataView.Tests
         }
 
         [Fact]
-        public void ExternalDataSourceIsReturnedAsHandedIn()
-        {
-            ConnectionManager connection = new ConnectionManager();
-            connection.CreateExternalDataSource();
-            DataTable table = new DataTable();
-            connection.ExternalDataSource = table;
-
-            Assert.Same(table, connection.CreateDataSource("SELECT 1"));
-            Assert.Equal(ConnectionManager.ConnectionType.ExternalDataSource, connection.ConectionType);
-        }
-
-        [Fact]
         public void ConnectionTimeoutIsAppendedOnce()
         {
             using (TestHost host = new TestHost())

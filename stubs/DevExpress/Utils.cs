@@ -331,7 +331,6 @@ namespace DevExpress.Data
     {
         public object Item { get; internal set; }
         public bool IsTotalSummary { get; internal set; }
-        public bool IsGroupSummary => !IsTotalSummary;
         public CustomSummaryProcess SummaryProcess { get; internal set; }
         public int RowHandle { get; internal set; }
         public object FieldValue { get; internal set; }

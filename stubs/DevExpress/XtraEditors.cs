@@ -151,8 +151,6 @@ namespace DevExpress.XtraEditors.Repository
     public class AppearanceOptions
     {
         public bool UseBackColor { get; set; }
-        public bool UseFont { get; set; }
-        public bool UseForeColor { get; set; }
     }
 
     /// <summary>
