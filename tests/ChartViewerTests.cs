@@ -110,6 +110,26 @@ namespace Gardatra.DataView.Tests
         }
 
         [Fact]
+        public void ChartPrintShowsTheStretchedChartOnOnePage()
+        {
+            using (TestHost host = new TestHost())
+            {
+                DataPane pane = ShowChart(host);
+                int pages = 0;
+                Ui.OnDialog("PrintPreviewRibbonFormEx", f =>
+                {
+                    pages = ((DevExpress.XtraPrinting.PrintPreviewRibbonFormEx)f).PrintingSystem.Pages.Count;
+                    f.Close();
+                });
+
+                pane.CurrentController.SimplePrint();
+
+                Assert.Equal(1, pages);
+                Assert.Equal(DevExpress.XtraCharts.Printing.PrintSizeMode.Stretch, Chart(pane).OptionsPrint.SizeMode);
+            }
+        }
+
+        [Fact]
         public void ChartExportWritesTheChosenFileType()
         {
             using (TestHost host = new TestHost())
