@@ -21,8 +21,7 @@ namespace Gardatra.DataView.Tests
         private static DataPane ShowChart(TestHost host)
         {
             host.AddDemoCategory();
-            new Item { Name = "Monat" }.Save(Directory.CreateDirectory(host.UserDirectory + "DEMO/Navpane/Demo").FullName + "/SelectedItem.xml");
-            return host.ShowPane("<DataPane CategoryDirName=\"Demo\"/>", 1);
+            return host.ShowStatistic("Monat");
         }
 
         private static ChartControl Chart(DataPane pane)

@@ -118,8 +118,7 @@ namespace Gardatra.DataView.Tests
                     HeadLineQueryAddresses = "Belege der abgefragten Adressen",
                     SqlSelect = "SELECT B.Belegnr FROM BELEG B JOIN ADDRESSES ON ADDRESSES.KUNDENNR = B.Kundennr WHERE <ADRSCOPEFILTER> AND B.Datum BETWEEN '<VON>' AND '<BIS>' AND '<VONVERGL>' <> '' ORDER BY B.Belegnr"
                 });
-                new Item { Name = "Bereich" }.Save(Directory.CreateDirectory(host.UserDirectory + "DEMO/Navpane/Demo").FullName + "/SelectedItem.xml");
-                DataPane pane = host.ShowPane(Demo, 1);
+                DataPane pane = host.ShowStatistic("Bereich");
                 Header.ucHeader header = Ui.Field<Header.ucHeader>(pane, "ucHeader1");
                 DevExpress.XtraBars.BarEditItem scope = Ui.Field<DevExpress.XtraBars.BarEditItem>(header, "btnScope");
                 System.Collections.ObjectModel.Collection<object> scopes = Ui.Field<DevExpress.XtraEditors.Repository.RepositoryItemComboBox>(header, "repositoryItemComboBox1").Items;
@@ -152,8 +151,7 @@ namespace Gardatra.DataView.Tests
             using (TestHost host = new TestHost())
             {
                 host.AddDemoCategory();
-                new Item { Name = "Umsatz" }.Save(Directory.CreateDirectory(host.UserDirectory + "DEMO/Navpane/Demo").FullName + "/SelectedItem.xml");
-                DataPane pane = host.ShowPane(Demo, 1);
+                DataPane pane = host.ShowStatistic("Umsatz");
                 GridView grid = Ui.Field<GridView>(pane.CurrentController, "gridView1");
                 Header.ucHeader header = Ui.Field<Header.ucHeader>(pane, "ucHeader1");
                 UcTimeSpan period = Ui.Field<UcTimeSpan>(header, "ucTimeSpanSelect");

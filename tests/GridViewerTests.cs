@@ -28,8 +28,7 @@ namespace Gardatra.DataView.Tests
         private static DataPane Show(TestHost host, Item item)
         {
             host.AddItem("Demo", "Service", item.Name + ".xml", item);
-            new Item { Name = item.Name }.Save(Directory.CreateDirectory(host.UserDirectory + "DEMO/Navpane/Demo").FullName + "/SelectedItem.xml");
-            return host.ShowPane("<DataPane CategoryDirName=\"Demo\"/>", 1);
+            return host.ShowStatistic(item.Name);
         }
 
         private static GridView View(DataPane pane, string name = "gridView1")

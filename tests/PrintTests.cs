@@ -25,8 +25,7 @@ namespace Gardatra.DataView.Tests
         private static DataPane ShowDocuments(TestHost host)
         {
             host.AddDemoCategory();
-            new Item { Name = "Umsatz" }.Save(Directory.CreateDirectory(host.UserDirectory + "DEMO/Navpane/Demo").FullName + "/SelectedItem.xml");
-            DataPane pane = host.ShowPane("<DataPane CategoryDirName=\"Demo\"/>", 1);
+            DataPane pane = host.ShowStatistic("Umsatz");
             Ui.Field<UcTimeSpan>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "ucTimeSpanSelect").DateSpanSettings.Year = 2026;
             return pane;
         }

@@ -204,6 +204,15 @@ namespace Gardatra.DataView.Tests
             return pane;
         }
 
+        /// <summary>
+        /// The Demo pane on the statistic the user chose last time.
+        /// </summary>
+        public DataPane ShowStatistic(string name)
+        {
+            new Item { Name = name }.Save(Directory.CreateDirectory(UserDirectory + "DEMO/Navpane/Demo").FullName + "/SelectedItem.xml");
+            return ShowPane("<DataPane CategoryDirName=\"Demo\"/>", 1);
+        }
+
         private readonly System.Collections.Generic.List<DataPane> _Panes = new System.Collections.Generic.List<DataPane>();
 
         public void Dispose()
