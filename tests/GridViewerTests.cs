@@ -97,6 +97,40 @@ namespace Gardatra.DataView.Tests
         }
 
         [Fact]
+        public void FilterGoesWithTheColumnsAndAConditionOnAMissingColumnIsDropped()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.AddDemoCategory();
+                DataPane pane = host.ShowStatistic("Umsatz");
+                View(pane).ActiveFilterString = "[Belegnr] = 'B2'";
+                Ui.OpenStatistic(pane, "Offene Belege");
+
+                Assert.Equal(new[] { "B1", "B2", "B3" }, Column(View(pane), "Belegnr"));
+                View(pane).ActiveFilterString = "[Umsatz] < 250";
+                Assert.Equal(new[] { "B1", "B2", "B3" }, Column(View(pane), "Belegnr"));
+                Assert.Equal(string.Empty, View(pane).ActiveFilterString);
+            }
+        }
+
+        [Fact]
+        public void FilterThatHidesTheFocusedDocumentFocusesAShownOneAndItsPositions()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.AddDemoCategory();
+                DataPane pane = host.ShowStatistic("Umsatz");
+                Ui.Field<TimeSpanSettings>(Ui.Field<UcTimeSpan>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "ucTimeSpanSelect"), "_DateSpanSettings").Year = 2026;
+                GridView documents = View(pane);
+                documents.FocusedRowHandle = 1;
+
+                documents.ActiveFilterString = "[Belegnr] = 'B2'";
+                Assert.Equal(0, documents.FocusedRowHandle);
+                Assert.Equal(new[] { "Tisch", "Stuhl" }, Column(View(pane, "gridView2"), "Artikel"));
+            }
+        }
+
+        [Fact]
         public void ExportWritesTheShownRowsToTheChosenFileType()
         {
             using (TestHost host = new TestHost())

@@ -410,10 +410,14 @@ namespace DevExpress.XtraGrid.Columns
             _View.VisibleOrder.Add(column);
         }
 
+        /// <summary>
+        /// The removed columns take their filter conditions with them.
+        /// </summary>
         public new void Clear()
         {
             base.Clear();
             _View.VisibleOrder.Clear();
+            _View.ActiveFilterString = string.Empty;
         }
     }
 }
@@ -726,7 +730,16 @@ namespace DevExpress.XtraGrid.Views.Grid
             DataView view = _Source as DataView;
             if (view != null && !string.IsNullOrEmpty(_FilterString))
             {
-                rows = new DataView(view.Table, _FilterString, string.Empty, DataViewRowState.CurrentRows).Cast<object>();
+                try
+                {
+                    rows = new DataView(view.Table, _FilterString, string.Empty, DataViewRowState.CurrentRows).Cast<object>();
+                }
+                catch (EvaluateException)
+                {
+                    // A condition on a column the data lacks: the filter goes, as with a removed column.
+                    _FilterString = string.Empty;
+                    rows = _Source.Cast<object>();
+                }
             }
             else if (_Source != null)
             {
@@ -752,6 +765,10 @@ namespace DevExpress.XtraGrid.Views.Grid
                 _FocusedRowHandle = handle;
             }
             RefreshDisplay();
+            if (focused != null && handle < 0)
+            {
+                SetFocusedRow(_Display.Count > 0 ? _Display[0].Handle : GridControl.InvalidRowHandle);
+            }
         }
 
         private void BuildRows()
