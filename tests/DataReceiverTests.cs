@@ -39,8 +39,8 @@ namespace Gardatra.DataView.Tests
         {
             using (TestHost host = new TestHost())
             {
-                host.StartErpSession(@"CREATE TABLE BELEG (Belegnr TEXT, Kundennr TEXT, Datum TEXT, Umsatz REAL);
-                    INSERT INTO BELEG VALUES ('B1', '10001', '2026-01-15', 100), ('B2', '10001', '2026-05-02', 200), ('B3', '10002', '2026-02-01', 300);");
+                host.StartErpSession(@"CREATE TABLE BELEG (Belegnr TEXT, Kundennr TEXT, Datum TEXT, Umsatz NUMERIC);
+                    INSERT INTO BELEG VALUES ('B1', '10001', '2026-01-15', 100), ('B2', '10001', '2026-05-02', 200), ('B3', '10002', '2026-02-01', 300.5);");
                 ConnectionManager connection = new ConnectionManager("yyyy-MM-dd");
                 connection.CreateErpSession();
                 DataReceiver receiver = Receiver(connection, "SELECT Belegnr FROM BELEG WHERE Kundennr = '<KDNR>' AND Datum BETWEEN '<VON>' AND '<BIS>'");
@@ -48,6 +48,7 @@ namespace Gardatra.DataView.Tests
                 DataTable rows = (DataTable)receiver.FillTable();
 
                 Assert.Equal("B1", Assert.Single(rows.Rows.Cast())["Belegnr"]);
+                Assert.Equal(300.5m, ((DataTable)Receiver(connection, "SELECT Kundennr, SUM(Umsatz) AS Umsatz FROM BELEG GROUP BY Kundennr").FillTable()).Rows[1]["Umsatz"]);
                 Assert.True(receiver.PeriodSupported);
                 Assert.True(receiver.KeyChangeEventNeeded);
             }

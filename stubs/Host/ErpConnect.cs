@@ -43,6 +43,7 @@ namespace Gardatra.ErpConnectBL.Configuration
     using System;
     using System.Collections.Generic;
     using System.Data;
+    using System.Linq;
     using System.Windows.Forms;
     using Gardatra.ErpConnectBL.Interfaces;
     using Mono.Data.Sqlite;
@@ -130,14 +131,35 @@ namespace Gardatra.ErpConnectBL.Configuration
         public List<object> DoubleClickedRows { get; } = new List<object>();
         public List<KeyValuePair<CommandItem, object>> ClickedCommands { get; } = new List<KeyValuePair<CommandItem, object>>();
 
+        /// <summary>
+        /// Each column takes the type of its values. SQLite types each value, so a computed column
+        /// (SUM, ...) may hold whole and broken numbers: such a column is decimal.
+        /// </summary>
         public object CreateDataSource(string sql)
         {
             DataTable table = new DataTable();
+            List<object[]> rows = new List<object[]>();
             using (SqliteConnection connection = new SqliteConnection("Data Source=" + DatabaseFile))
-            using (SqliteDataAdapter adapter = new SqliteDataAdapter(sql, connection))
+            using (SqliteCommand command = new SqliteCommand(sql, connection))
             {
-                adapter.Fill(table);
+                connection.Open();
+                using (SqliteDataReader reader = command.ExecuteReader())
+                {
+                    Type[] declared = Enumerable.Range(0, reader.FieldCount).Select(reader.GetFieldType).ToArray();
+                    while (reader.Read())
+                    {
+                        object[] values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(values);
+                    }
+                    for (int i = 0; i < declared.Length; i++)
+                    {
+                        Type[] types = rows.Select(r => r[i].GetType()).Where(t => t != typeof(DBNull)).Distinct().ToArray();
+                        table.Columns.Add(reader.GetName(i), types.Length == 0 ? declared[i] : types.Length == 1 ? types[0] : typeof(decimal));
+                    }
+                }
             }
+            rows.ForEach(r => table.Rows.Add(r));
             return table;
         }
 
