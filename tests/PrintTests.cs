@@ -77,7 +77,13 @@ namespace Gardatra.DataView.Tests
                 host.Permissions.Grant(SysPermission.NewPrintLayout, (int)QualifierBits.BitTwo);
                 DataPane pane = ShowDocuments(host);
                 Header.ucHeader header = Ui.Field<Header.ucHeader>(pane, "ucHeader1");
-                PopupMenu popup = Ui.Field<PopupMenu>(header, "popupPrint");
+                ToolStripSplitButton arrow = Ui.Field<BarButtonItem>(header, "btnPrint")._Shown.OfType<ToolStripSplitButton>().Single();
+                Func<ToolStripMenuItem[]> open = () =>
+                {
+                    arrow.HideDropDown();
+                    arrow.ShowDropDown();
+                    return arrow.DropDownItems.OfType<ToolStripMenuItem>().ToArray();
+                };
                 string layout = host.UserDirectory + "DEMO\\Navpane\\Demo\\Verkauf\\Umsatz/Liste.repx";
                 int[] rows = new int[2];
                 Ui.OnDialog("DlgAskNewName", f =>
@@ -93,10 +99,11 @@ namespace Gardatra.DataView.Tests
                     ((Button)f.AcceptButton).PerformClick();
                 });
 
-                Ui.Field<BarButtonItem>(header, "btnNewLayout").PerformClick();
+                open()[1].PerformClick();
                 Assert.Equal(new[] { "Column=Belegnr|Belegnr", "Column=Datum|Datum", "Column=Umsatz|Umsatz" }, File.ReadAllLines(layout).Where(l => l.StartsWith("Column")));
                 Assert.Equal(layout, File.ReadAllLines(host.UserDirectory + "DEMO/Navpane/Demo/Verkauf/Umsatz/DefaultLayout.txt")[0]);
-                Assert.Contains(popup.ItemLinks, l => l.Item.Caption == "Liste" && ((BarCheckItem)l.Item).Checked);
+                Assert.Equal(new[] { "Liste drucken", "Liste", "Neues Drucklayout...", "Drucklayout löschen" }, open().Select(i => i.Text));
+                Assert.True(open()[1].Checked);
 
                 Ui.Field<GridView>(pane.CurrentController, "gridView1").ActiveFilterString = "[Belegnr] = 'B3'";
                 Ui.OnDialog("DlgDesignPreview", p =>
@@ -104,7 +111,7 @@ namespace Gardatra.DataView.Tests
                     rows[1] = ((DlgDesignPreview)p).Rows.RowCount;
                     p.Close();
                 });
-                Ui.Field<BarButtonItem>(header, "btnPrint").PerformClick();
+                open()[1].PerformClick();
                 Assert.Equal(new[] { 2, 1 }, rows);
 
                 Ui.OnDialog("DlgDelete", f =>
@@ -113,7 +120,7 @@ namespace Gardatra.DataView.Tests
                     ((Button)f.Controls.OfType<Button>().First()).PerformClick();
                     f.DialogResult = DialogResult.OK;
                 });
-                Ui.Field<BarButtonItem>(header, "btnDeleteLayout").PerformClick();
+                open()[3].PerformClick();
                 Assert.False(File.Exists(layout));
             }
         }

@@ -305,7 +305,8 @@ namespace DevExpress.XtraBars
 
         /// <summary>
         /// A drop-down button with a popup shows it on its arrow, or on the whole button when it
-        /// acts as a drop-down only.
+        /// acts as a drop-down only. A popup menu is filled as the arrow opens: Mono opens no empty
+        /// drop-down.
         /// </summary>
         internal override IEnumerable<ToolStripItem> CreateBarItems(int width)
         {
@@ -322,6 +323,7 @@ namespace DevExpress.XtraBars
             }
             ToolStripSplitButton split = new ToolStripSplitButton { DropDown = dropDown };
             split.ButtonClick += (s, e) => PerformClick();
+            split.DropDownOpening += (s, e) => (DropDownControl as PopupMenu)?.Fill();
             return new ToolStripItem[] { split };
         }
     }
@@ -690,7 +692,7 @@ namespace DevExpress.XtraBars
             }
         }
 
-        private void Fill()
+        internal void Fill()
         {
             Menu.Items.Clear();
             foreach (LinkPersistInfo link in ItemLinks.Where(l => l.Item.Visibility != BarItemVisibility.Never))
