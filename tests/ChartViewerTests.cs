@@ -100,8 +100,10 @@ namespace Gardatra.DataView.Tests
                 Assert.Empty(Directory.GetFiles(system));
                 Assert.Equal("Torte", File.ReadAllText(user + "Default.txt").Trim());
                 Assert.IsType<Pie3DSeriesView>(Chart(pane).Series[0].View);
-
+                Ui.OpenStatistic(pane, "Umsatz je Monat");
                 BarEditItem formats = Ui.Field<BarEditItem>(header, "cbChartItems");
+                Assert.Equal("Demo Benutzer: Torte", formats._Shown.OfType<ToolStripComboBox>().Single().Text);
+
                 formats.EditValue = Ui.Field<RepositoryItemComboBox>(header, "repositoryCBChart").Items.Cast<ChartFileDescriptor>().First(d => d.Caption == "Untitled");
                 Assert.IsType<SideBySideBarSeriesView>(Chart(pane).Series[0].View);
                 Assert.False(File.Exists(user + "Default.txt"));

@@ -384,7 +384,7 @@ namespace DevExpress.XtraBars
 
     /// <summary>
     /// An editor on a bar; a combo box item shows its caption, its list and a button for each
-    /// extra editor button.
+    /// extra editor button. A value that is not one of the items shows as the item of its text.
     /// </summary>
     public class BarEditItem : BarItem
     {
@@ -457,6 +457,10 @@ namespace DevExpress.XtraBars
                     box.Items.Clear();
                     box.Items.AddRange(combo.Items.ToArray());
                     box.SelectedItem = _EditValue;
+                    if (box.SelectedIndex < 0 && _EditValue != null)
+                    {
+                        box.SelectedIndex = box.FindStringExact(_EditValue.ToString());
+                    }
                 }
             }
             _Updating = false;
