@@ -32,7 +32,9 @@ namespace Gardatra.DataView.Example
             _Settings.loadXML(File.Exists(host.SettingsFile) ? File.ReadAllText(host.SettingsFile) : "<DataPane CategoryDirName=\"Demo\"/>");
             if (category != null)
             {
+                // The saved ERP binding would put $ERP$ in place of the category given.
                 _Settings.documentElement.setAttribute("CategoryDirName", category);
+                _Settings.documentElement.setAttribute("IsBindingToErp", (category == "$ERP$").ToString());
             }
 
             ToolStrip shell = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden };
