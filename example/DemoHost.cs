@@ -116,7 +116,7 @@ namespace Gardatra.DataView.Example
             Gardatra.ErpConnectBL.Configuration.Settings.ProviderName = "Demo";
             Gardatra.ErpConnectBL.Configuration.Settings.UsePermissions = true;
             Gardatra.ErpConnectBL.Configuration.Settings.Permission.AllowedPrincipals["Belege\\Deckungsbeitrag.xml"] = new List<string> { "CHEF" };
-            Main.CurrentSession = new ErpSession { DatabaseFile = databaseFile, NavPaneDirectoryName = "Demo" };
+            Main.CurrentSession = new ErpSession { DatabaseFile = databaseFile, NavPaneDirectoryName = "DemoErp" };
             Main.CurrentSession.RowCommands.Add(new CommandItem { Name = "SHOW", Caption = "Beleg anzeigen" });
             Main.CurrentSession.RowCommands.Add(new CommandItem());
             Main.CurrentSession.RowCommands.Add(new CommandItem { Name = "PRINT", Caption = "Beleg drucken" });
