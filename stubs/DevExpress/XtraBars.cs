@@ -305,7 +305,8 @@ namespace DevExpress.XtraBars
 
         /// <summary>
         /// A drop-down button with a popup shows it on its arrow, or on the whole button when it
-        /// acts as a drop-down only.
+        /// acts as a drop-down only. A popup menu is filled as the arrow opens: Mono opens no empty
+        /// drop-down.
         /// </summary>
         internal override IEnumerable<ToolStripItem> CreateBarItems(int width)
         {
@@ -322,6 +323,7 @@ namespace DevExpress.XtraBars
             }
             ToolStripSplitButton split = new ToolStripSplitButton { DropDown = dropDown };
             split.ButtonClick += (s, e) => PerformClick();
+            split.DropDownOpening += (s, e) => (DropDownControl as PopupMenu)?.Fill();
             return new ToolStripItem[] { split };
         }
     }
@@ -382,7 +384,7 @@ namespace DevExpress.XtraBars
 
     /// <summary>
     /// An editor on a bar; a combo box item shows its caption, its list and a button for each
-    /// extra editor button.
+    /// extra editor button. A value that is not one of the items shows as the item of its text.
     /// </summary>
     public class BarEditItem : BarItem
     {
@@ -455,6 +457,10 @@ namespace DevExpress.XtraBars
                     box.Items.Clear();
                     box.Items.AddRange(combo.Items.ToArray());
                     box.SelectedItem = _EditValue;
+                    if (box.SelectedIndex < 0 && _EditValue != null)
+                    {
+                        box.SelectedIndex = box.FindStringExact(_EditValue.ToString());
+                    }
                 }
             }
             _Updating = false;
@@ -690,7 +696,7 @@ namespace DevExpress.XtraBars
             }
         }
 
-        private void Fill()
+        internal void Fill()
         {
             Menu.Items.Clear();
             foreach (LinkPersistInfo link in ItemLinks.Where(l => l.Item.Visibility != BarItemVisibility.Never))
