@@ -278,6 +278,7 @@ namespace Gardatra.DataView
         {
             FillTableWasCalled = false;
             _ConnManager = con;
+            _ExternalParseSQLEventHandler = null;
             _Sql = sql;
             if (String.IsNullOrEmpty(sql))
             {
@@ -442,11 +443,11 @@ namespace Gardatra.DataView
 
         private string RecomposeCommand()
         {
+            StringBuilder sb = new StringBuilder(_Sql);
             if (!string.IsNullOrEmpty(SQLParseEventsProviderAssembly))
             {
-                _Sql = GetExternalParseSQLAssembly().BeforeInternalParse(_Sql, CurrentItemName);
+                sb = new StringBuilder(GetExternalParseSQLAssembly().BeforeInternalParse(_Sql, CurrentItemName));
             }
-            StringBuilder sb = new StringBuilder(_Sql);
 
             if (_GroupAdrWhereClause != "")
             {

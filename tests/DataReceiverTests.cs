@@ -5,6 +5,7 @@ namespace Gardatra.DataView.Tests
     using System.Data;
     using System.Reflection;
     using Gardatra.DataView.External;
+    using Gardatra.DataView.GroupsAndItems;
     using Xunit;
 
     public class DataReceiverTests
@@ -136,24 +137,28 @@ namespace Gardatra.DataView.Tests
         }
 
         [Fact]
-        public void ExternalParseProviderIsLoadedAndRunsBeforeAndAfterTheOwnParsing()
+        public void ExternalParseProviderOfEachStatisticRunsBeforeAndAfterTheOwnParsingOnEachRefresh()
         {
-            using (new TestHost())
+            using (TestHost host = new TestHost())
             {
-                ConnectionManager connection = SqlServer();
-                DataReceiver receiver = new DataReceiver
-                {
-                    Key = "10001",
-                    CurrentItemName = "Umsatz",
-                    SQLParseEventsProviderAssembly = typeof(RecordingParser).Assembly.Location,
-                    SQLParseEventsProviderClass = typeof(RecordingParser).FullName,
-                    SQLParseEventsProviderLocation = AssemblyLocation.AbsolutePath
-                };
-                receiver.Init(connection, "SELECT <MY_KEY>", true);
+                host.AddDemoCategory();
+                Item item = new Item { Name = "Eigen", Caption = "Eigen", SqlSelect = "SELECT <MY_KEY> AS Nr" };
+                item.Format.SQLParseEventsProviderAssembly = typeof(RecordingParser).Assembly.Location;
+                item.Format.SQLParseEventsProviderClass = typeof(RecordingParser).FullName;
+                item.Format.SQLParseEventsProviderLocation = AssemblyLocation.AbsolutePath;
+                host.AddItem("Demo", "Service", "Eigen.xml", item);
+                item.Name = item.Caption = "Falsch";
+                item.Format.SQLParseEventsProviderClass = "Gardatra.DataView.Tests.NoSuchParser";
+                host.AddItem("Demo", "Service", "Falsch.xml", item);
                 RecordingParser.Calls.Clear();
+                DataPane pane = host.ShowStatistic("Eigen");
+                pane.CurrentController.ReloadData();
 
-                Assert.Equal("SELECT '10001' /* Umsatz */", Compose(receiver));
-                Assert.Equal(new[] { "before SELECT <MY_KEY>", "after SELECT '10001'" }, RecordingParser.Calls);
+                Assert.Equal("10001", Ui.Field<DevExpress.XtraGrid.Views.Grid.GridView>(pane.CurrentController, "gridView1").GetRowCellValue(0, "Nr"));
+                Func<bool> message = Ui.AnswerMessage(System.Windows.Forms.DialogResult.OK);
+                Ui.OpenStatistic(pane, "Falsch");
+                Assert.True(message());
+                Assert.Equal(new[] { "before SELECT <MY_KEY> AS Nr", "after SELECT '10001' AS Nr", "before SELECT <MY_KEY> AS Nr", "after SELECT '10001' AS Nr" }, RecordingParser.Calls);
             }
         }
     }
