@@ -128,7 +128,7 @@ namespace Gardatra.DataView
                 }
                 else if (!string.IsNullOrEmpty(_Item.Format.GridEventsProviderAssembly))
                 {
-                    GetGridAssembly().RowDoubleClicked(dataRow);
+                    GetGridAssembly()?.RowDoubleClicked(dataRow);
                 }
 
                 _ItemDoubleClickedHandler(dataRow);

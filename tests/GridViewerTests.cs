@@ -205,8 +205,13 @@ namespace Gardatra.DataView.Tests
 
                 pane.CurrentItem.Format.DoubleClickTableName = null;
                 pane.CurrentItem.Format.GridEventsProviderAssembly = typeof(RecordingGridEvents).Assembly.Location;
-                pane.CurrentItem.Format.GridEventsProviderClass = typeof(RecordingGridEvents).FullName;
+                pane.CurrentItem.Format.GridEventsProviderClass = "Gardatra.DataView.Tests.NoSuchGridEvents";
                 pane.CurrentItem.Format.GridEventsProviderLocation = AssemblyLocation.AbsolutePath;
+                Func<bool> message = Ui.AnswerMessage(DialogResult.OK);
+                doubleClick();
+                Assert.True(message());
+
+                pane.CurrentItem.Format.GridEventsProviderClass = typeof(RecordingGridEvents).FullName;
                 RecordingGridEvents.Rows.Clear();
                 doubleClick();
                 Assert.Equal(5L, ((System.Data.DataRowView)Assert.Single(RecordingGridEvents.Rows))["ProjektId"]);
