@@ -105,6 +105,14 @@ namespace Gardatra.DataView.Tests
                 formats.EditValue = Ui.Field<RepositoryItemComboBox>(header, "repositoryCBChart").Items.Cast<ChartFileDescriptor>().First(d => d.Caption == "Untitled");
                 Assert.IsType<SideBySideBarSeriesView>(Chart(pane).Series[0].View);
                 Assert.False(File.Exists(user + "Default.txt"));
+
+                File.Copy(user + "Torte.chart", system + "Kreis.chart");
+                Ui.OpenStatistic(pane, "Offene Belege");
+                Ui.OpenStatistic(pane, "Umsatz je Monat");
+                formats.EditValue = Ui.Field<RepositoryItemComboBox>(header, "repositoryCBChart").Items.Cast<ChartFileDescriptor>().First(d => d.Caption == "Kreis");
+                pane = host.ShowStatistic("Monat");
+                Assert.Equal("System: Kreis", Ui.Field<BarEditItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "cbChartItems").EditValue.ToString());
+                Assert.IsType<Pie3DSeriesView>(Chart(pane).Series[0].View);
             }
         }
 

@@ -132,9 +132,9 @@ namespace Gardatra.DataView.ChartView
         // The caption in Default.txt must match an existing "<caption>.chart" file and a listed
         // descriptor's Caption; otherwise this yields null.
         string file = Path.Combine(useSystem ? SystemDirectory : UserDirectory, defaultFormat + ".chart");
-        if (File.Exists(file))
+        if (File.Exists(file) || File.Exists(Path.Combine(SystemDirectory, defaultFormat + ".chart")))
         {
-          var formats = useSystem ? GetSystemFormats() : GetUserFormats();
+          var formats = useSystem ? GetSystemFormats() : GetUserFormats().Concat(GetSystemFormats());
           foreach (ChartFileDescriptor desc in formats)
           {
             if (defaultFormat == desc.Caption)
