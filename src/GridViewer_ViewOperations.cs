@@ -410,6 +410,7 @@ namespace Gardatra.DataView
         {
             if (string.IsNullOrEmpty(_SystemSettingsFileName))
             {
+                _LastLayoutFileName = _LastSubLayoutFileName = string.Empty;
                 _Receiver.FillTableWasCalled = false;
                 OnBindData();
             }

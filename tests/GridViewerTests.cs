@@ -238,6 +238,27 @@ namespace Gardatra.DataView.Tests
                 Assert.False(error());
             }
         }
+
+        [Fact]
+        public void ResetWithoutASystemLayoutShowsTheGridAsTheItemDefinesIt()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.AddDemoCategory();
+                DataPane pane = Show(host, new Item { Name = "Belege", Caption = "Belege", SqlSelect = "SELECT Belegnr, Umsatz FROM BELEG ORDER BY Belegnr" });
+                GridView view = View(pane);
+                view.Columns["Umsatz"].Visible = false;
+                view.Columns["Belegnr"].SortOrder = ColumnSortOrder.Descending;
+                view.ActiveFilterString = "[Belegnr] <> 'B1'";
+                Ui.OpenStatistic(pane, "Offene Belege");
+                Ui.OpenStatistic(pane, "Belege");
+                Assert.Equal(new[] { "B4", "B3", "B2" }, Column(view, "Belegnr"));
+
+                Ui.Field<DevExpress.XtraBars.BarButtonItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "btnReset").PerformClick();
+                Assert.Equal(new[] { "Belegnr", "Umsatz" }, view.VisibleColumns.Select(c => c.Caption));
+                Assert.Equal(new[] { "B1", "B2", "B3", "B4" }, Column(view, "Belegnr"));
+            }
+        }
     }
 
     /// <summary>

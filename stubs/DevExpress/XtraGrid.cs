@@ -410,10 +410,14 @@ namespace DevExpress.XtraGrid.Columns
             _View.VisibleOrder.Add(column);
         }
 
+        /// <summary>
+        /// The view's filter goes with the columns, as their sorting and grouping do.
+        /// </summary>
         public new void Clear()
         {
             base.Clear();
             _View.VisibleOrder.Clear();
+            _View.ActiveFilterString = string.Empty;
         }
     }
 }
