@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
@@ -249,18 +250,23 @@ namespace Gardatra.DataView
             if (!_WeightAverageFields.ContainsKey((GridView)sender))
                 return;
 
-            // The value is set only at the Finalize step of a total summary. Group summaries of
-            // weighted-average columns get no custom value.
-            if (e.IsTotalSummary && e.SummaryProcess == CustomSummaryProcess.Finalize)
+            // A group summary collects its rows' handles; at the Finalize step the weighted
+            // average runs over these rows, for a total summary over all rows.
+            if (!e.IsTotalSummary && e.SummaryProcess == CustomSummaryProcess.Start)
+                e.TotalValue = new List<int>();
+            else if (!e.IsTotalSummary && e.SummaryProcess == CustomSummaryProcess.Calculate)
+                ((List<int>)e.TotalValue).Add(e.RowHandle);
+
+            if (e.SummaryProcess == CustomSummaryProcess.Finalize)
             {
                 GridView View = sender as GridView;
                 try
                 {
                     foreach (WeightAverageItems W in _WeightAverageFields[View])
                     {
-                        if (e.Item == ((GridView)View).Columns[W.ValueField].SummaryItem)
+                        if (e.Item == ((GridView)View).Columns[W.ValueField].SummaryItem || (!e.IsTotalSummary && ((GridSummaryItem)e.Item).FieldName == W.ValueField))
                         {
-                            e.TotalValue = WeightAverageItems.GetWeightedAverage((GridView)View, W.WeightField, W.ValueField);
+                            e.TotalValue = WeightAverageItems.GetWeightedAverage((GridView)View, W.WeightField, W.ValueField, e.TotalValue as List<int>);
                         }
                     }
                 }

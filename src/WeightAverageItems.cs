@@ -1,6 +1,8 @@
 namespace Gardatra.DataView
 {
     using System;
+    using System.Collections.Generic;
+    using System.Linq;
     using DevExpress.XtraGrid.Columns;
     using DevExpress.XtraGrid.Views.Base;
     using DevExpress.XtraGrid.Views.Grid;
@@ -41,10 +43,10 @@ namespace Gardatra.DataView
         }
 
         /// <summary>
-        /// Returns sum(weight * value) / sum(weight) over the data rows, e.g. weights 2 and 3 with
-        /// values 10 and 20 give (20 + 60) / 5 = 16.
+        /// Returns sum(weight * value) / sum(weight) over the given data rows (all when null), e.g.
+        /// weights 2 and 3 with values 10 and 20 give (20 + 60) / 5 = 16.
         /// </summary>
-        internal static object GetWeightedAverage(GridView view, string weightField, string valueField)
+        internal static object GetWeightedAverage(GridView view, string weightField, string valueField, IEnumerable<int> rowHandles)
         {
             if (view == null)
             {
@@ -60,7 +62,7 @@ namespace Gardatra.DataView
             {
                 decimal num = 0M;
                 decimal num2 = 0M;
-                for (int i = 0; i < view.DataRowCount; i++)
+                foreach (int i in rowHandles ?? Enumerable.Range(0, view.DataRowCount))
                 {
                     // The new item row holds no committed data, so it is left out of both sums.
                     if (!view.IsNewItemRow(i))

@@ -228,13 +228,16 @@ namespace Gardatra.DataView.Tests
                     SubKey = "Belegnr",
                     SubKey1 = "Belegnr"
                 };
-                item.Format.ColumnFormats.Add(new ColumnFormat("Preis", ColumnFormat.FormatType.Numeric, "n2") { SummaryType = ColumnFormat.SumType.WeightedAverage, WeightFieldName = "Menge", SummaryFormat = "{0:n2}" });
+                item.Format.ColumnFormats.Add(new ColumnFormat("Preis", ColumnFormat.FormatType.Numeric, "n2") { SummaryType = ColumnFormat.SumType.WeightedAverage, WeightFieldName = "Menge", SummaryFormat = "{0:n2}", ShowInGroupAlso = true });
                 item.Format.ColumnFormats.Add(new ColumnFormat("Betrag", ColumnFormat.FormatType.Numeric, "n2") { SummaryType = ColumnFormat.SumType.WeightedAverage, WeightFieldName = "Menge", SummaryFormat = "{0:n2}" });
                 Func<bool> error = Ui.AnswerMessage(DialogResult.OK);
                 DataPane pane = Show(host, item);
 
                 Assert.Equal("55.56", View(pane).GetTotalSummaryText(View(pane).Columns["Preis"]));
                 Assert.Equal("100.00", View(pane, "gridView2").GetTotalSummaryText(View(pane, "gridView2").Columns["Betrag"]));
+                View(pane).Columns["Belegnr"].GroupIndex = 0;
+                DataGridView rows = Ui.Field<GridControl>(pane.CurrentController, "gridControl1").Grid;
+                Assert.Equal(new[] { "Belegnr: B2 (33.33)", "Belegnr: B3 (100.00)" }, new[] { rows[0, 0].Value, rows[0, 3].Value });
                 Assert.False(error());
             }
         }
