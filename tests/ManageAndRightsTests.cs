@@ -108,6 +108,7 @@ namespace Gardatra.DataView.Tests
                 documents.AddField(21, "Umsatz", "Umsatz");
                 documents.AddFilter("Große Belege", "{Umsatz} >= 300");
                 host.AddItem("Demo", "Service", "Gefiltert.xml", new Item { Name = "Gefiltert", Caption = "Gefiltert", SqlSelect = "SELECT Belegnr FROM BELEG WHERE <FILTER:BELEG> ORDER BY Belegnr" });
+                host.AddItem("Demo", "Service", "Adressen.xml", new Item { Name = "Adressen", Caption = "Adressen", SqlSelect = "SELECT ID FROM ADDRESSES WHERE <FILTER:ADDRESSES>" });
                 DataPane pane = host.ShowPane(Demo, 1);
                 Header.ucHeader header = Ui.Field<Header.ucHeader>(pane, "ucHeader1");
                 BarEditItem filter = Ui.Field<BarEditItem>(header, "barItemFilter");
@@ -125,6 +126,10 @@ namespace Gardatra.DataView.Tests
                 Assert.Equal(new[] { "B3", "B4" }, documentsShown());
                 filter.EditValue = filters.Items[0];
                 Assert.Equal(new[] { "B1", "B2", "B3", "B4" }, documentsShown());
+                filter.EditValue = filters.Items[1];
+                Ui.OpenStatistic(pane, "Adressen");
+                Assert.Equal(3, grid.DataRowCount);
+                Assert.Equal(string.Empty, filter.EditValue);
 
                 Ui.OpenStatistic(pane, "Offene Belege");
                 Assert.Equal(BarItemVisibility.Never, filter.Visibility);

@@ -183,6 +183,7 @@ namespace Gardatra.DataView.Header
                 // The empty first entry stands for no filter. GetFilter turns any value that is
                 // not a FilterItem into an empty filter expression.
                 reposComboFilter.Items.Add(string.Empty);
+                barItemFilter.EditValue = string.Empty;
 
                 if( (headerInfo & HeaderInfo.Filter) == 0 )
                 {
