@@ -54,10 +54,15 @@ namespace Gardatra.DataView.Tests
                     header = headerFooter.Header.Content.ToArray();
                     pages = preview.PrintingSystem.Pages.Count;
                     headerFooter.Footer.Content[0] = "Kunde: " + headerFooter.Footer.Content[0];
-                    preview.PrintingSystem.PageSettings.Landscape = true;
                     f.Close();
                 });
 
+                Ui.Field<BarButtonItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "btnPrint").PerformClick();
+                Ui.OnDialog("PrintPreviewRibbonFormEx", f =>
+                {
+                    ((PrintPreviewRibbonFormEx)f).PrintingSystem.PageSettings.Landscape = true;
+                    f.Close();
+                });
                 Ui.Field<BarButtonItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "btnPrint").PerformClick();
 
                 Assert.Equal(new[] { "Umsätze", "Müller GmbH" + Environment.NewLine + "Berlin", "Jahr 2026 01/01/2026-12/31/2026" }, header);

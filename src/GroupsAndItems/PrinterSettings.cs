@@ -143,7 +143,7 @@ namespace Gardatra.DataView.GroupsAndItems
             TimeSpanSettings timespan2)
         {
             // Flags are cleared first; the read-back after the dialog sets them again through the
-            // header and footer setters only if the user changed something.
+            // setters only if the user changed something.
             this._HasChanged = false;
             this._Header._HasChanged = false;
             this._Footer._HasChanged = false;
@@ -252,13 +252,11 @@ namespace Gardatra.DataView.GroupsAndItems
             }
             _Header.SetFont(phf2.Header.Font);
             _Header.LineAlignment = phf2.Header.LineAlignment;
-            // Direct field writes bypass the setters, so margin and orientation edits made in the
-            // dialog do not mark the settings as changed.
-            _BottomMargin = printingSystem1.PageSettings.BottomMargin;
-            _TopMargin = printingSystem1.PageSettings.TopMargin;
-            _RightMargin = printingSystem1.PageSettings.RightMargin;
-            _LeftMargin = printingSystem1.PageSettings.LeftMargin;
-            _Landscape = printingSystem1.PageSettings.Landscape;
+            BottomMargin = printingSystem1.PageSettings.BottomMargin;
+            TopMargin = printingSystem1.PageSettings.TopMargin;
+            RightMargin = printingSystem1.PageSettings.RightMargin;
+            LeftMargin = printingSystem1.PageSettings.LeftMargin;
+            Landscape = printingSystem1.PageSettings.Landscape;
             _PaperKind = printingSystem1.PageSettings.PaperKind;
         }
 
