@@ -1498,7 +1498,9 @@ namespace Gardatra.DataView
             {
                 var item = navBarControl1.SelectedLink.Item.Tag as Item;
                 var settingsPath = item.GetUserCategoryDir(true);
+                var fileName = item._FileName;
                 item.Save(settingsPath + STR_SelectedItemxml);
+                item._FileName = fileName;
             }
 
             if (_SingleRecord != null)

@@ -37,11 +37,16 @@ namespace Gardatra.DataView.Tests
                 Assert.False(Ui.Field<Header.ucHeader>(pane, "ucHeader1").Visible);
 
                 navBar.Groups.First(g => g.Caption == "Service").Expanded = false;
-                navBar.SelectedLink = navBar.Groups.First(g => g.Caption == "Verkauf").ItemLinks.First(l => l.Caption == "Umsätze");
+                Ui.OpenStatistic(pane, "Umsätze");
+                Ui.Field<UcTimeSpan>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "ucTimeSpanSelect").DateSpanSettings.Year = 2025;
+                // As the shell closes: the window's Closing, then WillUnload.
+                pane.ParentForm.FormClosing += (s, e) => pane.WillUnload();
                 pane.ParentForm.Close();
 
-                Assert.Equal("Umsatz", Item.Load(host.UserDirectory + "DEMO/Navpane/Demo/SelectedItem.xml").Name);
                 Assert.True(File.Exists(host.UserDirectory + "DEMO/Navpane/Demo/Service/Collapsed.txt"));
+                DataPane again = host.ShowPane(Demo, 1);
+                Assert.Equal("Umsatz", again.CurrentItem.Name);
+                Assert.Equal(2025, Ui.Field<UcTimeSpan>(Ui.Field<Header.ucHeader>(again, "ucHeader1"), "ucTimeSpanSelect").DateSpanSettings.Year);
             }
         }
 
