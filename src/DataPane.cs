@@ -725,6 +725,7 @@ namespace Gardatra.DataView
             this.splitContainerControl1.PanelVisibility = DevExpress.XtraEditors.SplitPanelVisibility.Both;
             
             Item itemToSelect = null;
+            _LinkFound = false;
 
             if (_CategoryDirName == "$DMS$")
             {
@@ -1558,7 +1559,12 @@ namespace Gardatra.DataView
             }
             else if (sender == this.btnCreateView)
             {
-                this.CreateCurrentCategory();
+                _CurrentItem = null;
+                if (this.CreateCurrentCategory() && _CurrentItem != null)
+                {
+                    OnControllerChange(_CurrentItem);
+                    this.OnLayoutChanged();
+                }
             }
             else if (sender == btnStatisticOptions)
             {
@@ -1863,7 +1869,12 @@ namespace Gardatra.DataView
                         {
                             string statFile = itemToDelete.GetFullFileName();
                             File.Delete(statFile);
-                            this.CreateCurrentCategory();
+                            _CurrentItem = null;
+                            if (this.CreateCurrentCategory() && _CurrentItem != null)
+                            {
+                                OnControllerChange(_CurrentItem);
+                                this.OnLayoutChanged();
+                            }
                         }
                         catch (Exception ex)
                         {

@@ -90,21 +90,27 @@ namespace Gardatra.DataView.Tests
             using (TestHost host = new TestHost())
             {
                 host.AddDemoCategory();
-                host.AddCategory("Leer", new GroupsAndItems.Category { Caption = "Leere Kategorie", DatabaseType = Category.ExternalDatabaseType.Erp });
-                DataPane pane = host.ShowPane("<DataPane/>", 1);
+                host.AddCategory("Kurz", new GroupsAndItems.Category { Caption = "Kurzübersicht", DatabaseType = Category.ExternalDatabaseType.Erp });
+                // Two group folders, one of them empty: the bar shows the one group.
+                host.AddGroup("Kurz", "Leer", "Leer");
+                host.AddGroup("Kurz", "Belege", "Belege");
+                host.AddItem("Kurz", "Belege", "Alle.xml", new Item { Name = "Alle", Caption = "Alle Belege", SqlSelect = "SELECT Belegnr FROM BELEG WHERE Kundennr = '<KDNR>'" });
+                DataPane pane = host.ShowStatistic("Monat");
                 ImageComboBoxEdit categories = Ui.Field<ImageComboBoxEdit>(pane, "cbCategories");
 
                 pane.EditMode = true;
 
                 Assert.True(Ui.Field<PanelControl>(pane, "panelConfig").Visible);
-                Assert.Equal(new[] { "Demo", "Leere Kategorie", "Neues Format", "Statistik" }, categories.Properties.Items.Cast<ImageComboBoxItem>().Select(i => i.Description).OrderBy(d => d));
-                categories.SelectedItem = categories.Properties.Items.Cast<ImageComboBoxItem>().First(i => (string)i.Value == "Demo");
+                Assert.Equal(new[] { "Demo", "Kurzübersicht", "Neues Format", "Statistik" }, categories.Properties.Items.Cast<ImageComboBoxItem>().Select(i => i.Description).OrderBy(d => d));
+                categories.SelectedItem = categories.Properties.Items.Cast<ImageComboBoxItem>().First(i => (string)i.Value == "Kurz");
                 Assert.True(pane.ConfigModified);
                 pane.EditMode = false;
                 Ui.Field<SimpleButton>(pane, "btnCreateView").PerformClick();
 
-                Assert.Equal("Demo", pane.CategoryDirName);
-                Assert.Equal(4, Ui.Field<NavBarControl>(pane, "navBarControl1").Items.Count);
+                Assert.Equal("Kurz", pane.CategoryDirName);
+                Assert.Equal("Alle", pane.CurrentItem.Name);
+                Assert.True(((Control)pane.CurrentController).Visible);
+                Assert.Equal(3, Ui.Field<GridView>(pane.CurrentController, "gridView1").DataRowCount);
             }
         }
 

@@ -222,6 +222,7 @@ namespace Gardatra.DataView.Tests
                 Assert.True(asked());
                 Assert.False(File.Exists(host.NavPane + "CRM/Kontakte/Neu.xml"));
                 Assert.Equal(new[] { "Adressen je Ort", "Kontakte (geändert)" }, Links(pane));
+                Assert.Equal(Ui.Field<NavBarControl>(pane, "navBarControl1").SelectedLink.Caption, Ui.Field<Item>(pane.CurrentController, "_Item").Caption);
                 menu.Dispose();
             }
         }
