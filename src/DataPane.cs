@@ -251,6 +251,11 @@ namespace Gardatra.DataView
                 ucHeader1.CustomButtonPressed -= ucHeader1_CustomButtonPressed;
                 ucHeader1.CustomButtonPressed += ucHeader1_CustomButtonPressed;
             }
+            else
+            {
+                ucHeader1.AddAdditionalMenus(new List<Gardatra.Common.DocumentManagement.MenuItem>());
+                gridViewer1.ShowPreview(false);
+            }
             _CurrentController.LoadLayout(_CurrentItem, _CurrentConnectionManager, _CurrentKey, currentFilter);
             _CurrentController.Show(true);
         }

@@ -9,6 +9,7 @@ namespace Gardatra.DataView.Tests
     using APSettingsManagerModuleLib;
     using DevExpress.XtraBars;
     using DevExpress.XtraEditors;
+    using DevExpress.XtraEditors.Controls;
     using DevExpress.XtraGrid;
     using DevExpress.XtraGrid.Menu;
     using DevExpress.XtraGrid.Views.Grid;
@@ -171,6 +172,15 @@ namespace Gardatra.DataView.Tests
                 Assert.Equal(SplitPanelVisibility.Panel1, split.PanelVisibility);
                 Ui.Field<BarCheckItem>(Header(pane), "btnPreview").PerformClick();
                 Assert.Equal(400, split.Panel1.Width);
+
+                host.AddDemoCategory();
+                pane.EditMode = true;
+                ImageComboBoxEdit categories = Ui.Field<ImageComboBoxEdit>(pane, "cbCategories");
+                categories.SelectedItem = categories.Properties.Items.Cast<ImageComboBoxItem>().First(i => (string)i.Value == "Demo");
+                pane.EditMode = false;
+                Ui.Field<SimpleButton>(pane, "btnCreateView").PerformClick();
+                Assert.Equal(SplitPanelVisibility.Panel1, split.PanelVisibility);
+                Assert.Equal(Ui.Field<int>(Header(pane), "_ButtonCount"), Ui.Field<BarManager>(Header(pane), "barManager1").Items.Count);
             }
         }
 

@@ -509,6 +509,15 @@ namespace DevExpress.XtraEditors
             }
         }
 
+        /// <summary>
+        /// Panels laid out while the container was hidden are laid out again when it is shown.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            PerformLayout();
+        }
+
         protected override void OnLayout(LayoutEventArgs e)
         {
             Rectangle area = ClientRectangle;
