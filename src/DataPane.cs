@@ -978,7 +978,7 @@ namespace Gardatra.DataView
         {
             var newItems = new List<Item>();
             string[] names = Directory.GetFiles(dirName, "*.xml");
-            var readFromWawi =
+            var readFromWawi = !ignorePermissions &&
                      (_CategoryDBType == Category.ExternalDatabaseType.gardatraDb || _CategoryDBType == Category.ExternalDatabaseType.OleDb)
                   && _CurrentConnectionManager.ConectionType == ConnectionManager.ConnectionType.SqlServer && !IsCRMVersion();
             foreach (string name in names)

@@ -137,8 +137,11 @@ namespace Gardatra.DataView.Tests
             using (TestHost host = new TestHost())
             {
                 host.AddDemoCategory();
-                DataPane pane = host.ShowPane(Demo, 1);
+                AddCrmCategory(host);
+                DataPane pane = host.ShowPane(Crm, 1);
                 pane.EditMode = true;
+                ImageComboBoxEdit categories = Ui.Field<ImageComboBoxEdit>(pane, "cbCategories");
+                categories.SelectedItem = categories.Properties.Items.Cast<ImageComboBoxItem>().First(i => (string)i.Value == "Demo");
                 Ui.OnDialog("DlgStatisticOptions", dialog =>
                 {
                     foreach (CheckedListBoxItem statistic in Ui.Field<CheckedListBoxControl>(dialog, "checkStatistics").Items)
