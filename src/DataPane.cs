@@ -251,6 +251,11 @@ namespace Gardatra.DataView
                 ucHeader1.CustomButtonPressed -= ucHeader1_CustomButtonPressed;
                 ucHeader1.CustomButtonPressed += ucHeader1_CustomButtonPressed;
             }
+            else
+            {
+                ucHeader1.AddAdditionalMenus(new List<Gardatra.Common.DocumentManagement.MenuItem>());
+                gridViewer1.ShowPreview(false);
+            }
             _CurrentController.LoadLayout(_CurrentItem, _CurrentConnectionManager, _CurrentKey, currentFilter);
             _CurrentController.Show(true);
         }
@@ -725,6 +730,7 @@ namespace Gardatra.DataView
             this.splitContainerControl1.PanelVisibility = DevExpress.XtraEditors.SplitPanelVisibility.Both;
             
             Item itemToSelect = null;
+            _LinkFound = false;
 
             if (_CategoryDirName == "$DMS$")
             {
@@ -972,7 +978,7 @@ namespace Gardatra.DataView
         {
             var newItems = new List<Item>();
             string[] names = Directory.GetFiles(dirName, "*.xml");
-            var readFromWawi =
+            var readFromWawi = !ignorePermissions &&
                      (_CategoryDBType == Category.ExternalDatabaseType.gardatraDb || _CategoryDBType == Category.ExternalDatabaseType.OleDb)
                   && _CurrentConnectionManager.ConectionType == ConnectionManager.ConnectionType.SqlServer && !IsCRMVersion();
             foreach (string name in names)
@@ -1498,7 +1504,9 @@ namespace Gardatra.DataView
             {
                 var item = navBarControl1.SelectedLink.Item.Tag as Item;
                 var settingsPath = item.GetUserCategoryDir(true);
+                var fileName = item._FileName;
                 item.Save(settingsPath + STR_SelectedItemxml);
+                item._FileName = fileName;
             }
 
             if (_SingleRecord != null)
@@ -1556,7 +1564,12 @@ namespace Gardatra.DataView
             }
             else if (sender == this.btnCreateView)
             {
-                this.CreateCurrentCategory();
+                _CurrentItem = null;
+                if (this.CreateCurrentCategory() && _CurrentItem != null)
+                {
+                    OnControllerChange(_CurrentItem);
+                    this.OnLayoutChanged();
+                }
             }
             else if (sender == btnStatisticOptions)
             {
@@ -1861,7 +1874,12 @@ namespace Gardatra.DataView
                         {
                             string statFile = itemToDelete.GetFullFileName();
                             File.Delete(statFile);
-                            this.CreateCurrentCategory();
+                            _CurrentItem = null;
+                            if (this.CreateCurrentCategory() && _CurrentItem != null)
+                            {
+                                OnControllerChange(_CurrentItem);
+                                this.OnLayoutChanged();
+                            }
                         }
                         catch (Exception ex)
                         {

@@ -142,8 +142,11 @@ namespace Gardatra.DataView.Tests
             using (TestHost host = new TestHost())
             {
                 host.AddDemoCategory();
-                DataPane pane = host.ShowPane(Demo, 1);
+                AddCrmCategory(host);
+                DataPane pane = host.ShowPane(Crm, 1);
                 pane.EditMode = true;
+                ImageComboBoxEdit categories = Ui.Field<ImageComboBoxEdit>(pane, "cbCategories");
+                categories.SelectedItem = categories.Properties.Items.Cast<ImageComboBoxItem>().First(i => (string)i.Value == "Demo");
                 Ui.OnDialog("DlgStatisticOptions", dialog =>
                 {
                     foreach (CheckedListBoxItem statistic in Ui.Field<CheckedListBoxControl>(dialog, "checkStatistics").Items)
@@ -227,6 +230,7 @@ namespace Gardatra.DataView.Tests
                 Assert.True(asked());
                 Assert.False(File.Exists(host.NavPane + "CRM/Kontakte/Neu.xml"));
                 Assert.Equal(new[] { "Adressen je Ort", "Kontakte (geändert)" }, Links(pane));
+                Assert.Equal(Ui.Field<NavBarControl>(pane, "navBarControl1").SelectedLink.Caption, Ui.Field<Item>(pane.CurrentController, "_Item").Caption);
                 menu.Dispose();
             }
         }
