@@ -1517,6 +1517,19 @@ namespace Gardatra.DataView
         }
         #endregion
         
+        /// <summary>
+        /// Builds the category again and shows its selected statistic, as OnErpChanged does.
+        /// </summary>
+        private void RecreateCurrentCategory()
+        {
+            _CurrentItem = null;
+            if (this.CreateCurrentCategory() && _CurrentItem != null)
+            {
+                OnControllerChange(_CurrentItem);
+                this.OnLayoutChanged();
+            }
+        }
+
         #region ERP
         private void OnErpChanged(object sender, ChangedEventArgs e)
         {
@@ -1564,12 +1577,7 @@ namespace Gardatra.DataView
             }
             else if (sender == this.btnCreateView)
             {
-                _CurrentItem = null;
-                if (this.CreateCurrentCategory() && _CurrentItem != null)
-                {
-                    OnControllerChange(_CurrentItem);
-                    this.OnLayoutChanged();
-                }
+                this.RecreateCurrentCategory();
             }
             else if (sender == btnStatisticOptions)
             {
@@ -1874,12 +1882,7 @@ namespace Gardatra.DataView
                         {
                             string statFile = itemToDelete.GetFullFileName();
                             File.Delete(statFile);
-                            _CurrentItem = null;
-                            if (this.CreateCurrentCategory() && _CurrentItem != null)
-                            {
-                                OnControllerChange(_CurrentItem);
-                                this.OnLayoutChanged();
-                            }
+                            this.RecreateCurrentCategory();
                         }
                         catch (Exception ex)
                         {

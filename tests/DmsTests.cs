@@ -180,6 +180,7 @@ namespace Gardatra.DataView.Tests
                 pane.EditMode = false;
                 Ui.Field<SimpleButton>(pane, "btnCreateView").PerformClick();
                 Assert.Equal(SplitPanelVisibility.Panel1, split.PanelVisibility);
+                Assert.False(Ui.Field<BarCheckItem>(Header(pane), "btnPreview").Checked);
                 Assert.Equal(Ui.Field<int>(Header(pane), "_ButtonCount"), Ui.Field<BarManager>(Header(pane), "barManager1").Items.Count);
             }
         }

@@ -153,10 +153,7 @@ namespace Gardatra.DataView.Header
                 btnAddQuery.Visibility = (headerInfo & HeaderInfo.AddToQuery)  == 0 ? DevExpress.XtraBars.BarItemVisibility.Never : DevExpress.XtraBars.BarItemVisibility.Always;
                 btnPreview.Visibility = (headerInfo & HeaderInfo.DocumentPreview) == 0 ? DevExpress.XtraBars.BarItemVisibility.Never : DevExpress.XtraBars.BarItemVisibility.Always;
                 // Preview starts checked only when the button itself is visible.
-                if( ((headerInfo & HeaderInfo.DocumentPreviewVisible) == HeaderInfo.DocumentPreviewVisible) &&  (btnPreview.Visibility == DevExpress.XtraBars.BarItemVisibility.Always) )
-                {
-                    btnPreview.Checked = true;
-                }
+                btnPreview.Checked = ((headerInfo & HeaderInfo.DocumentPreviewVisible) == HeaderInfo.DocumentPreviewVisible) &&  (btnPreview.Visibility == DevExpress.XtraBars.BarItemVisibility.Always);
 
                 // Removing before adding keeps a single subscription when ApplyHeaderSettings runs
                 // more than once for the same item.
