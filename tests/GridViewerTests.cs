@@ -63,6 +63,12 @@ namespace Gardatra.DataView.Tests
                 pane.CurrentController.ReloadData();
                 Assert.Equal(groupSummaries, view.GroupSummary.Count);
 
+                DataGridViewColumnCollection columns = view.GridControl.Grid.Columns;
+                columns[0].Width = columns[1].Width / 2;
+                Ui.OpenStatistic(pane, "Offene Belege");
+                Ui.OpenStatistic(pane, "Formatiert");
+                Assert.InRange(columns[1].Width - 2 * columns[0].Width, -3, 3);
+
                 view.Columns["Datum"].Visible = false;
                 Ui.OpenStatistic(pane, "Offene Belege");
                 Ui.OpenStatistic(pane, "Formatiert");

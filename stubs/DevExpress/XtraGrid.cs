@@ -1111,6 +1111,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 gridColumn.Name = column.FieldName;
                 gridColumn.HeaderText = column.Caption;
                 gridColumn.Width = Math.Max(column.Width, 10);
+                gridColumn.FillWeight = gridColumn.Width; // filling the width, a column keeps its share
                 gridColumn.Tag = column;
                 gridColumn.SortMode = DataGridViewColumnSortMode.Programmatic;
                 gridColumn.HeaderCell.SortGlyphDirection = column.SortOrder == ColumnSortOrder.Ascending ? SortOrder.Ascending : column.SortOrder == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.None;
