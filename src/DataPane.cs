@@ -48,6 +48,7 @@ namespace Gardatra.DataView
         private Dictionary<string, List<string>> _SelectedStatisticItems = new Dictionary<string, List<string>>();
         private bool _ShowOnlySelectedStatistics;
         private GroupsAndItems.Item _ItemBefore;
+        private bool _DmsPreviewHidden;
         #endregion
 
         #region Properties 
@@ -232,6 +233,23 @@ namespace Gardatra.DataView
 
             ucHeader1.Visible = true;
 
+            // Outside $DMS$ the DMS buttons go before the header builds its print layout entries,
+            // and a shown document preview is hidden until the pane is back in $DMS$.
+            if (_CategoryDirName != "$DMS$")
+            {
+                bool previewShown;
+                int previewSize;
+                ucHeader1.AddAdditionalMenus(new List<Gardatra.Common.DocumentManagement.MenuItem>());
+                gridViewer1.GetPreviewUserSettings(out previewShown, out previewSize);
+                _DmsPreviewHidden |= previewShown;
+                gridViewer1.ShowPreview(false);
+            }
+            else if (_DmsPreviewHidden)
+            {
+                _DmsPreviewHidden = false;
+                gridViewer1.ShowPreview(true);
+            }
+
             if (_CategoryDirName == "$DMS$" && GardatraMain.ApplicationType != APApplicationType.None)
             {
                 settings |= HeaderInfo.DocumentPreview;
@@ -250,11 +268,6 @@ namespace Gardatra.DataView
                 ucHeader1.AddAdditionalMenus(Gardatra.DataView.Helper.DmsHelper.GetMenuItems());
                 ucHeader1.CustomButtonPressed -= ucHeader1_CustomButtonPressed;
                 ucHeader1.CustomButtonPressed += ucHeader1_CustomButtonPressed;
-            }
-            else
-            {
-                ucHeader1.AddAdditionalMenus(new List<Gardatra.Common.DocumentManagement.MenuItem>());
-                gridViewer1.ShowPreview(false);
             }
             _CurrentController.LoadLayout(_CurrentItem, _CurrentConnectionManager, _CurrentKey, currentFilter);
             _CurrentController.Show(true);

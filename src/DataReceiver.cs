@@ -280,6 +280,10 @@ namespace Gardatra.DataView
             _ConnManager = con;
             _ExternalParseSQLEventHandler = null;
             _Sql = sql;
+            // An item without SQL (a DMS search) keeps no placeholder of the item shown before.
+            _KeyChangeEventNeeded = _PeriodSupported = _RelationPeriodSupported = false;
+            SupportScope = false;
+            FilterTableName = null;
             if (String.IsNullOrEmpty(sql))
             {
                 if (check)
@@ -353,7 +357,6 @@ namespace Gardatra.DataView
                 QueryTableSupported = false;
             }
 
-            FilterTableName = null;
             int startFilter = _Sql.IndexOf("<FILTER:");
             if (startFilter != -1)
             {

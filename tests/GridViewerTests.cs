@@ -133,6 +133,20 @@ namespace Gardatra.DataView.Tests
                 documents.ActiveFilterString = "[Belegnr] = 'B2'";
                 Assert.Equal(0, documents.FocusedRowHandle);
                 Assert.Equal(new[] { "Tisch", "Stuhl" }, Column(View(pane, "gridView2"), "Artikel"));
+
+                // "Zurücksetzen" to the system layout keeps the focused document where it is still
+                // shown; a filter that hides it then moves the focus and the positions.
+                documents.Columns["Umsatz"].SortOrder = ColumnSortOrder.Descending;
+                documents.ActiveFilterString = "[Umsatz] > 100";
+                documents.SaveLayoutToXml(host.NavPane + "Demo/Umsatz.xml.Layout");
+                Ui.OpenStatistic(pane, "Offene Belege");
+                Ui.OpenStatistic(pane, "Umsätze");
+                documents.ActiveFilterString = "[Belegnr] = 'B2'";
+                Ui.Field<DevExpress.XtraBars.BarButtonItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "btnReset").PerformClick();
+                Assert.Equal(new[] { "B3", "B2" }, Column(documents, "Belegnr"));
+                Assert.Equal("B2", documents.GetRowCellValue(documents.FocusedRowHandle, "Belegnr"));
+                documents.ActiveFilterString = "[Belegnr] = 'B3'";
+                Assert.Equal(new[] { "Lampe" }, Column(View(pane, "gridView2"), "Artikel"));
             }
         }
 

@@ -107,6 +107,9 @@ namespace Gardatra.DataView.Tests
                 open()[1].PerformClick();
                 Assert.Equal(new[] { "Column=Belegnr|Belegnr", "Column=Datum|Datum", "Column=Umsatz|Umsatz" }, File.ReadAllLines(layout).Where(l => l.StartsWith("Column")));
                 Assert.Equal(layout, File.ReadAllLines(host.UserDirectory + "DEMO/Navpane/Demo/Verkauf/Umsatz/DefaultLayout.txt")[0]);
+                // Shown again, the statistic offers its layouts.
+                Ui.OpenStatistic(pane, "Offene Belege");
+                Ui.OpenStatistic(pane, "Umsätze");
                 Assert.Equal(new[] { "Liste drucken", "Liste", "Neues Drucklayout...", "Drucklayout löschen" }, open().Select(i => i.Text));
                 Assert.True(open()[1].Checked);
 

@@ -45,6 +45,7 @@ namespace Gardatra.DataView.Header
         private List<DevExpress.XtraBars.BarItem> _ReportsItems = new List<DevExpress.XtraBars.BarItem>();
         private int _ButtonCount = 0;
         private Item _CurrentItem = null;
+        private string _FilterTableName = null;
         private bool _IsLoading = false;
         private ChartView.ChartFileDescriptor _LastDescriptor = null;
 
@@ -176,6 +177,10 @@ namespace Gardatra.DataView.Header
                 // refilling the combo does not report a filter change. It is only re-attached when
                 // the table definition was found.
                 barItemFilter.EditValueChanged -= new EventHandler(this.barItemFilter_EditValueChanged);
+                // A list of the same table stands on the filter chosen before, another on the
+                // empty entry.
+                string chosenFilter = filterTableName == _FilterTableName ? Convert.ToString(barItemFilter.EditValue) : string.Empty;
+                _FilterTableName = filterTableName;
 		        reposComboFilter.Items.Clear();
                 // The empty first entry stands for no filter. GetFilter turns any value that is
                 // not a FilterItem into an empty filter expression.
@@ -219,6 +224,10 @@ namespace Gardatra.DataView.Header
                         foreach( APDatabaseLib.IAPFilter filter in filters)
                         {
                             reposComboFilter.Items.Add (new FilterItem(filter));
+                            if (filter.Name == chosenFilter)
+                            {
+                                barItemFilter.EditValue = reposComboFilter.Items[reposComboFilter.Items.Count - 1];
+                            }
                         }
                         barItemFilter.EditValueChanged += new EventHandler(this.barItemFilter_EditValueChanged); 
                     }

@@ -703,6 +703,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             {
                 column.Property = properties.Find(column.FieldName, false);
             }
+            // New rows: no row of the old source keeps the focus, the first shown row takes it below.
+            _DataRows = new List<object>();
             RefreshData();
             SetFocusedRow(_Display.Count > 0 ? _Display[0].Handle : GridControl.InvalidRowHandle);
         }
@@ -759,7 +761,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             }
             _DataRows = (sorted ?? rows).ToList();
             BuildRows();
-            int handle = focused == null ? _FocusedRowHandle : _DataRows.IndexOf(focused);
+            // The focused data row keeps the focus where it is still shown (a filtered view holds
+            // other row views of the same rows), else the first shown row takes it.
+            DataRowView focusedView = focused as DataRowView;
+            int handle = focused == null ? _FocusedRowHandle : _DataRows.FindIndex(r => r == focused || (focusedView != null && r is DataRowView && ((DataRowView)r).Row == focusedView.Row));
             if (focused != null && handle >= 0)
             {
                 _FocusedRowHandle = handle;
@@ -767,7 +772,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             RefreshDisplay();
             if (focused != null && handle < 0)
             {
-                SetFocusedRow(_Display.Count > 0 ? _Display[0].Handle : GridControl.InvalidRowHandle);
+                int previous = _FocusedRowHandle;
+                _FocusedRowHandle = _Display.Count > 0 ? _Display[0].Handle : GridControl.InvalidRowHandle;
+                SyncSelection();
+                FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(previous, _FocusedRowHandle));
             }
         }
 

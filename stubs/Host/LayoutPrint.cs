@@ -83,12 +83,20 @@ namespace Gardatra.LayoutPrint
                 "Title=[Title]",
                 "Landscape=" + parameters.Landscape,
                 string.Format("Margins={0},{1},{2},{3}", parameters.Margins.Left, parameters.Margins.Right, parameters.Margins.Top, parameters.Margins.Bottom),
-                "Header=" + string.Join("|", parameters.Header.LeftText, parameters.Header.MiddleText, parameters.Header.RightText),
-                "Footer=" + string.Join("|", parameters.Footer.LeftText, parameters.Footer.MiddleText, parameters.Footer.RightText)
+                "Header=" + OneLine(parameters.Header),
+                "Footer=" + OneLine(parameters.Footer)
             };
             lines.AddRange(view.VisibleColumns.Select(c => "Column=" + c.FieldName + "|" + c.Caption));
             File.WriteAllLines(fileName, lines);
             return true;
+        }
+
+        /// <summary>
+        /// The three texts on one line of the file; a line break is kept as {LF}, which the preview fills.
+        /// </summary>
+        private static string OneLine(HeaderFooterParameters texts)
+        {
+            return string.Join("|", texts.LeftText, texts.MiddleText, texts.RightText).Replace("\r\n", "{LF}").Replace("\n", "{LF}");
         }
     }
 
@@ -132,6 +140,7 @@ namespace Gardatra.LayoutPrint
             Width = 320;
             Height = 260;
             StartPosition = FormStartPosition.CenterParent;
+            Layouts.Format += (s, e) => e.Value = Helper.GetLayoutName((string)e.ListItem);
             foreach (string directory in new[] { userDirectory, systemDirectory }.Where(Directory.Exists))
             {
                 Layouts.Items.AddRange(Directory.GetFiles(directory, "*.repx"));
@@ -148,7 +157,7 @@ namespace Gardatra.LayoutPrint
             Controls.Add(ok);
         }
 
-        public CheckedListBox Layouts { get; } = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true };
+        public CheckedListBox Layouts { get; } = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true, FormattingEnabled = true };
     }
 
     /// <summary>
