@@ -260,6 +260,8 @@ namespace Gardatra.DataView
         public HeaderInfo GetHeaderDisplaySettings(Item item, ConnectionManager connectionManager)
         {
             _ConManager = connectionManager;
+            // The header asks for the item's print layouts (HasPrintLayouts) before LoadLayout.
+            _Item = item;
             string _SqlSelect = "";
 
             // Only grid items that support permissions have their SQL rewritten by the permission

@@ -112,6 +112,7 @@ namespace Gardatra.DataView.Tests
                 Ui.OpenStatistic(pane, "Umsätze");
                 Assert.Equal(new[] { "Liste drucken", "Liste", "Neues Drucklayout...", "Drucklayout löschen" }, open().Select(i => i.Text));
                 Assert.True(open()[1].Checked);
+                Assert.True(open()[3].Enabled);
 
                 Ui.Field<GridView>(pane.CurrentController, "gridView1").ActiveFilterString = "[Belegnr] = 'B3'";
                 Ui.OnDialog("DlgDesignPreview", p =>
