@@ -394,6 +394,10 @@ namespace Gardatra.DataView
             if (_LoadLayoutRunning)
                 return;
 
+            SaveLayout();
+            _LastLayoutFileName = _Item.GetSettingsFileName(false);
+            _LastSubLayoutFileName = _Item.GetSubSettingsFileName(false);
+
             bool _Empty = (0 == gridView1.RowCount);
             string _NewResetFile = _Empty ? _Item.GetSettingsFileName(false) : string.Empty;
 

@@ -174,7 +174,12 @@ namespace Gardatra.DataView.Tests
                 period.DateSpanSettings.Year = 2025;
                 Assert.Equal(new[] { "B1" }, documents());
 
+                // A column hidden since the layout was last saved stays hidden after a period change.
+                Ui.OpenStatistic(pane, "Offene Belege");
+                Ui.OpenStatistic(pane, "Umsätze");
+                grid.Columns["Datum"].Visible = false;
                 period.DateSpanSettings.Year = 2026;
+                Assert.False(grid.Columns["Datum"].Visible);
                 host.Database.CurrentAddress.Fields["ID"] = 2;
                 host.Database.CurrentAddress.Fields["KUNDENNR"] = "10002";
                 pane.AdressID = 2;

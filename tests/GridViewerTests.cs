@@ -147,6 +147,12 @@ namespace Gardatra.DataView.Tests
                 Assert.Equal("B2", documents.GetRowCellValue(documents.FocusedRowHandle, "Belegnr"));
                 documents.ActiveFilterString = "[Belegnr] = 'B3'";
                 Assert.Equal(new[] { "Lampe" }, Column(View(pane, "gridView2"), "Artikel"));
+
+                // Rows shown again after an empty view: the first shown row takes the focus and its positions.
+                documents.ActiveFilterString = "[Umsatz] > 100000";
+                documents.ActiveFilterString = string.Empty;
+                Assert.Equal("B3", documents.GetRowCellValue(documents.FocusedRowHandle, "Belegnr"));
+                Assert.Equal(new[] { "Lampe" }, Column(View(pane, "gridView2"), "Artikel"));
             }
         }
 

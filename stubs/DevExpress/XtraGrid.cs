@@ -770,7 +770,8 @@ namespace DevExpress.XtraGrid.Views.Grid
                 _FocusedRowHandle = handle;
             }
             RefreshDisplay();
-            if (focused != null && handle < 0)
+            // Rows shown again after an empty view: the first shown row takes the focus, too.
+            if (handle < 0 && (focused != null || (_FocusedRowHandle == GridControl.InvalidRowHandle && _Display.Count > 0)))
             {
                 int previous = _FocusedRowHandle;
                 _FocusedRowHandle = _Display.Count > 0 ? _Display[0].Handle : GridControl.InvalidRowHandle;
@@ -1097,6 +1098,31 @@ namespace DevExpress.XtraGrid.Views.Grid
                 GridControl.Footer.Invalidate();
             };
             grid.Scroll += (s, e) => GridControl.Footer.Invalidate();
+            grid.SizeChanged += (s, e) =>
+            {
+                // Mono keeps its scroll offset when the grid grows: going to the first row and back
+                // shows the rows that now fit, and the scrollbar reaches those that do not.
+                DataGridViewCell current = grid.CurrentCell;
+                if (!_Syncing && current != null)
+                {
+                    _Syncing = true;
+                    grid.CurrentCell = grid.Rows[0].Cells[current.ColumnIndex];
+                    grid.CurrentCell = current;
+                    _Syncing = false;
+                }
+            };
+            grid.CellPainting += (s, e) =>
+            {
+                // A cell shows its text as it is: "&" is no mnemonic prefix.
+                if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && e.FormattedValue is string)
+                {
+                    e.Paint(e.ClipBounds, e.PaintParts & ~DataGridViewPaintParts.ContentForeground);
+                    Color color = (e.State & DataGridViewElementStates.Selected) != 0 ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor;
+                    Rectangle bounds = new Rectangle(e.CellBounds.X, e.CellBounds.Y, e.CellBounds.Width - 2, e.CellBounds.Height - 2);
+                    TextRenderer.DrawText(e.Graphics, (string)e.FormattedValue, e.CellStyle.Font, bounds, color, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter | TextFormatFlags.TextBoxControl | TextFormatFlags.NoPrefix);
+                    e.Handled = true;
+                }
+            };
         }
 
         /// <summary>

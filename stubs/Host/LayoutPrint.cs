@@ -165,8 +165,8 @@ namespace Gardatra.LayoutPrint
     /// </summary>
     public class DlgDesignPreview : Form
     {
-        private readonly Label _Header = new Label { Dock = DockStyle.Top, Height = 40 };
-        private readonly Label _Footer = new Label { Dock = DockStyle.Bottom, Height = 40 };
+        private readonly Label _Header = new Label { Dock = DockStyle.Top, AutoSize = true };
+        private readonly Label _Footer = new Label { Dock = DockStyle.Bottom, AutoSize = true };
 
         public DlgDesignPreview()
         {
