@@ -77,11 +77,20 @@ namespace Gardatra.DataView.Helper.Statistic
                     // Entries that are not Items, or are not fully checked, are left out.
                     if (statistic != null && item.CheckState == System.Windows.Forms.CheckState.Checked)
                     {
-                        SelectedStatistics.Add(statistic.GetFullFileName().Substring(statistic.GetSystemCategoryDir().LastIndexOfAny(new[] { '\\', '/' }) + 1));
+                        SelectedStatistics.Add(GetCategoryFileName(statistic));
                     }
                 }
 
             }
+        }
+
+        /// <summary>
+        /// The statistic's file name from the category folder on ("Category\Group\Item.xml"), as
+        /// DataPane keeps it.
+        /// </summary>
+        private static string GetCategoryFileName(Item statistic)
+        {
+            return statistic.GetFullFileName().Substring(statistic.GetSystemCategoryDir().LastIndexOfAny(new[] { '\\', '/' }) + 1);
         }
 
         private void OnLoad(object sender, EventArgs e)
@@ -90,9 +99,8 @@ namespace Gardatra.DataView.Helper.Statistic
 
             StatisticList.ForEach((Item statistic) =>
             {
-                // Matches on the file name from the category folder on ("Category\Group\Item.xml", as
-                // DataPane keeps it), ignoring case.
-                bool check = SelectedStatistics.Where(f => String.Compare(f, statistic.GetFullFileName().Substring(statistic.GetSystemCategoryDir().LastIndexOfAny(new[] { '\\', '/' }) + 1), true) == 0).Any();
+                // Matches on the file name from the category folder on, ignoring case.
+                bool check = SelectedStatistics.Where(f => String.Compare(f, GetCategoryFileName(statistic), true) == 0).Any();
                 // An empty selection means everything is checked when the dialog opens.
                 if (SelectedStatistics.Count == 0) check = true;
                 checkStatistics.Items.Add(statistic, check);
