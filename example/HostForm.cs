@@ -47,7 +47,7 @@ namespace Gardatra.DataView.Example
             ToolStripStatusLabel news = new ToolStripStatusLabel { Spring = true, TextAlign = System.Drawing.ContentAlignment.MiddleLeft };
             status.Items.Add(news);
             Timer watch = new Timer { Interval = 300 };
-            watch.Tick += (s, e) => news.Text = _Host.TakeNews() ?? news.Text;
+            watch.Tick += (s, e) => news.Text = _Host.TakeNews()?.Replace("&", "&&") ?? news.Text;
             watch.Start();
             Controls.Add(_Pane);
             Controls.Add(shell);

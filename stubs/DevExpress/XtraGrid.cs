@@ -1111,18 +1111,22 @@ namespace DevExpress.XtraGrid.Views.Grid
                     _Syncing = false;
                 }
             };
-            grid.CellPainting += (s, e) =>
+            grid.CellPainting += PaintTextCell;
+        }
+
+        /// <summary>
+        /// Paints a text cell with its text as it is: "&" is no mnemonic prefix.
+        /// </summary>
+        internal static void PaintTextCell(object sender, DataGridViewCellPaintingEventArgs e)
+        {
+            if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && e.FormattedValue is string)
             {
-                // A cell shows its text as it is: "&" is no mnemonic prefix.
-                if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && e.FormattedValue is string)
-                {
-                    e.Paint(e.ClipBounds, e.PaintParts & ~DataGridViewPaintParts.ContentForeground);
-                    Color color = (e.State & DataGridViewElementStates.Selected) != 0 ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor;
-                    Rectangle bounds = new Rectangle(e.CellBounds.X, e.CellBounds.Y, e.CellBounds.Width - 2, e.CellBounds.Height - 2);
-                    TextRenderer.DrawText(e.Graphics, (string)e.FormattedValue, e.CellStyle.Font, bounds, color, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter | TextFormatFlags.TextBoxControl | TextFormatFlags.NoPrefix);
-                    e.Handled = true;
-                }
-            };
+                e.Paint(e.ClipBounds, e.PaintParts & ~DataGridViewPaintParts.ContentForeground);
+                Color color = (e.State & DataGridViewElementStates.Selected) != 0 ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor;
+                Rectangle bounds = new Rectangle(e.CellBounds.X, e.CellBounds.Y, e.CellBounds.Width - 2, e.CellBounds.Height - 2);
+                TextRenderer.DrawText(e.Graphics, (string)e.FormattedValue, e.CellStyle.Font, bounds, color, TextFormatFlags.EndEllipsis | TextFormatFlags.VerticalCenter | TextFormatFlags.TextBoxControl | TextFormatFlags.NoPrefix);
+                e.Handled = true;
+            }
         }
 
         /// <summary>

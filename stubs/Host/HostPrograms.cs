@@ -119,7 +119,7 @@ namespace Gardatra.DmsUI.DocPreviewControl
     /// </summary>
     public class PreviewHandlerHost : UserControl
     {
-        private readonly Label _Title = new Label { Dock = DockStyle.Top, Height = 20 };
+        private readonly Label _Title = new Label { Dock = DockStyle.Top, Height = 20, UseMnemonic = false };
         private readonly TextBox _Text = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both };
         private string _StatusMessage;
 

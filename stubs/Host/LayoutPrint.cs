@@ -165,14 +165,15 @@ namespace Gardatra.LayoutPrint
     /// </summary>
     public class DlgDesignPreview : Form
     {
-        private readonly Label _Header = new Label { Dock = DockStyle.Top, AutoSize = true };
-        private readonly Label _Footer = new Label { Dock = DockStyle.Bottom, AutoSize = true };
+        private readonly Label _Header = new Label { Dock = DockStyle.Top, AutoSize = true, UseMnemonic = false };
+        private readonly Label _Footer = new Label { Dock = DockStyle.Bottom, AutoSize = true, UseMnemonic = false };
 
         public DlgDesignPreview()
         {
             Width = 700;
             Height = 500;
             StartPosition = FormStartPosition.CenterParent;
+            Rows.CellPainting += DevExpress.XtraGrid.Views.Grid.GridView.PaintTextCell;
             Controls.Add(Rows);
             Controls.Add(_Header);
             Controls.Add(_Footer);
