@@ -39,6 +39,7 @@ namespace Gardatra.DataView.Tests
                 category.Header.LeftText = "[Title]";
                 category.Header.MiddleText = "[Kunde]";
                 category.Header.RightText = "[Zeitraum] [ZeitStart]-[ZeitEnd]";
+                category.Footer.RightText = "[Druckdatum] [Druckzeitpunkt]";
                 Directory.CreateDirectory(host.NavPane + "Demo");
                 using (StreamWriter writer = new StreamWriter(host.NavPane + "Demo/PrinterSettings.xml"))
                 {
@@ -54,6 +55,7 @@ namespace Gardatra.DataView.Tests
                     header = headerFooter.Header.Content.ToArray();
                     pages = preview.PrintingSystem.Pages.Count;
                     headerFooter.Footer.Content[0] = "Kunde: " + headerFooter.Footer.Content[0];
+                    headerFooter.Footer.Content[2] += " Uhr";
                     f.Close();
                 });
 
@@ -64,13 +66,29 @@ namespace Gardatra.DataView.Tests
                     f.Close();
                 });
                 Ui.Field<BarButtonItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "btnPrint").PerformClick();
+                Ui.OnDialog("PrintPreviewRibbonFormEx", f =>
+                {
+                    ((PrintPreviewRibbonFormEx)f).PrintingSystem.PageSettings.PaperKind = System.Drawing.Printing.PaperKind.A4;
+                    f.Close();
+                });
+                Ui.Field<BarButtonItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "btnPrint").PerformClick();
+                host.Database.CurrentAddress.AddressText = string.Empty;
+                Ui.OnDialog("PrintPreviewRibbonFormEx", f =>
+                {
+                    ((PageHeaderFooter)((PrintPreviewRibbonFormEx)f).Link.PageHeaderFooter).Header.Content[1] = "Ohne Adresse";
+                    f.Close();
+                });
+                Ui.Field<BarButtonItem>(Ui.Field<Header.ucHeader>(pane, "ucHeader1"), "btnPrint").PerformClick();
 
                 Assert.Equal(new[] { "Umsätze", "Müller GmbH" + Environment.NewLine + "Berlin", "Jahr 2026 01/01/2026-12/31/2026" }, header);
                 Assert.Equal(1, pages);
                 PrinterSettings user = (PrinterSettings)new XmlSerializer(typeof(PrinterSettings)).Deserialize(new StringReader(File.ReadAllText(host.UserDirectory + "DEMO/Navpane/Demo/Verkauf/Umsatz.xml.printer")));
                 Assert.Equal("Kunde: [User Name]", user.Footer.LeftText);
+                Assert.Equal("[Druckdatum] [Druckzeitpunkt] Uhr", user.Footer.RightText);
                 Assert.Equal("[Zeitraum] [ZeitStart]-[ZeitEnd]", user.Header.RightText);
+                Assert.Equal("Ohne Adresse", user.Header.MiddleText);
                 Assert.True(user.Landscape);
+                Assert.Equal(System.Drawing.Printing.PaperKind.A4, user.PaperKind);
             }
         }
 

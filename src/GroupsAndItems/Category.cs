@@ -83,10 +83,11 @@ namespace Gardatra.DataView.GroupsAndItems
 
         protected internal static void Save(string fileName, Type type, Object objectToSave)
         {
+            TextWriter writer = null;
             try
             {
                 XmlSerializer ser = new XmlSerializer(type);
-                TextWriter writer = new StreamWriter(fileName);
+                writer = new StreamWriter(fileName);
                 ser.Serialize(writer, objectToSave);
                 writer.Flush();
                 writer.Close();
@@ -97,6 +98,8 @@ namespace Gardatra.DataView.GroupsAndItems
             }
             catch (Exception)
             {
+                if (writer != null)
+                    writer.Close();
                 throw;
             }
         }
@@ -123,6 +126,8 @@ namespace Gardatra.DataView.GroupsAndItems
             }
             catch (Exception ex)
             {
+                if (reader != null)
+                    reader.Close();
                 GardatraMain.Logger.Error("object Load(string fileName, System.Type type)", ex);
                 return null;
             }

@@ -35,6 +35,7 @@ namespace Gardatra.DataView.GroupsAndItems
         private DateTime _TimeEnd;
         private DateTime _TimeVglStart;
         private DateTime _TimeVglEnd;
+        private DateTime _PrintTime;
         private TimeSpanSettings _TimeSpan1;
         private TimeSpanSettings _TimeSpan2;
         
@@ -121,8 +122,20 @@ namespace Gardatra.DataView.GroupsAndItems
             }
         }
 
+        public PaperKind PaperKind
+        {
+            get { return this._PaperKind; }
+            set
+            {
+                if (this._PaperKind == value)
+                    return;
+                this._PaperKind = value;
+                this._HasChanged = true;
+            }
+        }
+
         /// <summary>
-        /// True when any margin, orientation, header or footer value changed since the last
+        /// True when any margin, orientation, paper, header or footer value changed since the last
         /// ShowPreview reset the flags.
         /// </summary>
         public bool HasChanged()
@@ -157,6 +170,7 @@ namespace Gardatra.DataView.GroupsAndItems
             _TimeEnd = timespan1.GetToDate();
             _TimeVglStart = timespan2.GetFromDate();
             _TimeVglEnd = timespan2.GetToDate();
+            _PrintTime = DateTime.Now;
             PrintingSystem printingSystem1 = new PrintingSystem();
             // Only the main view is configured, and the cast assumes it is a GridView.
             if (component is GridControl)
@@ -257,7 +271,17 @@ namespace Gardatra.DataView.GroupsAndItems
             RightMargin = printingSystem1.PageSettings.RightMargin;
             LeftMargin = printingSystem1.PageSettings.LeftMargin;
             Landscape = printingSystem1.PageSettings.Landscape;
-            _PaperKind = printingSystem1.PageSettings.PaperKind;
+            PaperKind = printingSystem1.PageSettings.PaperKind;
+            compositeLink.Dispose();
+            printingSystem1.Dispose();
+            if (headerFont != null)
+            {
+                headerFont.Dispose();
+            }
+            if (footerFont != null)
+            {
+                footerFont.Dispose();
+            }
         }
 
         /// <summary>
@@ -279,8 +303,8 @@ namespace Gardatra.DataView.GroupsAndItems
                 .Replace("[ZeitVglEnd]", this._TimeVglEnd.ToShortDateString())
                 .Replace("[Zeitraum]", this._TimeSpan1.ToString())
                 .Replace("[ZeitraumVgl]", this._TimeSpan2.ToString())
-                .Replace("[Druckdatum]", DateTime.Now.ToShortDateString())
-                .Replace("[Druckzeitpunkt]", DateTime.Now.ToShortTimeString())
+                .Replace("[Druckdatum]", this._PrintTime.ToShortDateString())
+                .Replace("[Druckzeitpunkt]", this._PrintTime.ToShortTimeString())
                 .Replace("{LF}","\r\n");
         }
 
@@ -291,17 +315,20 @@ namespace Gardatra.DataView.GroupsAndItems
         internal string BuildTemplate(string xtra)
         {
             // Any identical text in what the user typed, such as a date that equals the start
-            // date, is also turned into a placeholder.
-            return xtra.Replace(Status.UserLongName, "[User Name]")
-                .Replace(Status.UserLongName, "[Benutzername]")
-                .Replace(this._DocTitle, "[Title]")
-                .Replace(this._Address, "[Kunde]")
+            // date, is also turned into a placeholder. An empty value (no current address, say)
+            // replaces its own placeholder, which changes nothing.
+            return xtra.Replace(string.IsNullOrEmpty(Status.UserLongName) ? "[User Name]" : Status.UserLongName, "[User Name]")
+                .Replace(string.IsNullOrEmpty(Status.UserLongName) ? "[Benutzername]" : Status.UserLongName, "[Benutzername]")
+                .Replace(string.IsNullOrEmpty(this._DocTitle) ? "[Title]" : this._DocTitle, "[Title]")
+                .Replace(string.IsNullOrEmpty(this._Address) ? "[Kunde]" : this._Address, "[Kunde]")
                 .Replace(this._TimeStart.ToShortDateString(), "[ZeitStart]")
                 .Replace(this._TimeEnd.ToShortDateString(), "[ZeitEnd]")
                 .Replace(this._TimeVglStart.ToShortDateString(), "[ZeitVglStart]")
                 .Replace(this._TimeVglEnd.ToShortDateString(), "[ZeitVglEnd]")
                 .Replace(this._TimeSpan1.ToString(), "[Zeitraum]")
                 .Replace(this._TimeSpan2.ToString(), "[ZeitraumVgl]")
+                .Replace(this._PrintTime.ToShortDateString(), "[Druckdatum]")
+                .Replace(this._PrintTime.ToShortTimeString(), "[Druckzeitpunkt]")
                 .Replace("\r\n", "{LF}");
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for DevExpress.XtraPrinting and DevExpress.XtraPrintingLinks: a composite link builds the
 // pages of a grid (its shown rows) or a chart (its picture) with the page header and footer texts and
-// margins, and shows them in a preview form where the user can change margins, orientation and the
-// header and footer texts, and print.
+// margins, and shows them in a preview form where the user can change margins, orientation, paper and
+// the header and footer texts, and print.
 namespace DevExpress.XtraPrinting
 {
     using System;
@@ -83,6 +83,15 @@ namespace DevExpress.XtraPrinting
                 return _PreviewForm;
             }
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && _PreviewForm != null)
+            {
+                _PreviewForm.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 
     /// <summary>
@@ -135,13 +144,17 @@ namespace DevExpress.XtraPrinting
             boxes[2].Value = settings.LeftMargin;
             boxes[3].Value = settings.RightMargin;
             CheckBox landscape = new CheckBox { Text = "Querformat", Checked = settings.Landscape };
-            if (Ask("Seite einrichten", names.Select((n, i) => new KeyValuePair<string, Control>(n, boxes[i])).Concat(new[] { new KeyValuePair<string, Control>(string.Empty, landscape) })))
+            ComboBox paper = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+            paper.Items.AddRange(new[] { PaperKind.Letter, PaperKind.A4, settings.PaperKind }.Distinct().Cast<object>().ToArray());
+            paper.SelectedItem = settings.PaperKind;
+            if (Ask("Seite einrichten", names.Select((n, i) => new KeyValuePair<string, Control>(n, boxes[i])).Concat(new[] { new KeyValuePair<string, Control>(string.Empty, landscape), new KeyValuePair<string, Control>("Papier", paper) })))
             {
                 settings.TopMargin = (int)boxes[0].Value;
                 settings.BottomMargin = (int)boxes[1].Value;
                 settings.LeftMargin = (int)boxes[2].Value;
                 settings.RightMargin = (int)boxes[3].Value;
                 settings.Landscape = landscape.Checked;
+                settings.PaperKind = (PaperKind)paper.SelectedItem;
                 Link.CreateDocument();
                 ShowPages();
             }
@@ -223,6 +236,7 @@ namespace DevExpress.XtraPrintingLinks
 {
     using System;
     using System.Collections.Generic;
+    using System.ComponentModel;
     using System.Drawing;
     using System.Drawing.Printing;
     using System.Linq;
@@ -232,7 +246,7 @@ namespace DevExpress.XtraPrintingLinks
     using DevExpress.XtraGrid.Views.Grid;
     using DevExpress.XtraPrinting;
 
-    public class CompositeLink
+    public class CompositeLink : Component
     {
         public PrintingSystem PrintingSystem { get; set; }
         public List<PrintableComponentLink> Links { get; } = new List<PrintableComponentLink>();
