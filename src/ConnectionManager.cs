@@ -115,7 +115,10 @@ namespace Gardatra.DataView
                 connectiongString = connectiongString + string.Format(";Connection Timeout={0}", timeOut);
             }
 
-            this._Connection = new System.Data.SqlClient.SqlConnection(connectiongString);
+            // An Access database is read through OLE DB, as CreateDataSource expects for that kind.
+            this._Connection = cm.Type == ApConnectionManager.DatabaseType.Access ?
+                (IDbConnection)new System.Data.OleDb.OleDbConnection(connectiongString) :
+                new System.Data.SqlClient.SqlConnection(connectiongString);
             
             if ( cm.Type == ApConnectionManager.DatabaseType.Access)
             {
@@ -207,6 +210,8 @@ namespace Gardatra.DataView
             string fileContent = "";
             try
             {
+                // A repeated call reads the configuration anew.
+                _IniFile.Clear();
                 manager = (IAPSettingsManager)APModules.GetModule(null, APModules.ModTYPE.ModSETTINGS);
                 settings = manager.OpenSettings(APSettingsScope.APS_USER, "");
                 node = settings.OpenNode("Warenwirtschaft", false, false);
@@ -238,6 +243,10 @@ namespace Gardatra.DataView
 			{
 				// The COM objects from the settings module are released here whether or not
 				// parsing failed.
+				if (node != null)
+				{
+					APModules.SafeReleaseObject(node);
+				}
 				if (settings != null)
 				{
 					APModules.SafeReleaseObject(settings);
@@ -246,6 +255,7 @@ namespace Gardatra.DataView
 				{
 					APModules.SafeReleaseObject(manager);
 				}
+				node = null;
 				settings = null;
 				manager = null;
 			}

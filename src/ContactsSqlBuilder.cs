@@ -106,17 +106,19 @@ namespace Gardatra.DataView
 				StringBuilder contactArtSelect = new StringBuilder("CASE [CONTACTS].[ART] \r\n");
 				IAPContactManager contactManager = new APContactManagerClass();
 				IAPContactTypes apContactTypes = contactManager.ContactTypes;
+				IAPContactType apContactType = null;
 				try
 				{
 					int count = apContactTypes.Count;
 					for (int i = 0; i < count; i++)
 					{
 						// The contact types collection is 1-based, so index i + 1.
-						IAPContactType apContactType = apContactTypes[i + 1];
+						apContactType = apContactTypes[i + 1];
 						contactArtSelect.AppendFormat("  WHEN '{0}' THEN '{1}'\r\n", 
 						                              (apContactType.ShortName ?? string.Empty).Replace("'", "''"), 
 						                              apContactType.Name.Replace("'", "''"));
 						APModules.SafeReleaseObject(apContactType);
+						apContactType = null;
 					}
 
 					APModules.SafeReleaseObject(apContactTypes);
@@ -128,6 +130,10 @@ namespace Gardatra.DataView
 				catch (Exception e)
 				{
 					GardatraMain.Logger.Error("GetSqlForContactArt", e);
+					// Released here too, as the loop above stopped before it released them.
+					APModules.SafeReleaseObject(apContactType);
+					APModules.SafeReleaseObject(apContactTypes);
+					APModules.SafeReleaseObject(contactManager);
 					_ContactArt = "[CONTACTS].[ART] AS ART";
 				}
 			}

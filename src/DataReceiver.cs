@@ -414,8 +414,11 @@ namespace Gardatra.DataView
                 recordsetForContact = database.CreateRecordset(APTable.apTblContacts);
                 _GroupContactWhereClause = recordsetForContact.GetWhereSQL(false, false);
             }
-            catch
+            catch (Exception ex)
             {
+                // Group rights that could not be read let the group placeholders show no rows.
+                GardatraMain.Logger.Error(this, ex);
+                _GroupAdrWhereClause = _GroupContactWhereClause = "1=0";
             }
             finally
             {
@@ -793,8 +796,9 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                 ConnectionManager.Open();
                 return ConnectionManager.CreateSubDataSource(sqlCmd, _Data);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GardatraMain.Logger.Error(this, ex);
                 return null;
             }
             finally
@@ -848,8 +852,9 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                 IGridController gridController = GardatraMain.Container.ResolveType<IGridController>();
                 gridController.ReloadTableDataSources(Database.Schema.TableInfo.Addresses.LogicalName, true);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GardatraMain.Logger.Error(this, ex);
             }
             finally
             {
@@ -939,8 +944,9 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                 ConnectionManager.Open();
                 return ConnectionManager.CreateDataSource(sqlCmd);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GardatraMain.Logger.Error(this, ex);
                 return null;
             }
             finally
@@ -967,8 +973,9 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                 ConnectionManager.Open();
                 return ConnectionManager.CreateDataSource(sqlCmd);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GardatraMain.Logger.Error(this, ex);
                 return null;
             }
             finally
@@ -1211,8 +1218,9 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                GardatraMain.Logger.Error(this, ex);
             }
             finally
             {

@@ -64,6 +64,7 @@ namespace Gardatra.DataView
         public void Refresh()
         {
             System.Data.IDbConnection con = null;
+            System.Data.IDbCommand com = null;
 
             try
             {
@@ -71,19 +72,22 @@ namespace Gardatra.DataView
                 con = Con.Connection;
                 con.Open();    
 
-                System.Data.IDbCommand com = con.CreateCommand();
+                com = con.CreateCommand();
                 com.CommandText = string.Format("SELECT COUNT(*) FROM {0} INNER JOIN ADDRESSES ON {0}.QUERIED_ID = ADDRESSES.ID WHERE {1}", this._QueryTableName, this._StandardFilter);
-                _QueryCount = (int)com.ExecuteScalar();
+                _QueryCount = Convert.ToInt32(com.ExecuteScalar());
 
                 com.CommandText = string.Format("SELECT COUNT(*) FROM {0} INNER JOIN ADDRESSES ON {0}.QUERIED_ID = ADDRESSES.ID WHERE {1} AND (ADDRESSES.{2} IS NOT NULL AND ADDRESSES.{2} <> '')", this._QueryTableName, this._StandardFilter, this._WawiFieldName);
-                _QueryWawiCount = (int)com.ExecuteScalar();
+                _QueryWawiCount = Convert.ToInt32(com.ExecuteScalar());
                 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Gardatra.Common.GardatraMain.Logger.Error("QueryInfo.Refresh", ex);
             }
             finally
             {
+                if (com != null)
+                    com.Dispose();
                 if (con != null)
                     con.Close();
             }

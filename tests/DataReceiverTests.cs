@@ -117,6 +117,8 @@ namespace Gardatra.DataView.Tests
                 Assert.Equal("SELECT * FROM ADDRESSES WHERE 1=1", Compose(receiver));
                 receiver.FilterExpresseion = "[ADDRESSES].[ORT] = 'Berlin'";
                 Assert.Equal("SELECT * FROM ADDRESSES WHERE [ADDRESSES].[ORT] = 'Berlin'", Compose(receiver));
+                Gardatra.APUtil.APModules.ModuleManager.RegisterModule(Gardatra.APUtil.APModules.ModTYPE.MOD_DBAUTIL, null);
+                Assert.Equal("SELECT * FROM ADDRESSES WHERE 1=0", Compose(Receiver(SqlServer(), "SELECT * FROM ADDRESSES WHERE <GROUPADR>")));
             }
         }
 

@@ -61,6 +61,7 @@ namespace Gardatra.DataView.Tests
                 string sql = new PermissionHelper().ConvertSQL("SELECT [ADDRESSES].[NAME] AS [Name], [ADDRESSES].[KUNDENNR], [ADDRESSES].[ID] FROM [ADDRESSES] WHERE [ADDRESSES].[KUNDENNR] <> ''");
 
                 Assert.Equal("SELECT [ADDRESSES].[NAME] AS [Name],  Null , [ADDRESSES].[ID] FROM [ADDRESSES] WHERE [ADDRESSES].[KUNDENNR] <> ''", sql);
+                Assert.Equal("SELECT [ADDRESSES].[FROMDATE], [ADDRESSES].[NAME] AS [Name from CRM], 'from' AS X,  Null  FROM [ADDRESSES]", new PermissionHelper().ConvertSQL("SELECT [ADDRESSES].[FROMDATE], [ADDRESSES].[NAME] AS [Name from CRM], 'from' AS X, [ADDRESSES].[KUNDENNR] FROM [ADDRESSES]"));
             }
         }
 
