@@ -41,7 +41,10 @@ namespace Gardatra.DataView.Permissions
                 // Splits at the first word "FROM" outside [names] and 'strings', ignoring case;
                 // without one the statement is returned as is.
                 Match fromMatch = Regex.Match(sqlSelect, "\\[[^\\]]*]|'[^']*'|\\b(FROM)\\b", RegexOptions.IgnoreCase);
-                while (fromMatch.Success && !fromMatch.Groups[1].Success) fromMatch = fromMatch.NextMatch();
+                while (fromMatch.Success && !fromMatch.Groups[1].Success)
+                {
+                    fromMatch = fromMatch.NextMatch();
+                }
                 int fromposition = fromMatch.Success ? fromMatch.Index : -1;
 
                 if (fromposition != -1)
