@@ -624,6 +624,7 @@ namespace Gardatra.DataView
                      
             
             Item itemToSelect = null;
+            _LinkFound = false;
 
             foreach (Group group in groupsAndItems.Keys)
             {
@@ -723,7 +724,7 @@ namespace Gardatra.DataView
                     GardatraMain.Logger.Warn("AddGroupRange", ex);
                 }
             }
-            _CurrentItem = this.navBarControl1.SelectedLink.Item.Tag as GroupsAndItems.Item;
+            _CurrentItem = this.navBarControl1.SelectedLink?.Item.Tag as GroupsAndItems.Item;
             OnControllerChange(_CurrentItem);
             OnLayoutChanged();
         }
@@ -2183,6 +2184,7 @@ namespace Gardatra.DataView
 
         protected override void Dispose(bool disposing)
         {
+            Main.ChangedEvent -= OnErpChanged;
             if (disposing && (components != null))
             {
                 components.Dispose();

@@ -77,9 +77,11 @@ namespace Gardatra.DataView.Tests
                         f.DialogResult = DialogResult.OK;
                     });
                     Ui.Field<SimpleButton>(dialog, "btnNew").PerformClick();
+                    listed.Add("+" + list.SelectedItem);
                     list.SelectedItem = entry("Torte");
                     name(dialog, "Torte2", 1);
                     Ui.Field<SimpleButton>(dialog, "btnCopy").PerformClick();
+                    listed.Add("+" + list.SelectedItem);
                     list.SelectedItem = entry("Torte2");
                     name(dialog, "Kuchen", -1);
                     Ui.Field<SimpleButton>(dialog, "btnRename").PerformClick();
@@ -95,7 +97,7 @@ namespace Gardatra.DataView.Tests
 
                 Ui.Field<RepositoryItemComboBox>(header, "repositoryCBChart").RaiseButtonClick(header, new EditorButton(ButtonPredefines.Ellipsis));
 
-                Assert.Equal(new[] { "Untitled", "Demo Benutzer: Torte", "System: Kuchen", "-", "Untitled", "Demo Benutzer: Torte" }, listed);
+                Assert.Equal(new[] { "+Demo Benutzer: Torte", "+System: Torte2", "Untitled", "Demo Benutzer: Torte", "System: Kuchen", "-", "Untitled", "Demo Benutzer: Torte" }, listed);
                 Assert.True(File.Exists(user + "Torte.chart"));
                 Assert.Empty(Directory.GetFiles(system));
                 Assert.Equal("Torte", File.ReadAllText(user + "Default.txt").Trim());

@@ -81,6 +81,12 @@ namespace Gardatra.DataView.Tests
                 pane.EditMode = false;
                 Ui.Field<SimpleButton>(pane, "btnCreateView").PerformClick();
                 Assert.Equal(new[] { "Marge", "Rechnungen" }, Statistics(pane));
+
+                // A closed pane no longer follows the ERP's changes.
+                pane.FindForm().Dispose();
+                Main.CurrentSession.NavPaneDirectoryName = "Handel";
+                Main.RaiseChanged(ChangeType.ChangedCompany);
+                Assert.Equal(new[] { "Marge", "Rechnungen" }, Statistics(pane));
             }
         }
 
@@ -130,10 +136,18 @@ namespace Gardatra.DataView.Tests
                 pane.CurrentConnectionManager.ExternalDataSource = table;
                 Group group = new Group { Name = "Import", Caption = "Import", _FileName = host.NavPane + "Excel/Import/Group.xml" };
                 Item item = new Item { Name = "Tabelle", Caption = "Tabelle", SqlSelect = "SELECT * FROM Tabelle", _FileName = host.NavPane + "Excel/Import/Tabelle.xml" };
+                Item other = new Item { Name = "Artikel", Caption = "Artikel", SqlSelect = "SELECT Artikel FROM Tabelle", _FileName = host.NavPane + "Excel/Import/Artikel.xml" };
+                new Item { Name = "Tabelle" }.Save(Directory.CreateDirectory(host.UserDirectory + "DEMO/Navpane/Excel").FullName + "/SelectedItem.xml");
                 pane.AddGroupRange(new Dictionary<Group, List<Item>> { { group, new List<Item> { item } } });
 
                 GridView view = Ui.Field<GridView>(pane.CurrentController, "gridView1");
                 Assert.Equal(new[] { "Tisch", "Stuhl" }, Enumerable.Range(0, view.DataRowCount).Select(i => view.GetRowCellValue(i, "Artikel")));
+
+                // The saved statistic is not among the new ones: the first is shown; with none the pane shows none.
+                pane.AddGroupRange(new Dictionary<Group, List<Item>> { { group, new List<Item> { other } } });
+                Assert.Equal("Artikel", pane.CurrentItem.Name);
+                pane.AddGroupRange(new Dictionary<Group, List<Item>>());
+                Assert.Null(pane.CurrentItem);
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.XtraCharts.Wizard;
 using DevExpress.XtraEditors;
@@ -24,7 +25,7 @@ namespace Gardatra.DataView.ChartView
         public ChartFileDescriptor SelectedItem { get; private set; }
         public ChartViewer ChartViewer { get; private set; }
         private ChartManager _Manager;
-        private List<ChartFileDescriptor> _Formats = new List<ChartFileDescriptor>(); 
+        private BindingList<ChartFileDescriptor> _Formats = new BindingList<ChartFileDescriptor>(); 
         /// <summary>
         /// True only while Load fills and preselects the list, so SelectedIndexChanged does not
         /// rebind the chart during setup.
@@ -102,7 +103,6 @@ namespace Gardatra.DataView.ChartView
             // entry visible.
             current.Delete();
             _Formats.Remove(current);
-            this.listBoxControl1.Refresh();
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Gardatra.DataView.ChartView
         {
             _LoadingInProgress = true; 
             _Manager = new ChartManager(this.ChartViewer.VisibleItem);
-            _Formats.AddRange(_Manager.GetAllFormats());
+            _Formats = new BindingList<ChartFileDescriptor>(_Manager.GetAllFormats().ToList());
             this.listBoxControl1.DataSource = _Formats;
             // Matched by CompareTo, not by reference; with no match FirstOrDefault gives null and
             // nothing is selected.

@@ -818,33 +818,31 @@ namespace DevExpress.XtraEditors
     {
         private IList _List;
 
+        /// <summary>
+        /// As the real control, the list follows its data source's changes only where the source
+        /// tells them (IBindingList.ListChanged); a plain list is read when it is set.
+        /// </summary>
         public new object DataSource
         {
             get { return _List; }
             set
             {
+                if (_List is IBindingList)
+                {
+                    ((IBindingList)_List).ListChanged -= OnListChanged;
+                }
                 _List = value as IList;
+                if (_List is IBindingList)
+                {
+                    ((IBindingList)_List).ListChanged += OnListChanged;
+                }
                 RefreshList();
             }
         }
 
-        public new object SelectedItem
-        {
-            get { return base.SelectedItem; }
-            set
-            {
-                RefreshList();
-                base.SelectedItem = value;
-            }
-        }
-
-        /// <summary>
-        /// Reads the list data source again.
-        /// </summary>
-        public override void Refresh()
+        private void OnListChanged(object sender, ListChangedEventArgs e)
         {
             RefreshList();
-            base.Refresh();
         }
 
         public void RefreshList()
