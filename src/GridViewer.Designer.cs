@@ -124,7 +124,7 @@ namespace Gardatra.DataView
             this.gridView2.PopupMenuShowing += new DevExpress.XtraGrid.Views.Grid.PopupMenuShowingEventHandler(this.OnShowGridMenu);
             this.gridView2.CustomSummaryCalculate += new DevExpress.Data.CustomSummaryEventHandler(this.OnCustomSummaryCalculate);
             this.gridView2.ShowCustomizationForm += new System.EventHandler(this.OnShowCustomizationForm);
-            this.gridView2.KeyUp += new System.Windows.Forms.KeyEventHandler(this.OnKeyDown);
+            this.gridView2.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnKeyDown);
             // 
             // splitContainerGridsPreview
             // 

@@ -74,8 +74,14 @@ namespace Gardatra.DataView
                if (_ASingleRec.AnyFieldChanged == true)
                {
                    _DBManager.GetRecordSet(_DBManager.GetTableIndex(",ADDRESSES")).IgnoreRequireInputFields = true;
-                   _ASingleRec.SaveDataEx(APDatabaseLib.APUpdateFlags.Commit | APDatabaseLib.APUpdateFlags.PostProcess, APSingleRecordUpdateFlags.FireGridReset);
-                   _DBManager.GetRecordSet(_DBManager.GetTableIndex(",ADDRESSES")).IgnoreRequireInputFields = false;
+                   try
+                   {
+                       _ASingleRec.SaveDataEx(APDatabaseLib.APUpdateFlags.Commit | APDatabaseLib.APUpdateFlags.PostProcess, APSingleRecordUpdateFlags.FireGridReset);
+                   }
+                   finally
+                   {
+                       _DBManager.GetRecordSet(_DBManager.GetTableIndex(",ADDRESSES")).IgnoreRequireInputFields = false;
+                   }
                }
             
             }

@@ -437,7 +437,7 @@ namespace Gardatra.DataView
 
         #region Grid Key Down
         /// <summary>
-        /// This handler is also wired to gridView2's KeyUp. Return opens the record in whichever
+        /// This handler is also wired to gridView2's KeyDown. Return opens the record in whichever
         /// grid sent the key.
         /// </summary>
         private void OnKeyDown(object sender, KeyEventArgs e)

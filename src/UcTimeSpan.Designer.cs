@@ -239,6 +239,7 @@ namespace Gardatra.DataView
         {
             if (cbYearSection.Properties.Items.Count == 12)
             {
+                cbYearSection.SelectedIndex = DateSpanSettings.Month - 1;
                 return;
             }
             cbYearSection.Properties.Items.Clear();
@@ -257,6 +258,7 @@ namespace Gardatra.DataView
         {
             if (cbYearSection.Properties.Items.Count == 4)
             {
+                cbYearSection.SelectedIndex = DateSpanSettings.Quarter - 1;
                 return;
             }
             cbYearSection.Properties.Items.Clear();

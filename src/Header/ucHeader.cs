@@ -84,6 +84,10 @@ namespace Gardatra.DataView.Header
         public Filter ApplyHeaderSettings(HeaderInfo headerInfo, Item currentItem, string filterTableName)
         {
             _LastDescriptor = null;
+            if (_CurrentItem != null)
+            {
+                _CurrentItem.ChartDataSourceChanged -= new EventHandler<ChartView.ChartDataSourceChangedEventArgs>(this.ChartLayoutsDataSourceChanged);
+            }
             _CurrentItem = currentItem;
             if ((headerInfo & HeaderInfo.Header ) == 0)
             {
@@ -477,9 +481,10 @@ namespace Gardatra.DataView.Header
                 }
                 StreamReader reader = File.OpenText(fileName);
                 // Only the first line is read. A parse failure is logged and gives 0.
-                int scope = int.Parse(reader.ReadLine());
+                string firstLine = reader.ReadLine();
                 reader.Close();
                 reader.Dispose();
+                int scope = int.Parse(firstLine);
                 if (scope < 0)
                 {
                     return 0;
