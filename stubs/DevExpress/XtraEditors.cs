@@ -811,8 +811,7 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>
-    /// A list box over a list data source; it reads the list again whenever an item is selected, so
-    /// entries added to or removed from the list show.
+    /// A list box over a list data source; entries added to or removed from a binding list show.
     /// </summary>
     public class ListBoxControl : ListBox, ISupportInitialize
     {
