@@ -121,20 +121,20 @@ namespace Gardatra.DataView
 						apContactType = null;
 					}
 
-					APModules.SafeReleaseObject(apContactTypes);
-					APModules.SafeReleaseObject(contactManager);
-
 					contactArtSelect.AppendFormat("ELSE [CONTACTS].[ART]  END AS [{0}] ", Properties.Resources.ContactType);
 					_ContactArt = contactArtSelect.ToString();
 				}
 				catch (Exception e)
 				{
 					GardatraMain.Logger.Error("GetSqlForContactArt", e);
-					// Released here too, as the loop above stopped before it released them.
+					_ContactArt = "[CONTACTS].[ART] AS ART";
+				}
+				finally
+				{
+					// A type the loop stopped at is released here too.
 					APModules.SafeReleaseObject(apContactType);
 					APModules.SafeReleaseObject(apContactTypes);
 					APModules.SafeReleaseObject(contactManager);
-					_ContactArt = "[CONTACTS].[ART] AS ART";
 				}
 			}
 			return _ContactArt;			

@@ -25,7 +25,7 @@ namespace Gardatra.DataView.ChartView
         public ChartFileDescriptor SelectedItem { get; private set; }
         public ChartViewer ChartViewer { get; private set; }
         private ChartManager _Manager;
-        private BindingList<ChartFileDescriptor> _Formats = new BindingList<ChartFileDescriptor>(); 
+        private BindingList<ChartFileDescriptor> _Formats;
         /// <summary>
         /// True only while Load fills and preselects the list, so SelectedIndexChanged does not
         /// rebind the chart during setup.
