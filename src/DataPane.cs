@@ -639,10 +639,10 @@ namespace Gardatra.DataView
 
                 if (!string.IsNullOrEmpty(group.Icon))
                 {
-                    Image bmp = Image.FromFile(group.Icon);
-                    if (bmp != null)
+                    Image groupImage = Image.FromFile(group.Icon);
+                    if (groupImage != null)
                     {
-                        this.imagesGroup.AddImage(bmp);
+                        this.imagesGroup.AddImage(groupImage);
                         navgroup.LargeImageIndex = this.imagesGroup.Images.Count - 1;
                     }
                 }
@@ -665,10 +665,10 @@ namespace Gardatra.DataView
 
                     if (!string.IsNullOrEmpty(item.Icon))
                     {
-                        Image bmp1 = Image.FromFile(item.Icon);
-                        if (bmp1 != null)
+                        Image itemImage = Image.FromFile(item.Icon);
+                        if (itemImage != null)
                         {
-                            this.imagesLinks.AddImage(bmp1);
+                            this.imagesLinks.AddImage(itemImage);
                             navitem.SmallImageIndex = this.imagesLinks.Images.Count - 1;
                         }
                     }
@@ -921,10 +921,10 @@ namespace Gardatra.DataView
                 else
                     navgroup.Expanded = true;
 
-                var img = groupItem.Image ?? groupItem.ReadImage();
-                if (img != null)
+                var groupImage = groupItem.Image ?? groupItem.ReadImage();
+                if (groupImage != null)
                 {
-                    this.imagesGroup.AddImage(img);
+                    this.imagesGroup.AddImage(groupImage);
                     navgroup.LargeImageIndex = this.imagesGroup.Images.Count - 1;
                 }
                 navgroup.GroupStyle = DevExpress.XtraNavBar.NavBarGroupStyle.LargeIconsText;
@@ -957,10 +957,10 @@ namespace Gardatra.DataView
                     navitem.Tag = item;
                     navitem.CanDrag = false;
 
-                    var img1 = item.Image ?? item.ReadImage();
-                    if (img1 != null)
+                    var itemImage = item.Image ?? item.ReadImage();
+                    if (itemImage != null)
                     {
-                        this.imagesLinks.AddImage(img1);
+                        this.imagesLinks.AddImage(itemImage);
                         navitem.SmallImageIndex = this.imagesLinks.Images.Count - 1;
                     }
                 }
