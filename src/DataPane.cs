@@ -753,7 +753,7 @@ namespace Gardatra.DataView
                     return;
                 string searchName = dmsMgr.ActiveDmsProvider.Name;
 
-                Group dsmGroup = new Group()
+                Group dmsGroup = new Group()
                 {
                     Caption = "Dokumente",
                     Image = DataView.Properties.Resources.folder_document,
@@ -763,7 +763,7 @@ namespace Gardatra.DataView
                                      APModules.ModuleManager.SystemDirectory,
                                      searchName)
                 };
-                AddGroupFromDir(dsmGroup, Gardatra.DataView.Helper.DmsHelper.GetSearchItems());
+                AddGroupFromDir(dmsGroup, Gardatra.DataView.Helper.DmsHelper.GetSearchItems());
                 if (this.navBarControl1.SelectedLink != null)
                 {
                     this._CurrentItem = this.navBarControl1.SelectedLink.Item.Tag as GroupsAndItems.Item;
@@ -1655,17 +1655,17 @@ namespace Gardatra.DataView
                     Gardatra.ErpConnectBL.Interfaces.CommandItem[] commands = Main.CurrentSession.GetContextMenuForRow(dataRow);
                     if (commands == null)
                         return;
-                    bool first = false;
+                    bool beginGroup = false;
                     foreach (Gardatra.ErpConnectBL.Interfaces.CommandItem cmd in commands)
                     {
                         if (cmd.Caption == null)
-                            first = true;
+                            beginGroup = true;
                         else
                         {
-                            DXMenuItemEx dx = new DXMenuItemEx(cmd) { BeginGroup = first };
-                            dx.Click += CommandMenu_Click;
-                            menu.Items.Add(dx);
-                            first = false;
+                            DXMenuItemEx menuItem = new DXMenuItemEx(cmd) { BeginGroup = beginGroup };
+                            menuItem.Click += CommandMenu_Click;
+                            menu.Items.Add(menuItem);
+                            beginGroup = false;
                         }
                     }
                 }
@@ -1784,16 +1784,16 @@ namespace Gardatra.DataView
                                 reportWizardFunction.ExecuteFunction();
 
                                 //Ergebnis ermitteln
-                                Gardatra.APServiceManager12.IAPParameters parameters2 = reportWizardFunction.GetOutputParameters();
-                                bool oacCreated = Convert.ToBoolean(parameters2.GetValue("NEWOACREATED"));
-                                if (oacCreated)
+                                Gardatra.APServiceManager12.IAPParameters outputParameters = reportWizardFunction.GetOutputParameters();
+                                bool statisticCreated = Convert.ToBoolean(outputParameters.GetValue("NEWOACREATED"));
+                                if (statisticCreated)
                                 {
-                                    string oACCategoryName = parameters2.GetValue("NEWOACATEGORYNAME").ToString();
-                                    string oANewDescriptionName = parameters2.GetValue("NEWOANAME").ToString();
+                                    string newCategoryName = outputParameters.GetValue("NEWOACATEGORYNAME").ToString();
+                                    string newStatisticName = outputParameters.GetValue("NEWOANAME").ToString();
 
                                     //Neue Statistik markieren
                                     this.CreateCurrentCategory();
-                                    this.MarkLinkEntry(oACCategoryName, oANewDescriptionName);
+                                    this.MarkLinkEntry(newCategoryName, newStatisticName);
 
                                     if (statisticFileName != "" && gridViewer1 != null)
                                     {
@@ -1860,8 +1860,8 @@ namespace Gardatra.DataView
                     if (_CanDeleteStatistics || _CanChangeStatistics)
                     {
                         this.navBarControl1.SelectedLink = hit.Link;
-                        System.Reflection.MethodInfo m = this.navBarControl1.GetType().GetMethod("RaiseLinkClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                        m.Invoke(this.navBarControl1, new object[] { hit.Link });
+                        System.Reflection.MethodInfo raiseLinkClicked = this.navBarControl1.GetType().GetMethod("RaiseLinkClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                        raiseLinkClicked.Invoke(this.navBarControl1, new object[] { hit.Link });
                         if (_CanChangeStatistics)
                         {
                             var fullName = ItemSelected.GetFullFileName();
@@ -2103,9 +2103,9 @@ namespace Gardatra.DataView
             {
                 if (_CategoryDirName == "$DMS$")
                 {
-                    APSettingsManagerModuleLib.IAPSettingsNode itRoot = (APSettingsManagerModuleLib.IAPSettingsNode)node;
-                    bool previewVisible = itRoot.GetBool("DmsPreviewVisible");
-                    int previewWidth = itRoot.GetInt32("DmsPreviewWitdh");
+                    APSettingsManagerModuleLib.IAPSettingsNode settingsNode = (APSettingsManagerModuleLib.IAPSettingsNode)node;
+                    bool previewVisible = settingsNode.GetBool("DmsPreviewVisible");
+                    int previewWidth = settingsNode.GetInt32("DmsPreviewWitdh");
                     gridViewer1.ApplyPreviewUserSettings(previewVisible, previewWidth);
                 }
             }
@@ -2125,12 +2125,12 @@ namespace Gardatra.DataView
                 if (_CategoryDirName == "$DMS$")
                 {
 
-                    APSettingsManagerModuleLib.IAPSettingsNode itRoot = (APSettingsManagerModuleLib.IAPSettingsNode)node;
+                    APSettingsManagerModuleLib.IAPSettingsNode settingsNode = (APSettingsManagerModuleLib.IAPSettingsNode)node;
                     bool previewVisible = false;
                     int previewWidth = 0;
                     gridViewer1.GetPreviewUserSettings(out previewVisible, out previewWidth);
-                    itRoot.SetBool("DmsPreviewVisible", previewVisible);
-                    itRoot.SetInt32("DmsPreviewWitdh", previewWidth);
+                    settingsNode.SetBool("DmsPreviewVisible", previewVisible);
+                    settingsNode.SetInt32("DmsPreviewWitdh", previewWidth);
                 }
             }
             catch (Exception ex)
