@@ -1131,7 +1131,7 @@ namespace Gardatra.DataView
 
                     foreach (MSXML2.IXMLDOMAttribute item in docNode.attributes)
                     {
-                        attr = item as MSXML2.IXMLDOMAttribute;
+                        attr = item;
                         switch (attr.baseName)
                         {
                             case "CategoryDirName":
