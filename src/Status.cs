@@ -15,16 +15,16 @@ namespace Gardatra.DataView
         {
             get
             {
-                IAPSecNew m;
+                IAPSecNew security;
 
                 if (_UserShortName == null)
                 {
                     // One lookup fills both names, which is why UserLongName reads UserShortName
                     // first.
-                    m = APModules.GetModule(null, APModules.ModTYPE.ModSEC) as IAPSecNew;
-                    _UserShortName = m.CurrentUser.ShortName;
-                    _UserLongName = m.CurrentUser.LongName;
-                    APModules.SafeReleaseObject(m);
+                    security = APModules.GetModule(null, APModules.ModTYPE.ModSEC) as IAPSecNew;
+                    _UserShortName = security.CurrentUser.ShortName;
+                    _UserLongName = security.CurrentUser.LongName;
+                    APModules.SafeReleaseObject(security);
                 }
                 return _UserShortName;
             }
@@ -38,7 +38,7 @@ namespace Gardatra.DataView
             {
                 if (_UserShortName == null)
                 {
-                    string s = Status.UserShortName;
+                    _ = Status.UserShortName;
                 }
                 return _UserLongName;
             }
