@@ -38,26 +38,26 @@ namespace Gardatra.DataView
 			{
 				SubscripteCloseEvent();
 
-				bool contactFée = false;
+				bool columnAdded = false;
 				StringBuilder sqlBuilder = new StringBuilder();
-				IPermissionController permissionContoller = GardatraMain.Container.ResolveType<IPermissionController>();
-				IDatabasePermissionController databasePermissionController = permissionContoller.GetPrimaryDatabasePermissionController();
+				IPermissionController permissionController = GardatraMain.Container.ResolveType<IPermissionController>();
+				IDatabasePermissionController databasePermissionController = permissionController.GetPrimaryDatabasePermissionController();
 				APDatabaseManagerModuleLib.IAPDatabaseManager dbManager = APModules.GetModule(null, APModules.ModTYPE.APSTDMOD_ModDatabaseManager) as APDatabaseManagerModuleLib.IAPDatabaseManager;
 				IAPDatabaseEngine dbEngine = dbManager.GetDatabaseEngine();
-				IAPTableDef contactTableDef = ((IAPTableDefs)dbEngine.TableDefinitions).GetTableDefByName(",CONTACTS");
+				IAPTableDef contactTableDef = dbEngine.TableDefinitions.GetTableDefByName(",CONTACTS");
 
 				// Loop runs for A, B, C and D; 'E' is the exclusive end.
 				for (char cColumn = 'A'; cColumn < 'E'; cColumn++)
 				{
-					IAPFieldDef free = ((IAPFieldDefs)contactTableDef.FieldDefinions).GetFieldDefByName(",CONTACTFREE" + cColumn);
+					IAPFieldDef free = contactTableDef.FieldDefinions.GetFieldDefByName(",CONTACTFREE" + cColumn);
 					ColumnRight right = databasePermissionController.GetColumnRight(free.ID, "CONTACTS",false);
 					if((right&ColumnRight.CanRead) == ColumnRight.CanRead)
 					{
-						if (contactFée)
+						if (columnAdded)
 							sqlBuilder.Append(",");
 
 						sqlBuilder.AppendFormat("[CONTACTS].[{0}] as [{1}]", free.LogicalName, (free.UserLevelName ?? string.Empty).Replace("]", "]]"));
-						contactFée = true;
+						columnAdded = true;
 
 					}
 
