@@ -99,8 +99,8 @@ namespace Gardatra.DataView.Permissions
         {
             string replacementString = theMatch.Value;
 
-            string tablename = theMatch.Groups[1].Value.ToString().Trim();
-            string fieldname = theMatch.Groups[2].Value.ToString().Trim();
+            string tablename = theMatch.Groups[1].Value.Trim();
+            string fieldname = theMatch.Groups[2].Value.Trim();
 
             // Names that are empty after trimming leave the match unchanged.
             if (!string.IsNullOrEmpty(tablename) && !string.IsNullOrEmpty(fieldname))
