@@ -103,22 +103,22 @@ namespace Gardatra.DataView
         public void CreateGardatraConnection(string keyFieldName, int timeOut)
         {
             ApConnectionManager cm = new ApConnectionManager();
-            string connectiongString = cm.Connection.ConnectionString;
-            if (!(string.IsNullOrEmpty(connectiongString))
-                && !connectiongString.ToUpper().Contains("TIMEOUT")
+            string connectionString = cm.Connection.ConnectionString;
+            if (!(string.IsNullOrEmpty(connectionString))
+                && !connectionString.ToUpper().Contains("TIMEOUT")
                 && (timeOut > 0))
             {
                 // The timeout is appended only when the string is non-empty, the value is
                 // positive, and the string has no TIMEOUT text in any case. For example,
                 // "Server=s;Database=d" with 30 becomes "Server=s;Database=d;Connection
                 // Timeout=30".
-                connectiongString = connectiongString + string.Format(";Connection Timeout={0}", timeOut);
+                connectionString = connectionString + string.Format(";Connection Timeout={0}", timeOut);
             }
 
             // An Access database is read through OLE DB, as CreateDataSource expects for that kind.
             this._Connection = cm.Type == ApConnectionManager.DatabaseType.Access ?
-                (IDbConnection)new System.Data.OleDb.OleDbConnection(connectiongString) :
-                new System.Data.SqlClient.SqlConnection(connectiongString);
+                (IDbConnection)new System.Data.OleDb.OleDbConnection(connectionString) :
+                new System.Data.SqlClient.SqlConnection(connectionString);
             
             if ( cm.Type == ApConnectionManager.DatabaseType.Access)
             {
@@ -219,18 +219,18 @@ namespace Gardatra.DataView
 
                 fileContent = fileContent.Replace("\r\n", "\n");
                 char[] delimiter = new char[] { '=' };
-                string[] arr = fileContent.Split('\n');
+                string[] lines = fileContent.Split('\n');
 
-                foreach (string s in arr)
+                foreach (string line in lines)
                 {
                     // Lines without exactly one '=' are skipped, so values containing '=' are
                     // dropped. Keys are upper-cased and values kept as written.
-                    string[] sub = s.Split(delimiter);
-                    if (sub.Length == 2)
+                    string[] keyValue = line.Split(delimiter);
+                    if (keyValue.Length == 2)
                     {
                         // Hashtable.Add throws on a repeated key. The catch below logs it, and
                         // later lines are not read.
-                        _IniFile.Add(sub[0].ToUpper(), sub[1]);
+                        _IniFile.Add(keyValue[0].ToUpper(), keyValue[1]);
                     }
                 }
 
@@ -293,9 +293,9 @@ namespace Gardatra.DataView
             try
             {
                 Type classType = Type.GetTypeFromProgID("Lexware.LXDBManager");
-                object aObj = Activator.CreateInstance(classType);
+                object dbManager = Activator.CreateInstance(classType);
                 object[] parameters = {@"GetConnectionString;ADO;" + companyNumber};
-                object returnValue = classType.InvokeMember("GetParam", System.Reflection.BindingFlags.InvokeMethod, null, aObj, parameters);
+                object returnValue = classType.InvokeMember("GetParam", System.Reflection.BindingFlags.InvokeMethod, null, dbManager, parameters);
                 this._Connection = new System.Data.OleDb.OleDbConnection(returnValue.ToString().Replace("MSDASQL", "ASAProv"));
                 this._ConnectionType = ConnectionType.OleDb;
             }
