@@ -46,8 +46,8 @@ namespace Gardatra.DataView
         bool _PeriodSupported;
         bool _RelationPeriodSupported;
         bool _KeyChangeEventNeeded;
-        bool _AdrScopeExisits;
-        bool _ScopExists;
+        bool _AdrScopeExists;
+        bool _ScopeExists;
         string _UserShortName;
         string _UserLongName;
         string _UserGroups;
@@ -308,9 +308,9 @@ namespace Gardatra.DataView
                 .ReplaceExt("<groupcon>", "<GROUPCON>")
                 .ReplaceExt("<AdrScopeFilter>", STR_ADRSCOPEFILTER);
             _KeyChangeEventNeeded = _Sql.Contains("<KDNR>");
-            _AdrScopeExisits = _Sql.Contains(STR_ADRSCOPEFILTER);
-            _ScopExists = _Sql.Contains(STR_SCOPE);
-            SupportScope = _ScopExists || _AdrScopeExisits;
+            _AdrScopeExists = _Sql.Contains(STR_ADRSCOPEFILTER);
+            _ScopeExists = _Sql.Contains(STR_SCOPE);
+            SupportScope = _ScopeExists || _AdrScopeExists;
             if (_Sql.Contains(STR_USERSHORTNAME))
             {
                 _UserShortName = GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork.UserShortName;
@@ -322,18 +322,18 @@ namespace Gardatra.DataView
             if (_Sql.Contains(STR_USERGROUPS))
             {
                 _UserGroups = string.Empty;
-                bool first = false;
-                foreach (string s in GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork.UserGroupShortNames)
+                bool anyGroup = false;
+                foreach (string groupName in GardatraMain.UnitOfWorkProvider.DefaultUnitOfWork.UserGroupShortNames)
                 {
-                    if (first)
+                    if (anyGroup)
                     {
                         _UserGroups += ",";
                     }
                     else
                     {
-                        first = true;
+                        anyGroup = true;
                     }
-                    _UserGroups += string.Format("'{0}'", s.Replace("'", "''"));
+                    _UserGroups += string.Format("'{0}'", groupName.Replace("'", "''"));
                 }
             }
 
@@ -472,7 +472,7 @@ namespace Gardatra.DataView
                 sb.Replace("<GROUPCON>", "1=1");
             }
 
-            if (_AdrScopeExisits)
+            if (_AdrScopeExists)
             {
                 switch (ScopeFilter)
                 {
@@ -533,7 +533,7 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                 sb.Replace(STR_USERGROUPS, _UserGroups);
             }
 
-            if (_ScopExists)
+            if (_ScopeExists)
             {
                 switch (ScopeFilter)
                 {
@@ -999,12 +999,12 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
             {
                 Gardatra.DatabaseConnection.ApConnectionManager connectionMgr = new Gardatra.DatabaseConnection.ApConnectionManager();
                 APDBManager = APModules.GetModule(null, APModules.ModTYPE.MOD_DBAUTIL) as IAPDatabaseManager;
-                int nBm = APDBManager.GetPermanentBookmark(APDBManager.GetTableIndex(",ADDRESSES"));
+                int currentAddressId = APDBManager.GetPermanentBookmark(APDBManager.GetTableIndex(",ADDRESSES"));
                 APDBEngine = APDBManager.GetDatabaseEngine();
 
                 string key = string.Format("{{,{0}}}", ConnectionManager.Key);
 
-                string sKundenNr = APDBEngine.TableDefinitions.GetTableDefByName(",ADDRESSES").FieldDefinions.GetFieldDefByName(key).LogicalName;
+                string keyColumn = APDBEngine.TableDefinitions.GetTableDefByName(",ADDRESSES").FieldDefinions.GetFieldDefByName(key).LogicalName;
 
                 recordsetQuery = APDBEngine.CreateRecordset(APTable.apTblAddresses);
                 string sSql;
@@ -1026,7 +1026,7 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                 {
                     sSql = string.Empty;
                 }
-                sSql += string.Format("SELECT N.{0} FROM [ADDRESSES] INNER JOIN [ADDRESSES] N ON ADDRESSES.[MAINID] = N.[MAINID] WHERE ADDRESSES.ID = {1} AND N.[MAINID] <> 0", sKundenNr, nBm);
+                sSql += string.Format("SELECT N.{0} FROM [ADDRESSES] INNER JOIN [ADDRESSES] N ON ADDRESSES.[MAINID] = N.[MAINID] WHERE ADDRESSES.ID = {1} AND N.[MAINID] <> 0", keyColumn, currentAddressId);
 
 
                 string sWhere = recordsetQuery.GetWhereSQL(false, false);
@@ -1036,7 +1036,7 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                 }
                 if (ConnectionManager.IsKeyString)
                 {
-                    sSql += string.Format(" AND N.{0} <> ''", sKundenNr);
+                    sSql += string.Format(" AND N.{0} <> ''", keyColumn);
                 }
 
                 using (var conn = connectionMgr.Connection)
@@ -1091,18 +1091,18 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
 
                 string key = string.Format("{{,{0}}}", ConnectionManager.Key);
 
-                string sKundenNr = APDBEngine.TableDefinitions.GetTableDefByName(",ADDRESSES").FieldDefinions.GetFieldDefByName(key).LogicalName;
+                string keyColumn = APDBEngine.TableDefinitions.GetTableDefByName(",ADDRESSES").FieldDefinions.GetFieldDefByName(key).LogicalName;
 
                 recordsetQuery = APDBEngine.CreateRecordset(APTable.apTblAddresses);
                 string sQueryTable = recordsetQuery.QueryObject.QueryTableName;
                 string sSql;
                 if (!useAllAdresses)
                 {
-                    sSql = string.Format("SELECT DISTINCT {0} FROM ADDRESSES INNER JOIN {1} ON ADDRESSES.ID = {1}.QUERIED_ID WHERE {0} IS NOT NULL", sKundenNr, sQueryTable);
+                    sSql = string.Format("SELECT DISTINCT {0} FROM ADDRESSES INNER JOIN {1} ON ADDRESSES.ID = {1}.QUERIED_ID WHERE {0} IS NOT NULL", keyColumn, sQueryTable);
                 }
                 else
                 {
-                    sSql = string.Format("SELECT DISTINCT {0} FROM ADDRESSES WHERE {0} IS NOT NULL ", sKundenNr);
+                    sSql = string.Format("SELECT DISTINCT {0} FROM ADDRESSES WHERE {0} IS NOT NULL ", keyColumn);
                     string sWhere = recordsetQuery.GetWhereSQL(false, false);
                     if (!string.IsNullOrEmpty(sWhere))
                     {
@@ -1111,7 +1111,7 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
                 }
                 if (ConnectionManager.IsKeyString)
                 {
-                    sSql += string.Format(" AND {0} <> ''", sKundenNr);
+                    sSql += string.Format(" AND {0} <> ''", keyColumn);
                 }
 
                 using (var conn = connectionMgr.Connection)
@@ -1202,9 +1202,9 @@ WHERE ADDRESSES.ID = {0} AND N.[MAINID] <> 0)",
 
                 string key = "{," + ConnectionManager.Key + "}";
 
-                string sKundenNr = APDBEngine.TableDefinitions.GetTableDefByName(",ADDRESSES").FieldDefinions.GetFieldDefByName(key).LogicalName;
+                string keyColumn = APDBEngine.TableDefinitions.GetTableDefByName(",ADDRESSES").FieldDefinions.GetFieldDefByName(key).LogicalName;
 
-                string sSql = string.Format("SELECT TOP 1 ID FROM ADDRESSES WHERE {0} = {1}{2}{1}", sKundenNr, ConnectionManager.IsKeyString ? "'" : "", Value.ToString().Replace("'", "''"));
+                string sSql = string.Format("SELECT TOP 1 ID FROM ADDRESSES WHERE {0} = {1}{2}{1}", keyColumn, ConnectionManager.IsKeyString ? "'" : "", Value.ToString().Replace("'", "''"));
 
                 using (var conn = connectionMgr.Connection)
                 {
