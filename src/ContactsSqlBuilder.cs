@@ -36,7 +36,7 @@ namespace Gardatra.DataView
 		{
 			if(String.IsNullOrEmpty(_ContactFree))
 			{
-				SubscripteCloseEvent();
+				SubscribeCloseEvent();
 
 				bool columnAdded = false;
 				StringBuilder sqlBuilder = new StringBuilder();
@@ -101,7 +101,7 @@ namespace Gardatra.DataView
 		{
 			if (String.IsNullOrEmpty(_ContactArt))
 			{
-				SubscripteCloseEvent();
+				SubscribeCloseEvent();
 
 				StringBuilder contactArtSelect = new StringBuilder("CASE [CONTACTS].[ART] \r\n");
 				IAPContactManager contactManager = new APContactManagerClass();
@@ -147,7 +147,7 @@ namespace Gardatra.DataView
 		/// <summary>
 		/// Removing before adding keeps exactly one handler however often the caches are rebuilt.
 		/// </summary>
-		private static void SubscripteCloseEvent()
+		private static void SubscribeCloseEvent()
 		{
 			GardatraMain.UnitOfWorkProvider.UnitOfWorkClosed -= UnitOfWorkProvider_UnitOfWorkClosed;
 			GardatraMain.UnitOfWorkProvider.UnitOfWorkClosed += UnitOfWorkProvider_UnitOfWorkClosed;
