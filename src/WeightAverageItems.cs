@@ -12,10 +12,10 @@ namespace Gardatra.DataView
         private string _ValueField;
         private string _WeightField;
 
-        internal WeightAverageItems(string v, string w)
+        internal WeightAverageItems(string valueField, string weightField)
         {
-            ValueField = v;
-            _WeightField = w;
+            ValueField = valueField;
+            _WeightField = weightField;
         }
 
         public string ValueField
@@ -52,38 +52,38 @@ namespace Gardatra.DataView
             {
                 return 0.0M;
             }
-            GridColumn column = view.Columns[weightField];
-            GridColumn column2 = view.Columns[valueField];
-            if ((column == null) || (column2 == null))
+            GridColumn weightColumn = view.Columns[weightField];
+            GridColumn valueColumn = view.Columns[valueField];
+            if ((weightColumn == null) || (valueColumn == null))
             {
                 return 0.0M;
             }
             try
             {
-                decimal num = 0M;
-                decimal num2 = 0M;
+                decimal weightSum = 0M;
+                decimal weightedValueSum = 0M;
                 foreach (int i in rowHandles ?? Enumerable.Range(0, view.DataRowCount))
                 {
                     // The new item row holds no committed data, so it is left out of both sums.
                     if (!view.IsNewItemRow(i))
                     {
-                        object obj2 = view.GetRowCellValue(i, column);
+                        object cellValue = view.GetRowCellValue(i, weightColumn);
                         // Null and DBNull count as 0, so a row with an empty weight adds nothing
                         // to either sum.
-                        decimal num3 = (obj2 != null) && (obj2 != DBNull.Value) ? Convert.ToDecimal(obj2) : 0.0M;
-                        obj2 = view.GetRowCellValue(i, column2);
-                        decimal num4 = (obj2 != null) && (obj2 != DBNull.Value) ? Convert.ToDecimal(obj2) : 0.0M;
-                        num += num3;
-                        num2 += num3 * num4;
+                        decimal weight = (cellValue != null) && (cellValue != DBNull.Value) ? Convert.ToDecimal(cellValue) : 0.0M;
+                        cellValue = view.GetRowCellValue(i, valueColumn);
+                        decimal value = (cellValue != null) && (cellValue != DBNull.Value) ? Convert.ToDecimal(cellValue) : 0.0M;
+                        weightSum += weight;
+                        weightedValueSum += weight * value;
                     }
                 }
                 // All weights empty or summing to zero would divide by zero, so 0 is returned
                 // instead.
-                if (num == 0M)
+                if (weightSum == 0M)
                 {
                     return 0.0M;
                 }
-                return (num2 / num);
+                return (weightedValueSum / weightSum);
             }
             catch
             {
