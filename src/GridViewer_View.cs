@@ -165,8 +165,8 @@ namespace Gardatra.DataView
             if (null == _Column)
                 return;
 
-            object v = gridView.GetRowCellValue(gridView.FocusedRowHandle, _Column);
-            if (null == v)
+            object cellValue = gridView.GetRowCellValue(gridView.FocusedRowHandle, _Column);
+            if (null == cellValue)
                 return;
 
             int _Id = 0;
@@ -176,11 +176,11 @@ namespace Gardatra.DataView
             // an int, and text that does not parse gives 0.
             if (_ConManager.Key != "ID" && string.Compare(_Item.Format.DoubleClickTableName, ",ADDRESSES") == 0)
             {
-                _Id = _Receiver.GetIDFromValue(v);
+                _Id = _Receiver.GetIDFromValue(cellValue);
             }
-            else if (v != null)
+            else if (cellValue != null)
             {
-                int.TryParse(v.ToString(), out _Id);
+                int.TryParse(cellValue.ToString(), out _Id);
             }
 
             if (0 == _Id)
@@ -259,14 +259,14 @@ namespace Gardatra.DataView
 
             if (e.SummaryProcess == CustomSummaryProcess.Finalize)
             {
-                GridView View = sender as GridView;
+                GridView view = sender as GridView;
                 try
                 {
-                    foreach (WeightAverageItems W in _WeightAverageFields[View])
+                    foreach (WeightAverageItems weightAverage in _WeightAverageFields[view])
                     {
-                        if (e.Item == ((GridView)View).Columns[W.ValueField].SummaryItem || (!e.IsTotalSummary && ((GridSummaryItem)e.Item).FieldName == W.ValueField))
+                        if (e.Item == view.Columns[weightAverage.ValueField].SummaryItem || (!e.IsTotalSummary && ((GridSummaryItem)e.Item).FieldName == weightAverage.ValueField))
                         {
-                            e.TotalValue = WeightAverageItems.GetWeightedAverage((GridView)View, W.WeightField, W.ValueField, e.TotalValue as List<int>);
+                            e.TotalValue = WeightAverageItems.GetWeightedAverage(view, weightAverage.WeightField, weightAverage.ValueField, e.TotalValue as List<int>);
                         }
                     }
                 }
@@ -283,11 +283,11 @@ namespace Gardatra.DataView
 
         private void OnShowCustomizationForm(object sender, EventArgs e)
         {
-            GridView v = sender as GridView;
-            if (v != null)
+            GridView view = sender as GridView;
+            if (view != null)
             {
-                v.CustomizationForm.TopMost = true;
-                v.CustomizationForm.BringToFront();
+                view.CustomizationForm.TopMost = true;
+                view.CustomizationForm.BringToFront();
             }
         }
 
