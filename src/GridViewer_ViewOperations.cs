@@ -427,15 +427,15 @@ namespace Gardatra.DataView
 
                 if (_Item != null && File.Exists(_Item._FileName))
                 {
-                    Item _Item_1 = Item.Load(_Item._FileName);
-                    if (_Item_1 != null)
+                    Item storedItem = Item.Load(_Item._FileName);
+                    if (storedItem != null)
                     {
                         //reset right clicks
-                        gridView1.OptionsCustomization.AllowSort = (_Item_1.Format.DisabledFeatures & FormatInfo.DisabledFeature.Sorting) == 0;
-                        gridView1.OptionsCustomization.AllowColumnMoving = (_Item_1.Format.DisabledFeatures & FormatInfo.DisabledFeature.ColumnMove) == 0;
-                        gridView1.OptionsCustomization.AllowColumnResizing = (_Item_1.Format.DisabledFeatures & FormatInfo.DisabledFeature.ColumnResize) == 0;
-                        gridView1.OptionsCustomization.AllowFilter = (_Item_1.Format.DisabledFeatures & FormatInfo.DisabledFeature.Filter) == 0;
-                        gridView1.OptionsCustomization.AllowGroup = (_Item_1.Format.DisabledFeatures & FormatInfo.DisabledFeature.Grouping) == 0;
+                        gridView1.OptionsCustomization.AllowSort = (storedItem.Format.DisabledFeatures & FormatInfo.DisabledFeature.Sorting) == 0;
+                        gridView1.OptionsCustomization.AllowColumnMoving = (storedItem.Format.DisabledFeatures & FormatInfo.DisabledFeature.ColumnMove) == 0;
+                        gridView1.OptionsCustomization.AllowColumnResizing = (storedItem.Format.DisabledFeatures & FormatInfo.DisabledFeature.ColumnResize) == 0;
+                        gridView1.OptionsCustomization.AllowFilter = (storedItem.Format.DisabledFeatures & FormatInfo.DisabledFeature.Filter) == 0;
+                        gridView1.OptionsCustomization.AllowGroup = (storedItem.Format.DisabledFeatures & FormatInfo.DisabledFeature.Grouping) == 0;
                     }
                 }
                 else
@@ -517,17 +517,17 @@ namespace Gardatra.DataView
         {
             try
             {
-                string _MyOldDir = _Item.GetLayoutPrintDir(true, false);
-                _MyOldDir += @"\DefaultLayout.txt";
+                string defaultLayoutFile = _Item.GetLayoutPrintDir(true, false);
+                defaultLayoutFile += @"\DefaultLayout.txt";
 
-                if (File.Exists(_MyOldDir))
+                if (File.Exists(defaultLayoutFile))
                 {
-                    File.Delete(_MyOldDir);
+                    File.Delete(defaultLayoutFile);
                 }
 
-                if (!string.IsNullOrEmpty(_MyOldDir))
+                if (!string.IsNullOrEmpty(defaultLayoutFile))
                 {
-                    var _FileWriter = File.CreateText(_MyOldDir);
+                    var _FileWriter = File.CreateText(defaultLayoutFile);
                     _FileWriter.WriteLine(defaultLayoutName);
                     _FileWriter.Close();
                     _FileWriter.Dispose();
