@@ -96,14 +96,14 @@ namespace Gardatra.DataView
         /// receiver reports a key change, or unless FillTable has not yet run. Because of this,
         /// repeated calls after the first are cheap.
         /// </summary>
-        private void OnBindData(bool foreFillTable, bool clearDataSource)
+        private void OnBindData(bool forceFillTable, bool clearDataSource)
         {
             gridControl1.BeginUpdate();
             try
             {
                 // ReloadData and ResetSettings clear FillTableWasCalled to force a new fetch
                 // through this condition.
-                if (foreFillTable || _Receiver.KeyChangeEventNeeded || !_Receiver.FillTableWasCalled)
+                if (forceFillTable || _Receiver.KeyChangeEventNeeded || !_Receiver.FillTableWasCalled)
                 {
                     object _DataSource = null;
 
