@@ -50,9 +50,9 @@ namespace Gardatra.DataView
                                                            select c.FieldName);
 
             StringBuilder Sb = new StringBuilder();
-            visibleColumns.ForEach(i => Sb.AppendFormat("{0}|", i));
-            groupColumns.ForEach(i => Sb.AppendFormat("{0}|", i));
-            invisibleColumns.ForEach(i => Sb.AppendFormat("#{0}|", i));
+            visibleColumns.ForEach(fieldName => Sb.AppendFormat("{0}|", fieldName));
+            groupColumns.ForEach(fieldName => Sb.AppendFormat("{0}|", fieldName));
+            invisibleColumns.ForEach(fieldName => Sb.AppendFormat("#{0}|", fieldName));
 
             return Sb.ToString();
         }
