@@ -61,13 +61,13 @@ namespace Gardatra.DataView
                 IPermissionController _Security = GardatraMain.Container.ResolveType<IPermissionController>();
                 bool _AdminMode = _Security.HasPermission(SysPermission.SideClicks, 4);
 
-                DirectoryInfo _DirectoryOld = new DirectoryInfo(_Item.GetLayoutPrintDir(true, false));
-                int _Count = _DirectoryOld.GetFiles("*.repx").Length;
+                DirectoryInfo userDirectory = new DirectoryInfo(_Item.GetLayoutPrintDir(true, false));
+                int _Count = userDirectory.GetFiles("*.repx").Length;
 
                 if (_AdminMode)
                 {
-                    DirectoryInfo _DirectoryNew = new DirectoryInfo(_Item.GetLayoutPrintDir(true, true));
-                    _Count += _DirectoryNew.GetFiles("*.repx").Length;
+                    DirectoryInfo systemDirectory = new DirectoryInfo(_Item.GetLayoutPrintDir(true, true));
+                    _Count += systemDirectory.GetFiles("*.repx").Length;
                 }
 
                 return _Count > 0;

@@ -92,10 +92,10 @@ namespace Gardatra.DataView
 
         private void DeleteLayout()
         {
-            string _MyOldDir = _Item.GetLayoutPrintDir(true, false);
-            string _MyNewDir = _Item.GetLayoutPrintDir(true, true);
+            string userDir = _Item.GetLayoutPrintDir(true, false);
+            string systemDir = _Item.GetLayoutPrintDir(true, true);
 
-            using (Gardatra.LayoutPrint.DlgDelete _Delete = new Gardatra.LayoutPrint.DlgDelete(_MyOldDir, _MyNewDir))
+            using (Gardatra.LayoutPrint.DlgDelete _Delete = new Gardatra.LayoutPrint.DlgDelete(userDir, systemDir))
             {
                 _Delete.ShowDialog(this);
             }
@@ -109,10 +109,10 @@ namespace Gardatra.DataView
         {
             string _Result = "";
 
-            string _MyOldDir = _Item.GetLayoutPrintDir(true, false);
-            string _MyNewDir = _Item.GetLayoutPrintDir(true, true);
+            string userDir = _Item.GetLayoutPrintDir(true, false);
+            string systemDir = _Item.GetLayoutPrintDir(true, true);
 
-            Gardatra.LayoutPrint.DlgAskNewName _DlgName = new Gardatra.LayoutPrint.DlgAskNewName(_MyOldDir, _MyNewDir, false);
+            Gardatra.LayoutPrint.DlgAskNewName _DlgName = new Gardatra.LayoutPrint.DlgAskNewName(userDir, systemDir, false);
             if (_DlgName.ShowDialog(this) == DialogResult.OK)
             {
                 _Result = _DlgName.NewFileName;
@@ -478,13 +478,13 @@ namespace Gardatra.DataView
             var _Security = GardatraMain.Container.ResolveType<Common.Permissions.Interfaces.IPermissionController>();
             _Security.HasPermission(Common.Permissions.Interfaces.SysPermission.SideClicks, 4);
 
-            string _MyOldDir = _Item.GetLayoutPrintDir(true, false);
-            string _MyNewDir = _Item.GetLayoutPrintDir(true, true);
+            string userDir = _Item.GetLayoutPrintDir(true, false);
+            string systemDir = _Item.GetLayoutPrintDir(true, true);
 
-            var _DirectoryOld = new DirectoryInfo(_MyOldDir);
-            var _DirectoryNew = new DirectoryInfo(_MyNewDir);
-            var _FileList     = new List<FileInfo>(_DirectoryOld.GetFiles("*.repx"));
-            _FileList.AddRange(_DirectoryNew.GetFiles("*.repx"));
+            var userDirectory = new DirectoryInfo(userDir);
+            var systemDirectory = new DirectoryInfo(systemDir);
+            var _FileList     = new List<FileInfo>(userDirectory.GetFiles("*.repx"));
+            _FileList.AddRange(systemDirectory.GetFiles("*.repx"));
             bool _ExistLayout = _FileList.Exists(file => String.Compare(file.FullName, (layout ?? string.Empty).Replace('\\', Path.DirectorySeparatorChar), true) == 0);
 
             if (!_ExistLayout)
