@@ -253,7 +253,7 @@ namespace Gardatra.DataView.Header
             return GetFilter ();
         }
         
-        internal void AddAdditionalMenus (List<MenuItem> AddiotnalMenues)
+        internal void AddAdditionalMenus (List<MenuItem> additionalMenus)
         {
             // Everything from _ButtonCount onward was added by an earlier call. Removing it first
             // lets repeated calls replace the custom menus instead of stacking them.
@@ -263,19 +263,19 @@ namespace Gardatra.DataView.Header
             }
             // New ids start above the designer's MaxItemId so they cannot clash with the fixed
             // items. For example, with MaxItemId 23 the first custom menu gets id 24.
-            int IDstart = barManager1.MaxItemId+1;
-            foreach( MenuItem Item in AddiotnalMenues )
+            int nextId = barManager1.MaxItemId+1;
+            foreach( MenuItem menuItem in additionalMenus )
             {
                 DevExpress.XtraBars.BarButtonItem menu = new DevExpress.XtraBars.BarButtonItem() 
-                    { Glyph = Item.Image, Name = Item.Name, Id = IDstart++ };
+                    { Glyph = menuItem.Image, Name = menuItem.Name, Id = nextId++ };
 
                 menu.SuperTip = new DevExpress.Utils.SuperToolTip ();
-                menu.SuperTip.Items.Add (new DevExpress.Utils.ToolTipItem() { LeftIndent = 6, Text = Item.Tooltip });
+                menu.SuperTip.Items.Add (new DevExpress.Utils.ToolTipItem() { LeftIndent = 6, Text = menuItem.Tooltip });
                 menu.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler (this.btn_ItemClick);
-                menu.Caption = Item.Caption;
+                menu.Caption = menuItem.Caption;
 
                 barManager1.Items.Add (menu);
-                bar1.ItemLinks.Add(menu, Item.BeginSeperator);
+                bar1.ItemLinks.Add(menu, menuItem.BeginSeperator);
             }
         }
 
@@ -345,59 +345,59 @@ namespace Gardatra.DataView.Header
             {
                 return string.Empty;
             }
-            string Text;
+            string headline;
             if (btnScope.Visibility == DevExpress.XtraBars.BarItemVisibility.Always)
             {                
                 switch ((DataReceiver.ScopeMode) repositoryItemComboBox1.Items.IndexOf (btnScope.EditValue))
                 {
                     case DataReceiver.ScopeMode.CurrentAddress:
-                        Text = _CurrentItem.HeadLineCurrentAddress;
+                        headline = _CurrentItem.HeadLineCurrentAddress;
                         break;
                     case DataReceiver.ScopeMode.QueryAddresses:
-                        Text = _CurrentItem.HeadLineQueryAddresses;
+                        headline = _CurrentItem.HeadLineQueryAddresses;
                         break;
                     case DataReceiver.ScopeMode.Hierarchie:
-                        Text = _CurrentItem.HeadLineHierarchie;
+                        headline = _CurrentItem.HeadLineHierarchie;
                         break;
                     case DataReceiver.ScopeMode.AllAddresses:
-                        Text = _CurrentItem.HeadLineAllAddresses;
+                        headline = _CurrentItem.HeadLineAllAddresses;
                         break;
                     default:
-                        Text = string.Empty;
+                        headline = string.Empty;
                         break;
                 }
 
                 // A scope without its own headline falls back to the general headline.
-                if (string.IsNullOrEmpty (Text))
+                if (string.IsNullOrEmpty (headline))
                 {
-                    Text = _CurrentItem.HeadLine;
+                    headline = _CurrentItem.HeadLine;
                 }
             }
             else
             {
-                Text = _CurrentItem.HeadLine;
+                headline = _CurrentItem.HeadLine;
             }
 
             // The flag is reset on every call. AddressHasChanged then rebuilds the headline only
             // while the current text really contains the address placeholder.
             _CurrentAddressIncluded = false;
-            if ( string.IsNullOrEmpty(Text) )
+            if ( string.IsNullOrEmpty(headline) )
             {
                 return string.Empty;
             }
-            string Summe = Text;
+            string result = headline;
 
             try   
             {
                 // This tracks whether QueryInfo was already refreshed in this call. With both
                 // count placeholders in the text, Refresh runs at most once.
                 bool callInfo = false;
-                if( Text.IndexOf (STR_CURRENT_ADDRESS) >= 0)
+                if( headline.IndexOf (STR_CURRENT_ADDRESS) >= 0)
                 {
-                    Summe = Summe.Replace(STR_CURRENT_ADDRESS , DataPane.GetCurrentKeyDisplay (true));
+                    result = result.Replace(STR_CURRENT_ADDRESS , DataPane.GetCurrentKeyDisplay (true));
                     _CurrentAddressIncluded = true;
                 }
-                if( Text.IndexOf (STR_QUERY_COUNT) >= 0)
+                if( headline.IndexOf (STR_QUERY_COUNT) >= 0)
                 {
                     // Only ApplyHeaderSettings passes true. Updates after filter or address
                     // changes reuse the counts already held by QueryInfo.
@@ -406,9 +406,9 @@ namespace Gardatra.DataView.Header
                         DataPane.QueryInfo.Refresh ();
                     }
                     callInfo = true;
-                    Summe = Summe.Replace(STR_QUERY_COUNT, DataPane.QueryInfo.QueryCount.ToString ());
+                    result = result.Replace(STR_QUERY_COUNT, DataPane.QueryInfo.QueryCount.ToString ());
                 }
-                if( Text.IndexOf (STR_QUERY_EXTERNAL_COUNT) >= 0)
+                if( headline.IndexOf (STR_QUERY_EXTERNAL_COUNT) >= 0)
                 {
                     if( !callInfo )
                     {
@@ -418,7 +418,7 @@ namespace Gardatra.DataView.Header
                         }
                         callInfo = true;
                     }
-                    Summe = Summe.Replace(STR_QUERY_EXTERNAL_COUNT, DataPane.QueryInfo.QueryWawiCount.ToString ());
+                    result = result.Replace(STR_QUERY_EXTERNAL_COUNT, DataPane.QueryInfo.QueryWawiCount.ToString ());
                 }
             }
             catch(Exception ex)
@@ -426,7 +426,7 @@ namespace Gardatra.DataView.Header
                  Gardatra.Common.GardatraMain.Logger.Error (this, ex);
             }
 
-            return Summe;           
+            return result;           
         }
 
         public void AddressHasChanged()
