@@ -199,8 +199,8 @@ namespace Gardatra.DataView.Header
                 {
                     barItemFilter.Visibility = DevExpress.XtraBars.BarItemVisibility.Always;
                     
-                    APDatabaseManagerModuleLib.IAPDatabaseManager settings = APUtil.APModules.GetModule(null, APUtil.APModules.ModTYPE.DatabaseManager) as APDatabaseManagerModuleLib.IAPDatabaseManager;
-                    APDatabaseLib.IAPDatabaseEngine engine = settings.GetDatabaseEngine();
+                    APDatabaseManagerModuleLib.IAPDatabaseManager databaseManager = APUtil.APModules.GetModule(null, APUtil.APModules.ModTYPE.DatabaseManager) as APDatabaseManagerModuleLib.IAPDatabaseManager;
+                    APDatabaseLib.IAPDatabaseEngine engine = databaseManager.GetDatabaseEngine();
                     APDatabaseLib.IAPTableDef tableDefinition = null;
                     try
                     {
@@ -435,10 +435,10 @@ namespace Gardatra.DataView.Header
             {
                 label1.Text = GetHeadlineText (false);
             }
-            Filter fi = GetFilter ();
+            Filter filter = GetFilter ();
             // Only these scope modes depend on the current address, so other modes do not need a
             // new filter when the address moves.
-            if( fi.Mode == DataReceiver.ScopeMode.CurrentAddress || fi.Mode == DataReceiver.ScopeMode.Hierarchie )
+            if( filter.Mode == DataReceiver.ScopeMode.CurrentAddress || filter.Mode == DataReceiver.ScopeMode.Hierarchie )
             {
                 RaiseFilterChanged();
             }
@@ -618,13 +618,13 @@ namespace Gardatra.DataView.Header
         /// <summary>
         /// Exceptions thrown by subscribers are logged and do not reach the toolbar click handlers.
         /// </summary>
-        private void RaiseAction (ActionButton actionButton, object param1)
+        private void RaiseAction (ActionButton actionButton, object info)
         {
             if (ButtonPressed != null)
             {
                 try
                 {
-                    ButtonPressed (actionButton, param1);
+                    ButtonPressed (actionButton, info);
                 }
                 catch(Exception ex)
                 {
