@@ -388,7 +388,7 @@ namespace Gardatra.DataView.Header
             new DevExpress.XtraEditors.Controls.EditorButton()});
             this.repositoryCBChart.Name = "repositoryCBChart";
             this.repositoryCBChart.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
-            this.repositoryCBChart.ButtonClick += new DevExpress.XtraEditors.Controls.ButtonPressedEventHandler(this.repositoryItemComboBox2_ButtonClick);
+            this.repositoryCBChart.ButtonClick += new DevExpress.XtraEditors.Controls.ButtonPressedEventHandler(this.repositoryCBChart_ButtonClick);
             this.repositoryCBChart.EditValueChanged += new System.EventHandler(this.repositoryCBChart_EditValueChanged);
             // 
             // btnPreview
@@ -498,7 +498,7 @@ namespace Gardatra.DataView.Header
             superToolTip7.Items.Add(toolTipTitleItem7);
             superToolTip7.Items.Add(toolTipItem7);
             this.btnExport.SuperTip = superToolTip7;
-            this.btnExport.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.btnExcel_ItemClick);
+            this.btnExport.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.btnExport_ItemClick);
             // 
             // btnReset
             // 

@@ -638,7 +638,7 @@ namespace Gardatra.DataView.Header
             RaiseAction (ActionButton.Refresh, null);
         }
 
-        private void btnExcel_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
+        private void btnExport_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
             RaiseAction (ActionButton.Export, null);
         }
@@ -670,7 +670,7 @@ namespace Gardatra.DataView.Header
             cbChartItems.EditValue = e.ItemToSelect;
         }
 
-        private void repositoryItemComboBox2_ButtonClick(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e)
+        private void repositoryCBChart_ButtonClick(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e)
         {
             // Only the ellipsis button of the chart combo asks for the chart format dialog. The
             // drop-down button is left to the combo.
