@@ -51,7 +51,7 @@ namespace Gardatra.DataView
         {
             int idx = (int)type;
             if (TimeSpanMode == TimeSpanMode.MonthRange)
-                if (idx == 4)
+                if (idx == (int)IntervalTypes.Free)
                     idx--;
 
             return idx;
