@@ -179,8 +179,7 @@ namespace Gardatra.DataView
       switch (_SelectedType)
       {
         case SelectedType.Month:
-          DateTime dt = GetFromDate();
-          return dt.ToString("MMMM yyyy");
+          return GetFromDate().ToString("MMMM yyyy");
 
         case SelectedType.Quarter:
           return string.Format("{0}.Quartal {1}", _Quarter, _Year);
@@ -230,11 +229,11 @@ namespace Gardatra.DataView
       switch (_SelectedType)
       {
         case SelectedType.Month:
-          DateTime dt = new DateTime(_Year, _Month, 1);
-          DateTime d2 = dt.AddMonths(1);
+          DateTime firstOfMonth = new DateTime(_Year, _Month, 1);
+          DateTime firstOfNextMonth = firstOfMonth.AddMonths(1);
           // The last day of the month is found by stepping to the first of the next month and
           // going back one day, which also handles February and leap years.
-          return d2.AddDays(-1);
+          return firstOfNextMonth.AddDays(-1);
 
         case SelectedType.Quarter:
           return (new DateTime(_Year, ((_Quarter - 1) * 3) + 1, 1)).AddMonths(3).AddDays(-1);
