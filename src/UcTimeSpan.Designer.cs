@@ -292,8 +292,8 @@ namespace Gardatra.DataView
         /// <param name="e">The event args</param>
         private void cbType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            IntervalTypes iType = TimeIntervalTypes.FromIndex(cbType.SelectedIndex);
-            switch (iType)
+            IntervalTypes intervalType = TimeIntervalTypes.FromIndex(cbType.SelectedIndex);
+            switch (intervalType)
             {
                 case IntervalTypes.Month:
                     dtFrom.Visible = dtTo.Visible = false;
@@ -331,8 +331,8 @@ namespace Gardatra.DataView
         /// <param name="e">The event args</param>
         private void cbYearSection_SelectedIndexChanged(object sender, EventArgs e)
         {
-            IntervalTypes eType = TimeIntervalTypes.FromIndex(cbType.SelectedIndex);
-            switch (eType)
+            IntervalTypes intervalType = TimeIntervalTypes.FromIndex(cbType.SelectedIndex);
+            switch (intervalType)
             {
                 case IntervalTypes.Month:
                     DateSpanSettings.Month = cbYearSection.SelectedIndex + 1;
