@@ -36,9 +36,9 @@ namespace Gardatra.DataView.GroupsAndItems
 					return "";
 				}
 				string sGroup = arr[arr.Length -2];
-				string sGroupName = arr[arr.Length -3];
+				string sCategory = arr[arr.Length -3];
 				sDir += "Navpane\\";
-				sDir = sDir + sGroupName + "\\";
+				sDir = sDir + sCategory + "\\";
 				sDir = sDir + sGroup;
 				//if directory not exists, create it
 				if (forSave == true && Directory.Exists(sDir) == false)
