@@ -203,10 +203,10 @@ namespace Gardatra.DataView.GroupsAndItems
                 }
 
                 string SubCat = FileNameParts[FileNameParts.Length - 3];
-                string File = FileNameParts[FileNameParts.Length - 2];
+                string groupFolder = FileNameParts[FileNameParts.Length - 2];
 
                 Dir += "Navpane\\";
-                Dir = Dir + SubCat + "\\" + File;
+                Dir = Dir + SubCat + "\\" + groupFolder;
 
                 if (CreateIfNotExsists && !Directory.Exists(Dir))
                 {
@@ -356,13 +356,13 @@ namespace Gardatra.DataView.GroupsAndItems
                     return "";
                 }
 
-                string CommonFile = FileNameParts[FileNameParts.Length - 1] + ".Layout";
-                string File = FileNameParts[FileNameParts.Length - 2];
+                string layoutFile = FileNameParts[FileNameParts.Length - 1] + ".Layout";
+                string groupFolder = FileNameParts[FileNameParts.Length - 2];
                 string SubCat = FileNameParts[FileNameParts.Length - 3];
 
                 Dir += "Navpane\\";
                 Dir = Dir + SubCat + "\\";
-                Dir += File;
+                Dir += groupFolder;
                 if (forSave && !Directory.Exists(Dir))
                 {
                     try
@@ -376,7 +376,7 @@ namespace Gardatra.DataView.GroupsAndItems
                 }
 
                 Dir += "\\";
-                Dir += CommonFile;
+                Dir += layoutFile;
 
 
                 if (forSave)
@@ -424,13 +424,13 @@ namespace Gardatra.DataView.GroupsAndItems
                     return "";
                 }
 
-                string CommonFile = FileNameParts[FileNameParts.Length - 1] + ".Sub.Layout";
-                string File = FileNameParts[FileNameParts.Length - 2];
+                string layoutFile = FileNameParts[FileNameParts.Length - 1] + ".Sub.Layout";
+                string groupFolder = FileNameParts[FileNameParts.Length - 2];
                 string SubCat = FileNameParts[FileNameParts.Length - 3];
 
                 Dir += "Navpane\\";
                 Dir = Dir + SubCat + "\\";
-                Dir += File;
+                Dir += groupFolder;
                 if (forSave && !Directory.Exists(Dir))
                 {
                     try
@@ -444,7 +444,7 @@ namespace Gardatra.DataView.GroupsAndItems
                 }
 
                 Dir += "\\";
-                Dir += CommonFile;
+                Dir += layoutFile;
 
 
                 if (forSave)
@@ -494,22 +494,22 @@ namespace Gardatra.DataView.GroupsAndItems
                 if (systemDir)
                 {
                     Dir = _FileName.Substring(0, _FileName.LastIndexOfAny(new[] { '\\', '/' }));
-                    string DBP = FileNameParts[FileNameParts.Length - 1];
-                    string DBPName = DBP.Substring(0, DBP.Length - 4);
-                    Dir = Dir + "\\" + DBPName;
+                    string itemFile = FileNameParts[FileNameParts.Length - 1];
+                    string itemBaseName = itemFile.Substring(0, itemFile.Length - 4);
+                    Dir = Dir + "\\" + itemBaseName;
                 }
                 else
                 {
                     Dir = Status.CurrentUserDir;
 
-                    string DBP = FileNameParts[FileNameParts.Length - 1];
-                    string File = FileNameParts[FileNameParts.Length - 2];
+                    string itemFile = FileNameParts[FileNameParts.Length - 1];
+                    string groupFolder = FileNameParts[FileNameParts.Length - 2];
                     string SubCat = FileNameParts[FileNameParts.Length - 3];
-                    string DBPName = DBP.Substring(0, DBP.Length - 4);
+                    string itemBaseName = itemFile.Substring(0, itemFile.Length - 4);
                     Dir += "Navpane\\";
                     Dir = Dir + SubCat + "\\";
-                    Dir = Dir + File + "\\";
-                    Dir += DBPName;
+                    Dir = Dir + groupFolder + "\\";
+                    Dir += itemBaseName;
                 }
 
                 if (CreateIfNotExsists && !Directory.Exists(Dir))
