@@ -211,10 +211,10 @@ namespace Gardatra.DataView.GroupsAndItems
             phf.Footer.Content.Clear();
             // These arrays keep the exact strings handed to the preview so that after the dialog
             // only the cells that differ are turned back into templates.
-            var _spUserSettingsNTextAttrib = new[] { BuildXtraheader(this._Header.LeftText), BuildXtraheader(this._Header.MiddleText), BuildXtraheader(this._Header.RightText) };
-            phf.Header.Content.AddRange(_spUserSettingsNTextAttrib);
-            var _spUserSettingsNLabelAttrib = new[] { BuildXtraheader(this._Footer.LeftText), BuildXtraheader(this._Footer.MiddleText), BuildXtraheader(this._Footer.RightText) };
-		    phf.Footer.Content.AddRange(_spUserSettingsNLabelAttrib);
+            var headerTexts = new[] { BuildXtraheader(this._Header.LeftText), BuildXtraheader(this._Header.MiddleText), BuildXtraheader(this._Header.RightText) };
+            phf.Header.Content.AddRange(headerTexts);
+            var footerTexts = new[] { BuildXtraheader(this._Footer.LeftText), BuildXtraheader(this._Footer.MiddleText), BuildXtraheader(this._Footer.RightText) };
+		    phf.Footer.Content.AddRange(footerTexts);
             phf.Footer.LineAlignment = _Footer.LineAlignment;
             phf.Header.LineAlignment = _Header.LineAlignment;
             var headerFont = this._Header.CreateFont();
@@ -236,15 +236,15 @@ namespace Gardatra.DataView.GroupsAndItems
             var phf2 = compositeLink.PageHeaderFooter as PageHeaderFooter;
             // Compared by reference: a cell the user left untouched keeps the same string instance
             // and its template is not rewritten.
-            if (_spUserSettingsNLabelAttrib[0] != phf2.Footer.Content[0])
+            if (footerTexts[0] != phf2.Footer.Content[0])
             {
                 _Footer.LeftText = BuildTemplate(phf2.Footer.Content[0]);
             }
-            if (_spUserSettingsNLabelAttrib[1] != phf2.Footer.Content[1])
+            if (footerTexts[1] != phf2.Footer.Content[1])
             {
                 _Footer.MiddleText = BuildTemplate(phf2.Footer.Content[1]);
             }
-            if (_spUserSettingsNLabelAttrib[2] != phf2.Footer.Content[2])
+            if (footerTexts[2] != phf2.Footer.Content[2])
             {
                 _Footer.RightText = BuildTemplate(phf2.Footer.Content[2]);
             }
@@ -252,15 +252,15 @@ namespace Gardatra.DataView.GroupsAndItems
             _Footer.SetFont(phf2.Footer.Font);
             _Footer.LineAlignment = phf2.Footer.LineAlignment;
 
-            if (_spUserSettingsNTextAttrib[0] != phf2.Header.Content[0])
+            if (headerTexts[0] != phf2.Header.Content[0])
             {
                 _Header.LeftText = BuildTemplate(phf2.Header.Content[0]);
             }
-            if (_spUserSettingsNTextAttrib[1] != phf2.Header.Content[1])
+            if (headerTexts[1] != phf2.Header.Content[1])
             {
                 _Header.MiddleText = BuildTemplate(phf2.Header.Content[1]);
             }
-            if (_spUserSettingsNTextAttrib[2] != phf2.Header.Content[2])
+            if (headerTexts[2] != phf2.Header.Content[2])
             {
                 _Header.RightText = BuildTemplate(phf2.Header.Content[2]);
             }
