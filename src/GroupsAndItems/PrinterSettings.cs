@@ -171,7 +171,7 @@ namespace Gardatra.DataView.GroupsAndItems
             _TimeVglStart = timespan2.GetFromDate();
             _TimeVglEnd = timespan2.GetToDate();
             _PrintTime = DateTime.Now;
-            PrintingSystem printingSystem1 = new PrintingSystem();
+            PrintingSystem printingSystem = new PrintingSystem();
             // Only the main view is configured, and the cast assumes it is a GridView.
             if (component is GridControl)
             {
@@ -192,20 +192,20 @@ namespace Gardatra.DataView.GroupsAndItems
                 chart.OptionsPrint.SizeMode = PrintSizeMode.Stretch;
             }
 
-            printingSystem1.Document.Name = "gardatra Datapane";
+            printingSystem.Document.Name = "gardatra Datapane";
             CompositeLink compositeLink = new CompositeLink();
-            compositeLink.PrintingSystem = printingSystem1;
+            compositeLink.PrintingSystem = printingSystem;
             PrintableComponentLink link = new PrintableComponentLink();
             compositeLink.Links.Add(link);
             link.Component = component;
             // Margins, orientation and paper go to both the link and the printing system, since
             // the values are read back from the printing system after the dialog.
-            compositeLink.Margins.Bottom = printingSystem1.PageSettings.BottomMargin = _BottomMargin;
-            compositeLink.Margins.Top = printingSystem1.PageSettings.TopMargin = _TopMargin;
-            compositeLink.Margins.Right = printingSystem1.PageSettings.RightMargin = _RightMargin;
-            compositeLink.Margins.Left = printingSystem1.PageSettings.LeftMargin = _LeftMargin;
-            compositeLink.Landscape = printingSystem1.PageSettings.Landscape = _Landscape;
-            printingSystem1.PageSettings.PaperKind =  compositeLink.PaperKind = _PaperKind;
+            compositeLink.Margins.Bottom = printingSystem.PageSettings.BottomMargin = _BottomMargin;
+            compositeLink.Margins.Top = printingSystem.PageSettings.TopMargin = _TopMargin;
+            compositeLink.Margins.Right = printingSystem.PageSettings.RightMargin = _RightMargin;
+            compositeLink.Margins.Left = printingSystem.PageSettings.LeftMargin = _LeftMargin;
+            compositeLink.Landscape = printingSystem.PageSettings.Landscape = _Landscape;
+            printingSystem.PageSettings.PaperKind =  compositeLink.PaperKind = _PaperKind;
             PageHeaderFooter phf = compositeLink.PageHeaderFooter as PageHeaderFooter;
             phf.Header.Content.Clear();
             phf.Footer.Content.Clear();
@@ -230,7 +230,7 @@ namespace Gardatra.DataView.GroupsAndItems
             
             // The document must be built before the preview form is accessed and shown.
             compositeLink.CreateDocument();
-            printingSystem1.PreviewRibbonFormEx.Ribbon.ApplicationIcon = Resources.printer;
+            printingSystem.PreviewRibbonFormEx.Ribbon.ApplicationIcon = Resources.printer;
             compositeLink.ShowRibbonPreviewDialog(DevExpress.LookAndFeel.UserLookAndFeel.Default);
 
             var phf2 = compositeLink.PageHeaderFooter as PageHeaderFooter;
@@ -266,14 +266,14 @@ namespace Gardatra.DataView.GroupsAndItems
             }
             _Header.SetFont(phf2.Header.Font);
             _Header.LineAlignment = phf2.Header.LineAlignment;
-            BottomMargin = printingSystem1.PageSettings.BottomMargin;
-            TopMargin = printingSystem1.PageSettings.TopMargin;
-            RightMargin = printingSystem1.PageSettings.RightMargin;
-            LeftMargin = printingSystem1.PageSettings.LeftMargin;
-            Landscape = printingSystem1.PageSettings.Landscape;
-            PaperKind = printingSystem1.PageSettings.PaperKind;
+            BottomMargin = printingSystem.PageSettings.BottomMargin;
+            TopMargin = printingSystem.PageSettings.TopMargin;
+            RightMargin = printingSystem.PageSettings.RightMargin;
+            LeftMargin = printingSystem.PageSettings.LeftMargin;
+            Landscape = printingSystem.PageSettings.Landscape;
+            PaperKind = printingSystem.PageSettings.PaperKind;
             compositeLink.Dispose();
-            printingSystem1.Dispose();
+            printingSystem.Dispose();
             if (headerFont != null)
             {
                 headerFont.Dispose();
