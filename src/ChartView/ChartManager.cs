@@ -14,16 +14,16 @@ namespace Gardatra.DataView.ChartView
   /// </summary>
   internal class ChartManager
   {
-    private Item _ChartFormat;
+    private Item _Item;
 
     public string SystemDirectory { get; private set; }
     public string UserDirectory { get; private set; }
 
     internal ChartFileDescriptor _DefaultChart;
 
-    internal ChartManager(Item chartFormat)
+    internal ChartManager(Item item)
     {
-      _ChartFormat = chartFormat;
+      _Item = item;
       SystemDirectory = GetChartFolder(true);
       UserDirectory = GetChartFolder(false);
 
@@ -31,9 +31,9 @@ namespace Gardatra.DataView.ChartView
       // matches the configured default name.
       _DefaultChart = null;
 
-      if (!string.IsNullOrEmpty(_ChartFormat.ChartInfo.DefaultChartName))
+      if (!string.IsNullOrEmpty(_Item.ChartInfo.DefaultChartName))
       {
-        _DefaultChart = GetSystemFormats().Where(chartf => chartf.Caption == _ChartFormat.ChartInfo.DefaultChartName).FirstOrDefault();
+        _DefaultChart = GetSystemFormats().Where(chartf => chartf.Caption == _Item.ChartInfo.DefaultChartName).FirstOrDefault();
       }
 
       if(_DefaultChart == null)
@@ -97,11 +97,11 @@ namespace Gardatra.DataView.ChartView
     /// Lookup order is the user's standard, then the system standard, then the built-in default, so
     /// this never returns null.
     /// </summary>
-    public ChartFileDescriptor GetStandardFormat(bool irgnoreUser)
+    public ChartFileDescriptor GetStandardFormat(bool ignoreUser)
     {
       ChartFileDescriptor ret = null;
 
-      if(!irgnoreUser)
+      if(!ignoreUser)
       {
         ret = GetStandardFormatInternal(false);
         if(ret != null)
@@ -148,16 +148,16 @@ namespace Gardatra.DataView.ChartView
       return null;
     }
 
-    internal ChartFileDescriptor CreateNewFormat(string name, bool IsSystem)
+    internal ChartFileDescriptor CreateNewFormat(string name, bool isSystem)
     {
       // Returns null when the file already exists, so an existing format is never overwritten.
-      string target = Path.Combine(IsSystem ? SystemDirectory : UserDirectory, name + ".chart");
+      string target = Path.Combine(isSystem ? SystemDirectory : UserDirectory, name + ".chart");
       if (File.Exists(target))
       {
         return null;
       }
 
-      return new ChartFileDescriptor(this, target, IsSystem);
+      return new ChartFileDescriptor(this, target, isSystem);
     }
 
     IEnumerable<ChartFileDescriptor> GetFormats(bool systemFormats)
@@ -191,16 +191,16 @@ namespace Gardatra.DataView.ChartView
     {
       try
       {
-        string[] fileName = _ChartFormat.GetFullFileName().Split('\\', '/');
-        if (fileName.Length < 3)
+        string[] pathParts = _Item.GetFullFileName().Split('\\', '/');
+        if (pathParts.Length < 3)
           return "";
 
         string path = "";
 
         if (systemPath)
         {
-          path = _ChartFormat.GetFullFileName().Substring(0, _ChartFormat.GetFullFileName().LastIndexOfAny(new[] { '\\', '/' }));
-          string file = fileName[fileName.Length - 1];
+          path = _Item.GetFullFileName().Substring(0, _Item.GetFullFileName().LastIndexOfAny(new[] { '\\', '/' }));
+          string file = pathParts[pathParts.Length - 1];
           // Drops the last four characters, meaning a three-letter extension plus its dot.
           string filename = file.Substring(0, file.Length - 4);
           path = path + "\\" + filename;
@@ -208,9 +208,9 @@ namespace Gardatra.DataView.ChartView
         else
         {
           path = Status.CurrentUserDir;
-          string fn = fileName[fileName.Length - 1];
-          string manager = fileName[fileName.Length - 2];
-          string owner = fileName[fileName.Length - 3];
+          string fn = pathParts[pathParts.Length - 1];
+          string manager = pathParts[pathParts.Length - 2];
+          string owner = pathParts[pathParts.Length - 3];
           string name = fn.Substring(0, fn.Length - 4);
 
           // User path is built as "<user dir>Navpane\owner\manager\name".
