@@ -145,21 +145,21 @@ namespace Gardatra.DataView
 		private void CreateSerie(object DataSource, SerieInfo SerieInfo)
 		{
 			Series defaultSeries = new Series();
-			System.ComponentModel.ISupportInitialize serieInit1 = defaultSeries;
+			System.ComponentModel.ISupportInitialize seriesInit = defaultSeries;
 
 			// Default Series
-			serieInit1.BeginInit();
+			seriesInit.BeginInit();
 			// Bar label set first; the view assigned below may replace its label type, so the pie
 			// label branch checks the type again.
 			SideBySideBarSeriesLabel seriesLabel1 = new SideBySideBarSeriesLabel();
-			System.ComponentModel.ISupportInitialize serieInit2 = seriesLabel1;
+			System.ComponentModel.ISupportInitialize labelInit = seriesLabel1;
 
 			// SeriesLabel
-			serieInit2.BeginInit();
+			labelInit.BeginInit();
 			seriesLabel1.LineLength = 28;
 			seriesLabel1.Visible = SerieInfo.LabelSerieVisible;
 			defaultSeries.Label = seriesLabel1;
-			serieInit2.EndInit();
+			labelInit.EndInit();
 
 
 			try
@@ -208,15 +208,15 @@ namespace Gardatra.DataView
 				// views skip them.
 				if (defaultSeries.PointOptions is PiePointOptions)
 				{
-					PiePointOptions pieLabel1 = (PiePointOptions) defaultSeries.PointOptions;
-					pieLabel1.PercentOptions.ValueAsPercent = SerieInfo.ValueAsPercent;
-					pieLabel1.PercentOptions.PercentageAccuracy = SerieInfo.PercentageAccuracy;
+					PiePointOptions piePointOptions = (PiePointOptions) defaultSeries.PointOptions;
+					piePointOptions.PercentOptions.ValueAsPercent = SerieInfo.ValueAsPercent;
+					piePointOptions.PercentOptions.PercentageAccuracy = SerieInfo.PercentageAccuracy;
 				}
 				if (defaultSeries.LegendPointOptions is PiePointOptions)
 				{
-					PiePointOptions pieLabel1 = (PiePointOptions) defaultSeries.LegendPointOptions;
-					pieLabel1.PercentOptions.ValueAsPercent = SerieInfo.ValueAsPercent;
-					pieLabel1.PercentOptions.PercentageAccuracy = SerieInfo.PercentageAccuracy;
+					PiePointOptions piePointOptions = (PiePointOptions) defaultSeries.LegendPointOptions;
+					piePointOptions.PercentOptions.ValueAsPercent = SerieInfo.ValueAsPercent;
+					piePointOptions.PercentOptions.PercentageAccuracy = SerieInfo.PercentageAccuracy;
 				}
 				if (defaultSeries.Label is PieSeriesLabel) 
 				{
@@ -255,7 +255,7 @@ namespace Gardatra.DataView
 			}
 			finally
 			{
-				serieInit1.EndInit();
+				seriesInit.EndInit();
 			}
 		}
 
@@ -540,7 +540,7 @@ namespace Gardatra.DataView
 
 		public void Export()
 		{
-			// Display the Open File dialog.
+			// Display the Save File dialog.
 			saveFileDialogExport.FilterIndex = 1;
 			saveFileDialogExport.RestoreDirectory = true;
 			saveFileDialogExport.AddExtension = true;
