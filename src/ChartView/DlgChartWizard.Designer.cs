@@ -86,7 +86,7 @@ namespace Gardatra.DataView.ChartView
             // 
             resources.ApplyResources(this.btnRename, "btnRename");
             this.btnRename.Name = "btnRename";
-            this.btnRename.Click += new System.EventHandler(this.simpleButton1_Click);
+            this.btnRename.Click += new System.EventHandler(this.btnRename_Click);
             // 
             // DlgChartWizard
             // 

@@ -52,7 +52,7 @@ namespace Gardatra.DataView.ChartView
             // The wizard edits chartControl1 in place; the data is rebound whatever the dialog
             // result.
             ChartWizard wiz = new ChartWizard(this.ChartViewer.chartControl1);
-            var page = wiz.DataPage; 
+            _ = wiz.DataPage;
             var res = wiz.ShowDialog();
             this.ChartViewer.RebindData(false);
             return res;
@@ -127,13 +127,13 @@ namespace Gardatra.DataView.ChartView
             this.listBoxControl1.DataSource = _Formats;
             // Matched by CompareTo, not by reference; with no match FirstOrDefault gives null and
             // nothing is selected.
-            var selected = (from iii in _Formats where iii.CompareTo(this.SelectedItem) == 0 select iii).FirstOrDefault();
+            var selected = (from format in _Formats where format.CompareTo(this.SelectedItem) == 0 select format).FirstOrDefault();
             this.listBoxControl1.SelectedItem = selected;
 
             _LoadingInProgress = false; 
         }
 
-        private void simpleButton1_Click(object sender, EventArgs e)
+        private void btnRename_Click(object sender, EventArgs e)
         {
             ChartFileDescriptor current = GetCurrentSelected(true);
 
@@ -164,11 +164,11 @@ namespace Gardatra.DataView.ChartView
             RefreshView();
             // Same FileName test as GetCurrentSelected(true), so buttons are enabled exactly when
             // their handlers would act.
-            bool isStandard = !string.IsNullOrEmpty(current.FileName); 
-            this.btnEdit.Enabled = isStandard;
-            this.btnRename.Enabled = isStandard;
-            this.btnDelete.Enabled = isStandard;
-            this.btnCopy.Enabled = isStandard;
+            bool hasFile = !string.IsNullOrEmpty(current.FileName); 
+            this.btnEdit.Enabled = hasFile;
+            this.btnRename.Enabled = hasFile;
+            this.btnDelete.Enabled = hasFile;
+            this.btnCopy.Enabled = hasFile;
         }
     }
 }
