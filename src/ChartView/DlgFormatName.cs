@@ -196,15 +196,15 @@ namespace Gardatra.DataView.ChartView
                     }
                     break;
                 case Mode.Copy:
-                    ChartFileDescriptor ncs = Formatname.CopyTo(textEdit1.Text, isSystem);
-                    if (ncs == null)
+                    ChartFileDescriptor copy = Formatname.CopyTo(textEdit1.Text, isSystem);
+                    if (copy == null)
                     {
                         XtraMessageBox.Show(Resources.FormatAlreadyExsits);
                         textEdit1.Focus();
                         return;
                     }
 
-                    Formatname = ncs;
+                    Formatname = copy;
 
                     break;
                 case Mode.Rename:
