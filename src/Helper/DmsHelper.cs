@@ -27,9 +27,9 @@ namespace Gardatra.DataView.Helper
         /// <returns></returns>
         private static string GetDmsName()
         {
-            IDmsProviderController c = GardatraMain.Container.ResolveType<IDmsProviderController>();
-            if (!c.IsDmsActive) return string.Empty;
-            return c.ActiveDmsProvider.Name;
+            IDmsProviderController providerController = GardatraMain.Container.ResolveType<IDmsProviderController>();
+            if (!providerController.IsDmsActive) return string.Empty;
+            return providerController.ActiveDmsProvider.Name;
         }
 
         private static IDmsController GetController()
@@ -54,10 +54,10 @@ namespace Gardatra.DataView.Helper
 
             if (setting != null && setting.SearchItemCollection != null && setting.SearchItemCollection.SearchItems != null)
             {
-                foreach (SearchItem i in setting.SearchItemCollection.SearchItems)
+                foreach (SearchItem searchItem in setting.SearchItemCollection.SearchItems)
                 {
                     index++;
-                    if (!i.Enabled) continue;
+                    if (!searchItem.Enabled) continue;
                     
                     // Index counts every search item, disabled ones included, so an item's Name
                     // and layout file stay tied to its position in the configured list; enabling
@@ -66,8 +66,8 @@ namespace Gardatra.DataView.Helper
                     // "...\NavPane\$DMS$\<dms name>\3.xml".
                     Item newItem = new Item
                     {
-                        DmsSearchItem = i,
-                        Caption = i.Caption,
+                        DmsSearchItem = searchItem,
+                        Caption = searchItem.Caption,
                         Name = index.ToString(),
                         _FileName = string.Format("{0}NavPane\\$DMS$\\{1}\\{2}.xml",ModuleManager.SystemDirectory,name,index),
                         Image = Resources.window_next,
@@ -110,20 +110,20 @@ namespace Gardatra.DataView.Helper
                 // address list, and any other scope yields Undefined with neither.
                 if ((searchItem.Options & SearchOptions.WithAddress) == SearchOptions.WithAddress)
                 {
-                    IDataSourceProvider d = GardatraMain.Container.ResolveType<IDataSourceProvider>();
+                    IDataSourceProvider dataSourceProvider = GardatraMain.Container.ResolveType<IDataSourceProvider>();
                     switch (scope)
                     {
                         case ScopeMode.CurrentAddress:
                             ascope = AdressScope.Eager;
-                            currentview = d.GetViewData(TableInfo.Addresses);
+                            currentview = dataSourceProvider.GetViewData(TableInfo.Addresses);
                             break;
                         case ScopeMode.Hierarchie:
                             ascope = AdressScope.Hierarchie;
-                            currentscope = d.GetAddressDataSource(AddressScope.Hierarchie);
+                            currentscope = dataSourceProvider.GetAddressDataSource(AddressScope.Hierarchie);
                             break;
                         case ScopeMode.QueryAddresses:
                             ascope = AdressScope.QueryAddresses;
-                            currentscope = d.GetAddressDataSource(AddressScope.QueryAddresses);
+                            currentscope = dataSourceProvider.GetAddressDataSource(AddressScope.QueryAddresses);
                             break;
                         default:
                             ascope = AdressScope.Undefined;
@@ -156,31 +156,31 @@ namespace Gardatra.DataView.Helper
         /// it in the provider's order. Example: defaults "A","B" give "$suffix$"=0, A=1, B=2; a
         /// missing name is logged and skipped without leaving a gap in the indexes.
         /// </summary>
-        internal static void ApplyColumnSettings(GridView gridView1, DmsDataSource source)
+        internal static void ApplyColumnSettings(GridView gridView, DmsDataSource source)
         {
-            foreach (GridColumn c in gridView1.Columns)
+            foreach (GridColumn c in gridView.Columns)
             {
                 c.Visible = false;
             }
             // The grid must already contain a "$suffix$" column; setting VisibleIndex on a missing
             // column would throw.
-            GridViewer.GetGridColumn(gridView1, "$suffix$").VisibleIndex = 0;
+            GridViewer.GetGridColumn(gridView, "$suffix$").VisibleIndex = 0;
             int index = 1;
             if (source.Query.DefaultVisibleColumnNames != null)
             {
                 //sort the columns in the order the provider commits them
-                foreach (string cn in source.Query.DefaultVisibleColumnNames)
+                foreach (string columnName in source.Query.DefaultVisibleColumnNames)
                 {
-                    GridColumn column = GridViewer.GetGridColumn(gridView1, cn);
+                    GridColumn column = GridViewer.GetGridColumn(gridView, columnName);
                     if (column == null)
                     {
-                        GardatraMain.Logger.Warn(string.Format("Dms Column {0} does not exsits", cn));
+                        GardatraMain.Logger.Warn(string.Format("Dms Column {0} does not exsits", columnName));
                         continue;
                     }
                     column.VisibleIndex = index++;
                 }
             }
-            gridView1.OptionsView.ShowGroupPanel = false;
+            gridView.OptionsView.ShowGroupPanel = false;
         }
         internal static void OpenDocument(ISearchResultItem iSearchResultItem)
         {
@@ -281,8 +281,7 @@ namespace Gardatra.DataView.Helper
                 // Format is "<add-in name>*<suffix>#<identifier>". If the active search is missing
                 // or is not an IDmsAddIn, the resulting exception is logged and an empty string is
                 // returned.
-                string Result = string.Format("{0}*{1}#{2}", dmsAdd.Name, iSearchResultItem.Suffix, iSearchResultItem.Identifier);
-                return Result;
+                return string.Format("{0}*{1}#{2}", dmsAdd.Name, iSearchResultItem.Suffix, iSearchResultItem.Identifier);
             }
             catch (Exception e)
             {
