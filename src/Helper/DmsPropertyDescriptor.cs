@@ -29,10 +29,10 @@ namespace Gardatra.DataView.Helper
 
   #region Ctors
 
-    internal DmsPropertyDescriptor(string name, Type typeOf)
+    internal DmsPropertyDescriptor(string name, Type type)
       : base(name, null)
     {
-      _Type = typeOf;
+      _Type = type;
     }
 
   #endregion //Ctors
