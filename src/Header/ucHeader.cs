@@ -160,9 +160,8 @@ namespace Gardatra.DataView.Header
                 // Preview starts checked only when the button itself is visible.
                 btnPreview.Checked = ((headerInfo & HeaderInfo.DocumentPreviewVisible) == HeaderInfo.DocumentPreviewVisible) &&  (btnPreview.Visibility == DevExpress.XtraBars.BarItemVisibility.Always);
 
-                // Removing before adding keeps a single subscription when ApplyHeaderSettings runs
-                // more than once for the same item.
-                _CurrentItem.ChartDataSourceChanged -= new EventHandler<ChartView.ChartDataSourceChangedEventArgs>(this.ChartLayoutsDataSourceChanged);
+                // The previous item's subscription was removed at the start, so the item has a
+                // single one however often ApplyHeaderSettings runs for it.
                 _CurrentItem.ChartDataSourceChanged += new EventHandler<ChartView.ChartDataSourceChangedEventArgs>(this.ChartLayoutsDataSourceChanged);
                     
                 if ((headerInfo & HeaderInfo.PrintLayout) == 0)
